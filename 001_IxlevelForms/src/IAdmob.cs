@@ -1,0 +1,17 @@
+using Xamarin.Forms;
+
+namespace Ixlevel.Forms
+{
+    /// <summary>
+    /// Every member returns a bool; loading and showing an interstitial are separate calls.
+    /// </summary>
+    public interface IAdmob
+    {
+        bool Initialize();
+
+        bool LoadInterstitial(string UnidId);
+
+        bool ShowInterstitial(Page page);
+
+    }
+}

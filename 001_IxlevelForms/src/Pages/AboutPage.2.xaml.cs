@@ -1,0 +1,8 @@
+using JalbeZo.Bases;
+
+namespace Ixlevel.Forms.Pages
+{
+    public partial class AboutPage : BaseContentPage
+    {
+    }
+}

@@ -1,0 +1,12 @@
+using Xamarin.Forms;
+using Xamarin.Forms.Xaml;
+using JalbeZo.Bases;
+using Xamarin.Essentials;
+
+namespace Ixlevel.Forms.Pages
+{
+    [XamlCompilation(XamlCompilationOptions.Compile)]
+    public partial class GameAddPage : BaseContentPage
+    {
+    }
+}

@@ -1,0 +1,21 @@
+using JalbeZo.Bases;
+using Ixlevel.Shared.Services.Parsers;
+using Ixlevel.Shared.Statics;
+using Xamarin.Forms;
+
+namespace Ixlevel.Forms.Pages
+{
+    public partial class LocationRequest : BaseContentPage
+    {
+        public LocationRequest()
+        {
+            InitializeComponent();
+
+            // Keeps the prompt full-screen.
+            NavigationPage.SetHasNavigationBar(this, false);
+
+            // Supplies the commands and padding/spacing values the XAML binds to.
+            BindingContext = new LocationRequestVM(this);
+        }
+    }
+}

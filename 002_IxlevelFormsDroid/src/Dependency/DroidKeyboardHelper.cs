@@ -1,0 +1,30 @@
+using Android.App;
+using Android.Content;
+using Android.OS;
+using Android.Views;
+using Android.Views.InputMethods;
+using Ixlevel.Forms.Dependency;
+
+namespace Ixlevel.Forms.Droid.Dependency
+{
+    public class DroidKeyboardHelper : IKeyboardHelper 
+    {
+        public void HideKeyboard()
+        {
+            var context = Android.App.Application.Context;
+            InputMethodManager inputMethodManager = context.GetSystemService(Context.InputMethodService) as InputMethodManager;
+
+            // The application context is not normally an Activity, in which case nothing is
+            // hidden.
+            if (inputMethodManager != null && context is Activity)
+            {
+                var activity = context as Activity;
+                // With no focused view the token is null and hiding the keyboard has no effect.
+                IBinder windowToken = (context as Activity).CurrentFocus?.WindowToken;
+                inputMethodManager.HideSoftInputFromWindow(windowToken, HideSoftInputFlags.None);
+                // Clearing focus keeps a focused field from bringing the keyboard back.
+                activity.Window.DecorView.ClearFocus();
+            }
+        }
+    }
+}
