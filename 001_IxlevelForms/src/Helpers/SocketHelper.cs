@@ -44,7 +44,19 @@ namespace Ixlevel.Forms.Helpers
 
 		public TcpClient _client { get; set; }
 		public string CurrentServer = "";
-		public string[] ServersList = new string[]{"appserver02.gameservers.example","appserver03.gameservers.example"};
+		private string[] serversList = new string[]{"appserver02.gameservers.example","appserver03.gameservers.example"};
+		/// <summary>
+		/// Entries are "host" (port 11000) or "host:port". Setting a new list draws a new start
+		/// server from it, as the constructor does.
+		/// </summary>
+		public string[] ServersList
+		{
+			get { return serversList; }
+			set { serversList = value; ServersPointer = new Random().Next(serversList.Length); }
+		}
+		// Photo upload handlers (profile photo, chat photo); runs and tests may point them elsewhere.
+		public string UploadPhotoUrl = "http://www.photoupload.example/upload.ashx";
+		public string UploadChatUrl = "https://www.upload-host.example/upload_chat.ashx";
 		private NetworkStream _stream { get; set; }
 		public const int BufferSize = 10240; // i.e. 10 KB
 		public byte[] buffer;
@@ -123,7 +135,7 @@ namespace Ixlevel.Forms.Helpers
 							}
 						} else {
 							//send PING package every X seconds to keep connection alive!
-							if ((((TimeSpan)(DateTime.Now - lastPing)).Seconds > this.pingDelay)) {
+							if ((((TimeSpan)(DateTime.Now - lastPing)).TotalSeconds > this.pingDelay)) {
 								lastPing = DateTime.Now;
 								if (Session.Current.User != null && Session.Current.User.UserId > 0) {
 									await Socket.Current.SendPackageAsync (new bssCommandPackage (Settings.Current.ProtocolVersion, "Ping", new bssPing () {
@@ -247,7 +259,7 @@ namespace Ixlevel.Forms.Helpers
 				}
 
 				Log.Current.WriteLine ("> BEFORE reading socket stream ...");
-				_stream.BeginRead (buffer, 0, buffer.Length, ReadCallback, null);
+				_client.Client.BeginReceive (buffer, 0, BufferSize, 0, new AsyncCallback (ReadCallback), null);
 				Log.Current.WriteLine ("> AFTER reading socket stream ...");
 			}
 			catch (SocketException sockExc)

@@ -239,7 +239,7 @@ namespace Ixlevel.Forms.Pages
                     WebClient client = new WebClient();
 
                     var results =
-                        await client.UploadFileTaskAsync("https://www.upload-host.example/upload_chat.ashx?GameId=" + Game.GameId.ToString(), photoOnDevice);
+                        await client.UploadFileTaskAsync(Socket.Current.UploadChatUrl + "?GameId=" + Game.GameId.ToString(), photoOnDevice);
 
                     uploadResult = System.Text.Encoding.UTF8.GetString(results);
 

@@ -190,7 +190,7 @@ namespace Ixlevel.Forms.Pages
 
                 WebClient webClient = new WebClient();
                 /// cannot use https as long as it uses selfsigned certificates!
-                Byte[] r = await webClient.UploadFileTaskAsync(new Uri("http://www.photoupload.example/upload.ashx"), photoOnDevice);
+                Byte[] r = await webClient.UploadFileTaskAsync(new Uri(Socket.Current.UploadPhotoUrl), photoOnDevice);
                 response = System.Text.Encoding.UTF8.GetString(r);
                 Log.Current.WriteLine("Image upload response : " + response);
 
