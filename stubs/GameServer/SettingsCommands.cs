@@ -84,13 +84,13 @@ namespace GameServer
 			});
 		}
 
-		/// <summary>The user's name and photo as the games show them.</summary>
+		/// <summary>The user's name, photo and Plus as the games show them.</summary>
 		void UpdateGames(bssUser user)
 		{
 			foreach (var g in games)
 			{
-				if (g.UserId1 == user.UserId) { g.UserName1 = DisplayName(user); g.UserPhoto1 = user.Photo; }
-				if (g.UserId2 == user.UserId) { g.UserName2 = DisplayName(user); g.UserPhoto2 = user.Photo; }
+				if (g.UserId1 == user.UserId) { g.UserName1 = DisplayName(user); g.UserPhoto1 = user.Photo; g.IsUser1Plus = user.IsVIP; }
+				if (g.UserId2 == user.UserId) { g.UserName2 = DisplayName(user); g.UserPhoto2 = user.Photo; g.IsUser2Plus = user.IsVIP; }
 			}
 		}
 	}

@@ -44,6 +44,7 @@ namespace GameServer
 			{
 				user.IsVIP = true;
 				user.BlockedUsersMax = data.BlockedUsersMaxVIP;
+				UpdateGames(user);
 			}
 			Send(c, command + "Response", new bssBooleanResponse { Result = user != null, Reason = receipt.OfferId ?? "", Value = user?.Tokens ?? 0 });
 		}
