@@ -1,0 +1,20 @@
+// Stand-in for Xamarin.Essentials SecureStorage: values persist in securestorage.json in FileSystem.AppDataDirectory.
+using System.Threading.Tasks;
+
+namespace Xamarin.Essentials
+{
+    public static class SecureStorage
+    {
+        static readonly KeyValueFile store = new KeyValueFile("securestorage.json");
+
+        public static Task<string> GetAsync(string key) => Task.FromResult(store.Get(key));
+
+        public static Task SetAsync(string key, string value)
+        {
+            store.Set(key, value);
+            return Task.CompletedTask;
+        }
+
+        public static bool Remove(string key) => store.Remove(key);
+    }
+}
