@@ -1,0 +1,7 @@
+namespace IxlevelShared
+{
+    public enum AdTypes
+    {
+        Html
+    }
+}

@@ -1,0 +1,8 @@
+namespace IxlevelShared
+{
+    public enum bssDeviceIdeom
+    {
+        Unknown,
+        Phone
+    }
+}

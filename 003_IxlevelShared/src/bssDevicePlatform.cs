@@ -1,0 +1,9 @@
+namespace IxlevelShared
+{
+    public enum bssDevicePlatform
+    {
+        Unknown,
+        Android,
+        iOS
+    }
+}

@@ -1,0 +1,11 @@
+namespace IxlevelShared
+{
+    public class bssStringResponse
+    {
+        public string Value { get; set; } = "";
+
+        public bssStringResponse()
+        {
+        }
+    }
+}
