@@ -43,6 +43,7 @@ namespace GameServer
 				}
 				c.UserId = user.UserId;
 				user.LastLogin = DateTime.Now;
+				user.ProtocolVersion = c.ProtocolVersion;
 				userLogins[user.UserId] = (userLogins.TryGetValue(user.UserId, out var n) ? n : 0) + 1;
 				userLanguage[user.UserId] = s.AppLanguageId;
 				Send(c, "SocialLoginResponse", new bssSocialLoginResponse { IsSuccess = true, Session = NewSession(user) });

@@ -17,6 +17,8 @@ namespace GameServer
 		public TcpClient Tcp;
 		public NetworkStream Stream;
 		public long UserId;
+		/// <summary>The version in the client's last frame header ("Command[4]|...").</summary>
+		public int ProtocolVersion;
 		public readonly object WriteLock = new object();
 	}
 
@@ -124,6 +126,8 @@ namespace GameServer
 			string head = text.Substring(0, bar);
 			string json = text.Substring(bar + 1);
 			string command = head.Contains("[") ? head.Remove(head.IndexOf('[')) : head;
+			if (head.Contains("["))
+				int.TryParse(head.Substring(command.Length + 1).TrimEnd(']'), out c.ProtocolVersion);
 			Log("IN  << " + command + " (user " + c.UserId + ")");
 			if (!commands.TryGetValue(command, out var handler))
 			{
