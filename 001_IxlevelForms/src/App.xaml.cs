@@ -6,8 +6,6 @@ using Xamarin.Forms.PlatformConfiguration.AndroidSpecific;
 using Xamarin.Forms.Xaml;
 using JalbeZo.Helpers;
 using Ixlevel.Forms.Helpers;
-using Ixlevel.Shared.Constants;
-using Ixlevel.Shared.Models;
 using Ixlevel.Forms.Pages;
 using Rg.Plugins.Popup.Services;
 using NavigationSam;

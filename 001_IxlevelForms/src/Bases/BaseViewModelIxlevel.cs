@@ -1,7 +1,5 @@
 using JalbeZo.Bases;
 using JalbeZo.Helpers;
-using JalbeZo.Views;
-using Ixlevel.Forms.Globals;
 using IxlevelShared;
 using System;
 using System.Linq;

@@ -5,7 +5,6 @@ using Xamarin.Forms;
 
 using JalbeZo.Helpers;
 using IxlevelShared;
-using Ixlevel.Forms.Configuration;
 using Ixlevel.Forms.Helpers;
 using Ixlevel.Forms.Extensions;
 

@@ -19,7 +19,7 @@ namespace Ixlevel.Forms.Extensions
         /// <summary>
         /// Pushes page as a modal sheet over parent (a form sheet on iOS).
         /// </summary>
-        public static Task PushModalSheet(this Page parent, Page page)
+        public static Task PushModalSheet(this Xamarin.Forms.Page parent, Xamarin.Forms.Page page)
         {
             page.On<iOS>().SetModalPresentationStyle(UIModalPresentationStyle.FormSheet);
             return parent.Navigation.PushModalAsync(page);
@@ -28,7 +28,7 @@ namespace Ixlevel.Forms.Extensions
         /// <summary>
         /// Pushes page as a modal covering the whole screen.
         /// </summary>
-        public static Task PushModalFull(this Page parent, Page page)
+        public static Task PushModalFull(this Xamarin.Forms.Page parent, Xamarin.Forms.Page page)
         {
             page.On<iOS>().SetModalPresentationStyle(UIModalPresentationStyle.FullScreen);
             return parent.Navigation.PushModalAsync(page);

@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using System.Threading.Tasks;
 using Xamarin.Forms;
 using Xamarin.Essentials;
-using JalbeZo.Extensions;
 using JalbeZo.Helpers;
 using JalbeZo.Controls;
 using Ixlevel.Forms.Extensions;

@@ -1,6 +1,5 @@
 using JalbeZo.Helpers;
 using Ixlevel.Forms.SocialLogins;
-using Ixlevel.Forms.ViewManagement;
 using System;
 using System.Threading.Tasks;
 using Xamarin.Essentials;

@@ -1,19 +1,12 @@
 using System.Runtime.CompilerServices;
-using Ixlevel.Forms.Models;
-using Ixlevel.Forms.Services;
 using Ixlevel.Forms.Controls;
 using System;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 using System.Net.Http.Headers;
 using System.Diagnostics;
-using JalbeZo.Extensions;
 using JalbeZo;
-using JalbeZo.Services;
-using JalbeZo.Http;
 using JalbeZo.Helpers;
-using JalbeZo.Models;
-using JalbeZo.Models.AlmeVioQuiz;
 
 namespace Ixlevel.Forms.Pages
 {

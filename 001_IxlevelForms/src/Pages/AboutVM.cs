@@ -12,8 +12,6 @@ using System.Windows.Input;
 using Xamarin.Essentials;
 using Xamarin.Forms;
 using FB = Ixlevel.Forms.Helpers.Social;
-using R = IxlevelShared.Resx.Texts;
-using Settings = IxlevelShared.Settings;
 
 namespace Ixlevel.Forms.Pages {
     class AboutVM : BaseViewModelIxlevel, INotifyPropertyChanged {

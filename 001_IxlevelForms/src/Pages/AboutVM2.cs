@@ -9,7 +9,6 @@ using Plugin.SimpleAudioPlayer;
 using Plugin.InAppBilling;
 using Xamarin.Essentials;
 using System;
-using Ixlevel.Forms.Models;
 using System.Collections.Generic;
 using JalbeZo.Helpers;
 namespace Ixlevel.Forms.Pages

@@ -8,8 +8,6 @@ using Xamarin.Forms;
 
 using IxlevelShared;
 using JalbeZo.Helpers;
-using Ixlevel.Forms.ViewModels3;
-using Ixlevel.Forms.Views3;
 
 namespace Ixlevel.Forms.Pages
 {

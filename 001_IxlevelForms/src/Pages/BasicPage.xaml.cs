@@ -1,8 +1,6 @@
 using System;
 using JalbeZo.Bases;
-using JalbeZo.Controls.Popups;
 using JalbeZo.Helpers;
-using Ixlevel.Forms.Views;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 

@@ -7,7 +7,6 @@ using System.ComponentModel;
 using System.Threading.Tasks;
 using System.Windows.Input;
 using Xamarin.Forms;
-using Settings = IxlevelShared.Settings;
 
 namespace Ixlevel.Forms.Pages {
     class BasicVM : BaseViewModelIxlevel, INotifyPropertyChanged {

@@ -8,7 +8,6 @@ using Newtonsoft.Json;
 using Ixlevel.Forms.Extensions;
 using Ixlevel.Forms.Helpers;
 using IxlevelShared;
-using Xamarin.CommunityToolkit.Extensions;
 using Xamarin.CommunityToolkit.UI.Views;
 using Xamarin.Forms;
 using Ixlevel.Forms.Bases;

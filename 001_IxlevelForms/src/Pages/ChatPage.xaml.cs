@@ -4,7 +4,6 @@ using JalbeZo.Controls;
 using JalbeZo.Bases;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
-using Rg.Plugins.Popup.Extensions;
 using JalbeZo.Helpers;
 using IxlevelShared;
 

@@ -8,7 +8,6 @@ using System.Collections.Generic;
 using System.ComponentModel;
 using Newtonsoft.Json;
 using JalbeZo.Controls;
-using Ixlevel.Forms.Models;
 using IxlevelShared;
 
 namespace Ixlevel.Forms.Pages

@@ -7,8 +7,6 @@ using System.Windows.Input;
 using Ixlevel.Forms.Helpers;
 using Ixlevel.Forms.Bases;
 using static Ixlevel.Forms.Helpers.UtilIxlevel;
-using static Ixlevel.Forms.Helpers.GlobalResources;
-using static Ixlevel.Forms.Helpers.DataAPI;
 using Newtonsoft.Json;
 using JalbeZo;
 using System.ComponentModel;

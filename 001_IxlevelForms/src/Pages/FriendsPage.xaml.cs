@@ -1,6 +1,4 @@
 using JalbeZo.Bases;
-using JalbeZo.Extentions;
-using Ixlevel.Forms.ViewModels.Friends;
 using Ixlevel.Forms.Helpers;
 using IxlevelShared;
 using System;

@@ -4,7 +4,6 @@ using System.Collections.ObjectModel;
 using System.ComponentModel;
 using System.Threading.Tasks;
 using System.Windows.Input;
-using JalbeZo.Extensions;
 using JalbeZo.Helpers;
 using Newtonsoft.Json;
 using Ixlevel.Forms.Bases;

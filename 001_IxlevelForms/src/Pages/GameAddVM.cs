@@ -1,8 +1,6 @@
 using JalbeZo.Helpers;
 using Newtonsoft.Json;
 using Ixlevel.Forms.Bases;
-using Ixlevel.Forms.Components.BigFlags;
-using Ixlevel.Forms.Components.Lists;
 using Ixlevel.Forms.Extensions;
 using Ixlevel.Forms.Helpers;
 using IxlevelShared;

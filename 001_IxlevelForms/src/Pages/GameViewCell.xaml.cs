@@ -1,7 +1,5 @@
 using System;
 using FFImageLoading.Forms;
-using Ixlevel.Forms.Classes.Base;
-using Ixlevel.Forms.Classes.Log;
 using Ixlevel.Forms.Classes.Cache;
 using Ixlevel.Forms.Controls;
 using Ixlevel.Forms.Extensions;

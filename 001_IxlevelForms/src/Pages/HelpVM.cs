@@ -8,7 +8,6 @@ using Ixlevel.Forms.Helpers;
 using JalbeZo.Helpers;
 using System.ComponentModel;
 using Newtonsoft.Json;
-using Ixlevel.Forms.Models;
 using IxlevelShared;
 
 namespace Ixlevel.Forms.Pages

@@ -1,7 +1,6 @@
 using JalbeZo.Helpers;
 using Newtonsoft.Json;
 using IxlevelShared;
-using Rg.Plugins.Popup.Extensions;
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;

@@ -1,5 +1,4 @@
 using Ixlevel.Forms.Bases;
-using Rg.Plugins.Popup.Extensions;
 using System.Windows.Input;
 using Xamarin.Essentials;
 using Xamarin.Forms;

@@ -1,6 +1,4 @@
 using JalbeZo.Bases;
-using Ixlevel.Shared.Services.Parsers;
-using Ixlevel.Shared.Statics;
 using Xamarin.Forms;
 
 namespace Ixlevel.Forms.Pages

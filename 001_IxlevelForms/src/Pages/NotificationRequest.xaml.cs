@@ -2,7 +2,6 @@ using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 
 using JalbeZo.Bases;
-using NavigationSam.Mvvm;
 
 namespace Ixlevel.Forms.Pages
 {

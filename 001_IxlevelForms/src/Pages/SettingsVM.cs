@@ -8,7 +8,6 @@ using IxlevelShared;
 using Ixlevel.Forms.Bases;
 using Ixlevel.Forms.Extensions;
 using Ixlevel.Forms.Helpers;
-using Ixlevel.Forms.Services;
 using Xamarin.Essentials;
 
 namespace Ixlevel.Forms.Pages

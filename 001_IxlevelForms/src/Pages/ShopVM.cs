@@ -6,7 +6,6 @@ using System.Windows.Input;
 using System.Timers;
 	
 using IxlevelShared;
-using IxlevelShared.Enums;
 
 using JalbeZo.Helpers;
 using Ixlevel.Forms.Helpers;

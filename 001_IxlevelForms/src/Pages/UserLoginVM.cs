@@ -10,7 +10,6 @@ using JalbeZo.Helpers;
 using Ixlevel.Forms.Bases;
 using Ixlevel.Forms.Helpers;
 using Ixlevel.Forms.Extensions;
-using JalbeZo.Extensions;
 using Xamarin.Essentials;
 
 namespace Ixlevel.Forms.Pages

@@ -4,7 +4,6 @@ using Newtonsoft.Json;
 using Ixlevel.Forms.Bases;
 using Ixlevel.Forms.Helpers;
 using Ixlevel.Forms.Pages;
-using Ixlevel.Forms.Services;
 using IxlevelShared;
 using System;
 using System.ComponentModel;

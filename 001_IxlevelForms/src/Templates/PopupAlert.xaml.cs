@@ -1,9 +1,7 @@
 using System;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
-using Rg.Plugins.Popup.Contracts;
 using Rg.Plugins.Popup.Animations;
-using Rg.Plugins.Popup.Extensions;
 using Rg.Plugins.Popup.Services;
 using Rg.Plugins.Popup.Pages;
 

@@ -1,4 +1,3 @@
-using JalbeZo.Models;
 using Rg.Plugins.Popup.Services;
 using System;
 
