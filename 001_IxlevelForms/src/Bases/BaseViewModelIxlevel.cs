@@ -78,6 +78,13 @@ namespace Ixlevel.Forms.Bases {
             return await UIPopupAlert(popup.Title, popup.Message, popup.Button, "");
         }
 
+        /// <summary>
+        /// One "Okay" button.
+        /// </summary>
+        public async Task<int> UIPopupAlert(string title, string message) {
+            return await UIPopupAlert(title, message, "Okay", "");
+        }
+
         public async Task<int> UIPopupAlert(string title, string message, string button1) {
             return await UIPopupAlert(title, message, button1, "");
         }

@@ -3,7 +3,6 @@ using System.Windows.Input;
 using System.Threading.Tasks;
 using Xamarin.Essentials;
 using Xamarin.Forms;
-using Xamarin.Forms.Internals;
 using JalbeZo.Helpers;
 using Ixlevel.Forms.Bases;
 using Ixlevel.Forms.Helpers;

@@ -129,13 +129,13 @@ namespace Ixlevel.Forms.Pages
                                 }
                             }
                         },
-                        lblBadge = new Label()
+                        (lblBadge = new Label()
                         {
                             HorizontalTextAlignment = Xamarin.Forms.TextAlignment.Center,
                             VerticalTextAlignment = Xamarin.Forms.TextAlignment.Center,
                             TextColor = Xamarin.Forms.Color.White,
                             Style = (Style)Application.Current.Resources["FontUnread"],
-                        }
+                        })
                     }
                 }
             }, 0, 1, 1, 4);
