@@ -41,6 +41,14 @@ namespace Ixlevel.Forms.Pages
 			set { Settings.Current.Password = value; PropUpdate("Password"); }
 		}
 
+		/// <summary>
+		/// Shown when the platform registers an Apple sign-in service that is available.
+		/// </summary>
+		public bool IsAppleSignInAvailable
+		{
+			get { return DependencyService.Get<SocialLogins.SocialLoginApple>()?.IsAvailable ?? false; }
+		}
+
 		public string SocialStatus
 		{
 			get { return Social.Current.GetSocialStatusAsString(); }
