@@ -157,6 +157,8 @@ namespace Ixlevel.Forms.Pages
 		}
 
 		// The split between regular users and VIP users no longer exists so we can reduce the shop page by using the existing VIP copies
+		public double IconSize => UtilIxlevel.Current.AvatarSmallPPI;
+
 		public string[] ShopPlusFeatures {
 			get {
 				// Features are stored as one translated string separated by semicolons; an entry
