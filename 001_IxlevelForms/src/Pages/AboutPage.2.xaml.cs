@@ -1,8 +1,0 @@
-using JalbeZo.Bases;
-
-namespace Ixlevel.Forms.Pages
-{
-    public partial class AboutPage : BaseContentPage
-    {
-    }
-}
