@@ -4,7 +4,6 @@ using FFImageLoading.Forms;
 using Ixlevel.Forms.Extensions;
 using Ixlevel.Forms.Helpers;
 using Ixlevel.Forms.Templates;
-using Ixlevel.Forms.Views;
 using Rg.Plugins.Popup.Services;
 using Xamarin.CommunityToolkit.Extensions;
 using Xamarin.Forms;
@@ -19,8 +18,15 @@ namespace Ixlevel.Forms.Pages
 		{
 			InitializeComponent();
 
-			// The view model is given this page.
+			// The view model keeps this page so its commands can navigate from it and close it.
 			BindingContext = new StylesVM(this);
+		}
+
+		public event Action OnCloseClicked;
+
+		public void Close_Clicked(object sender, EventArgs args)
+		{
+			OnCloseClicked?.Invoke();
 		}
 
 		private void Button_Clicked(object sender, EventArgs e)

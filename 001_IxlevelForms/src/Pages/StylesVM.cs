@@ -10,18 +10,6 @@ using Xamarin.Forms.Xaml;
 
 namespace Ixlevel.Forms.Pages
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
-    public partial class StylesPage : BaseContentPage
-    {
-        public StylesPage()
-        {
-            InitializeComponent();
-
-            // The view model keeps this page so its commands can navigate from it and close it.
-            BindingContext = new StylesVM(this);
-        }
-    }
-
     internal class StylesVM : Bases.BaseViewModelIxlevel, INotifyPropertyChanged
     {
         private StylesPage parent;
