@@ -1,0 +1,18 @@
+using Xamarin.Forms;
+using Xamarin.Forms.Xaml;
+
+namespace Ixlevel.Forms.Pages
+{
+    [XamlCompilation(XamlCompilationOptions.Compile)]
+    public partial class OpponentItemTemplate : StackLayout
+    {
+        public GameAddPage root;
+
+        public object LoadDataTemplate()
+        {
+            var view = new OpponentItemTemplate { root = root };
+            view.InitializeComponent();
+            return view;
+        }
+    }
+}
