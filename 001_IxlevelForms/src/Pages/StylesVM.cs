@@ -97,7 +97,7 @@ namespace Ixlevel.Forms.Pages
 
             CmdNewPageTiming = new Command(async ctx =>
             {
-                var p = new GamePlayPage2(new bssGame());
+                var p = new GamePlayPage2(Helpers.Session.Current.Games[0]);
                 await parent.Navigation.PushAsync(p);
             });
 
