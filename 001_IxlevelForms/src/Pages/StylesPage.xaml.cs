@@ -22,13 +22,6 @@ namespace Ixlevel.Forms.Pages
 			BindingContext = new StylesVM(this);
 		}
 
-		public event Action OnCloseClicked;
-
-		public void Close_Clicked(object sender, EventArgs args)
-		{
-			OnCloseClicked?.Invoke();
-		}
-
 		private void Button_Clicked(object sender, EventArgs e)
 		{
 			DependencyService.Get<IAdmob>().ShowInterstitial(this);

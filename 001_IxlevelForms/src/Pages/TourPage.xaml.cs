@@ -1,4 +1,3 @@
-using System;
 using JalbeZo.Behaviours;
 using JalbeZo.Converters;
 using Ixlevel.Forms.Converters;
@@ -19,13 +18,6 @@ namespace Ixlevel.Forms.Pages
             InitializeComponent();
             // Layout is built first so bindings from the view model attach to existing controls.
             BindingContext = new TourPageVM(this);
-        }
-
-        public event Action OnCloseClicked;
-
-        public void Close_Clicked(object sender, EventArgs args)
-        {
-            OnCloseClicked?.Invoke();
         }
 
         /// <summary>
