@@ -4,7 +4,6 @@ using Ixlevel.Forms.Controls;
 using Ixlevel.Forms.Converters;
 using JalbeZo.Converters;
 using System;
-using Xamarin.CommunityToolkit.Extensions;
 using Xamarin.Essentials;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;

@@ -137,7 +137,7 @@ namespace Ixlevel.Forms.Pages
 
             flOpponents = new FlexLayout();
             flOpponents.SetBinding(VisualElement.IsVisibleProperty, CreateHasOpponentsBinding());
-            flOpponents.SetBinding(Layout.PaddingProperty, "PagePadding");
+            flOpponents.SetBinding(Xamarin.Forms.Layout.PaddingProperty, "PagePadding");
             flOpponents.BackgroundColor = Color.FromHex("#444444");
             flOpponents.SetBinding(BindableLayout.ItemsSourceProperty, "LastProfileOpponents");
             flOpponents.Wrap = FlexWrap.Wrap;
@@ -273,7 +273,7 @@ namespace Ixlevel.Forms.Pages
                 Content = headerLayout
             };
 
-            content.SetBinding(Layout.PaddingProperty, "PagePadding");
+            content.SetBinding(Xamarin.Forms.Layout.PaddingProperty, "PagePadding");
             content.BackgroundColor = Color.Transparent;
             content.SetBinding(BindableLayout.ItemsSourceProperty, itemsSourcePath);
             content.Wrap = FlexWrap.Wrap;
@@ -290,7 +290,7 @@ namespace Ixlevel.Forms.Pages
         private static Frame CreateButtonFrame(qButton button, string commandPath, string localizationId)
         {
             var layout = new StackLayout();
-            layout.SetBinding(Layout.PaddingProperty, "PagePadding");
+            layout.SetBinding(Xamarin.Forms.Layout.PaddingProperty, "PagePadding");
 
             button.SetBinding(Button.CommandProperty, commandPath);
             button.SetBinding(VisualElement.IsEnabledProperty, "IsCreateEnabled");

@@ -8,8 +8,6 @@ using JalbeZo.Helpers;
 
 using Ixlevel.Forms.Extensions;
 using IxlevelShared;
-using Xamarin.Forms.Internals;
-using Log = JalbeZo.Helpers.Log;
 
 namespace Ixlevel.Forms.Pages
 {
@@ -194,7 +192,7 @@ namespace Ixlevel.Forms.Pages
             };
             // The source is cvCategories, so "BindingContext.X" reads the collection view's
             // context rather than the category item the card is bound to.
-            frame.SetBinding(Layout.PaddingProperty, new Binding("BindingContext.CategoryCellPadding", source: cvCategories));
+            frame.SetBinding(Xamarin.Forms.Layout.PaddingProperty, new Binding("BindingContext.CategoryCellPadding", source: cvCategories));
             frame.SetBinding(VisualElement.WidthRequestProperty, new Binding("BindingContext.CellWidthTwo", source: cvCategories));
 
             var outerLayout = new StackLayout
@@ -265,8 +263,8 @@ namespace Ixlevel.Forms.Pages
 
             // A name scope on the frame lets "lvQuestions" be found by name inside each card,
             // since code-built templates have no XAML scope of their own.
-            INameScope nameScope = new NameScope();
-            NameScope.SetNameScope(frame, nameScope);
+            Xamarin.Forms.Internals.INameScope nameScope = new Xamarin.Forms.Internals.NameScope();
+            Xamarin.Forms.Internals.NameScope.SetNameScope(frame, nameScope);
             nameScope.RegisterName("lvQuestions", lvQuestions);
 
             frame.Content = outerLayout;

@@ -6,8 +6,6 @@ using IxlevelShared;
 using JalbeZo.Bases;
 using JalbeZo.Helpers;
 using Extension = Ixlevel.Forms.Extensions.Extension;
-using Xamarin.Forms.Internals;
-using Log = JalbeZo.Helpers.Log;
 using Ixlevel.Forms.Helpers;
 using Rg.Plugins.Popup.Pages;
 using Ixlevel.Forms.Styles;
@@ -226,10 +224,10 @@ namespace Ixlevel.Forms.Pages
 			// The frame gets its own name scope so each generated cell can resolve "lvQuestions"
 			// to its own list; without it, lookups by that name would not reach the list inside
 			// this cell.
-			var nameScope = new NameScope();
-			NameScope.SetNameScope(categoryFrame, nameScope);
-			((INameScope)nameScope).RegisterName("lvQuestions", lvQuestions);
-			categoryFrame.SetBinding(Layout.PaddingProperty, new Binding("BindingContext.CategoryCellPadding", source: cvCategories));
+			var nameScope = new Xamarin.Forms.Internals.NameScope();
+			Xamarin.Forms.Internals.NameScope.SetNameScope(categoryFrame, nameScope);
+			((Xamarin.Forms.Internals.INameScope)nameScope).RegisterName("lvQuestions", lvQuestions);
+			categoryFrame.SetBinding(Xamarin.Forms.Layout.PaddingProperty, new Binding("BindingContext.CategoryCellPadding", source: cvCategories));
 			categoryFrame.SetBinding(VisualElement.WidthRequestProperty, new Binding("BindingContext.CellWidthTwo", source: cvCategories));
 
 			return categoryFrame;

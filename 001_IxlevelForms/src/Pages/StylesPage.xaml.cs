@@ -5,7 +5,6 @@ using Ixlevel.Forms.Extensions;
 using Ixlevel.Forms.Helpers;
 using Ixlevel.Forms.Templates;
 using Rg.Plugins.Popup.Services;
-using Xamarin.CommunityToolkit.Extensions;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 

@@ -3,7 +3,6 @@ using JalbeZo.Converters;
 using Ixlevel.Forms.Converters;
 using Ixlevel.Forms.Controls;
 using Rg.Plugins.Popup.Services;
-using Xamarin.Forms.Internals;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 using JalbeZo.Bases;
