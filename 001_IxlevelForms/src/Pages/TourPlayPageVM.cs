@@ -14,7 +14,6 @@ using Ixlevel.Forms.Templates;
 using Ixlevel.Forms.Helpers;
 using Ixlevel.Forms.Extensions;
 
-using JalbeZo.Interfaces;
 using JalbeZo.Helpers;
 using System.Collections.Generic;
 
@@ -325,7 +324,7 @@ namespace Ixlevel.Forms.Pages
 
             if (res.TournementId == Tournement.TournementId)
             {
-                Tournement.TournementPlayers.Remove(res.TournementPlayer);
+                Tournement.TournementPlayers.RemoveAll(p => p.UserId == res.TournementPlayer.UserId);
 
                 UpdateTournementData();
             }
