@@ -294,8 +294,9 @@ namespace Ixlevel.Forms.Pages
             if (Resources != null && Resources.TryGetValue(key, out object value))
                 return value;
             // The indexer throws KeyNotFoundException when the key is absent from the application
-            // resources too.
-            return Application.Current.Resources[key];
+            // resources too. An icon set per platform (OnPlatform) gives this platform's text.
+            value = Application.Current.Resources[key];
+            return value is OnPlatform<string> onPlatform ? (string)onPlatform : value;
         }
     }
 }

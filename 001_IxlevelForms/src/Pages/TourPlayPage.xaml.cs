@@ -364,8 +364,9 @@ namespace Ixlevel.Forms.Pages
         private static T GetAppResource<T>(string key)
         {
             // Throws KeyNotFoundException if the app dictionary lacks the key, and
-            // InvalidCastException if the stored value isn't T.
-            return (T)Application.Current.Resources[key];
+            // InvalidCastException if the stored value isn't T (or an OnPlatform of T).
+            var value = Application.Current.Resources[key];
+            return value is OnPlatform<T> onPlatform ? (T)onPlatform : (T)value;
         }
 
         /// <summary>
