@@ -4,9 +4,7 @@ using FFImageLoading.Forms;
 using Ixlevel.Forms.Extensions;
 using Ixlevel.Forms.Helpers;
 using Ixlevel.Forms.Templates;
-using Ixlevel.Forms.Views;
 using Rg.Plugins.Popup.Services;
-using Xamarin.CommunityToolkit.Extensions;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 
@@ -19,7 +17,7 @@ namespace Ixlevel.Forms.Pages
 		{
 			InitializeComponent();
 
-			// The view model is given this page.
+			// The view model keeps this page so its commands can navigate from it and close it.
 			BindingContext = new StylesVM(this);
 		}
 

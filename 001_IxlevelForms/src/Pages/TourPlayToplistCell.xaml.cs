@@ -1,12 +1,14 @@
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
-using JalbeZo.Bases;
-using Xamarin.Essentials;
 
 namespace Ixlevel.Forms.Pages
 {
     [XamlCompilation(XamlCompilationOptions.Compile)]
-    public partial class GameAddPage : BaseContentPage
+    public partial class TourPlayToplistCell : ViewCell
     {
+        public TourPlayToplistCell()
+        {
+            InitializeComponent();
+        }
     }
 }
