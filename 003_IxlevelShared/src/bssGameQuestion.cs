@@ -6,7 +6,7 @@ namespace IxlevelShared
     public class bssGameQuestion
     {
         public int QuestionId { get; set; }
-        public int QuestionSortOrder { get; set; }
+        public string QuestionSortOrder { get; set; }
         public int Point { get; set; }
         public bssQuestionClient Question { get; set; }
         public bool AnsweredCorrect { get; set; }

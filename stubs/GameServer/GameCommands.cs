@@ -79,7 +79,6 @@ namespace GameServer
 						Questions = category.Questions.OrderBy(x => random.Next()).Take(n).Select((q, i) => new bssGameQuestion
 						{
 							QuestionId = q.QuestionId,
-							QuestionSortOrder = i + 1,
 							Point = difficulty.PointsStart + (n > 1 ? i * (difficulty.PointsEnd - difficulty.PointsStart) / (n - 1) : 0),
 							Question = q
 						}).ToList()
