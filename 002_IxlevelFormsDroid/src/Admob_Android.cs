@@ -1,6 +1,7 @@
 using Android.App;
 using Xamarin.Forms;
 
+[assembly: Xamarin.Forms.Dependency(typeof(Ixlevel.Forms.Droid.Admob_Android))]
 namespace Ixlevel.Forms.Droid
 {
     public class Admob_Android : IAdmob

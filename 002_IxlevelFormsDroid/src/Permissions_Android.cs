@@ -2,6 +2,7 @@ using System;
 using System.Threading.Tasks;
 using PermissionStatus = Xamarin.Essentials.PermissionStatus;
 
+[assembly: Xamarin.Forms.Dependency(typeof(Ixlevel.Forms.Droid.Permissions_Android))]
 namespace Ixlevel.Forms.Droid
 {
     public class Permissions_Android : IPermissions

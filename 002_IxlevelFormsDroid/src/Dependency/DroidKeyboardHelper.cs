@@ -5,6 +5,7 @@ using Android.Views;
 using Android.Views.InputMethods;
 using Ixlevel.Forms.Dependency;
 
+[assembly: Xamarin.Forms.Dependency(typeof(Ixlevel.Forms.Droid.Dependency.DroidKeyboardHelper))]
 namespace Ixlevel.Forms.Droid.Dependency
 {
     public class DroidKeyboardHelper : IKeyboardHelper 

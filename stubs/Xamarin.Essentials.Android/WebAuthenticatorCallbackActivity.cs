@@ -1,0 +1,15 @@
+// Stand-in for Xamarin.Essentials' Android-only WebAuthenticatorCallbackActivity: the activity a sign-in redirect opens; it closes itself.
+using Android.App;
+using Android.OS;
+
+namespace Xamarin.Essentials
+{
+	public class WebAuthenticatorCallbackActivity : Activity
+	{
+		protected override void OnCreate(Bundle savedInstanceState)
+		{
+			base.OnCreate(savedInstanceState);
+			Finish();
+		}
+	}
+}
