@@ -25,10 +25,12 @@ namespace DeviceStandIn
 		static readonly ConditionalWeakTable<ItemsView, Dictionary<object, View>> itemViews = new ConditionalWeakTable<ItemsView, Dictionary<object, View>>();
 
 		/// <summary>
-		/// Starts the main thread and launches the app's MainLauncher activity (from Ixlevel.Forms.Droid unless given).
+		/// Starts the main thread and launches the app's MainLauncher activity (from Ixlevel.Forms.Droid unless given); once a process.
 		/// </summary>
 		public static void Start(Assembly app = null)
 		{
+			if (loop != null)
+				return;
 			if (string.IsNullOrEmpty(Environment.GetEnvironmentVariable("IXLEVEL_DATA_DIR")))
 				Environment.SetEnvironmentVariable("IXLEVEL_DATA_DIR", Path.Combine(Path.GetTempPath(), "ixlevel-device"));
 			app = app ?? Assembly.Load("Ixlevel.Forms.Droid");
