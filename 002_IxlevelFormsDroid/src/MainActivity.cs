@@ -13,6 +13,7 @@ using IxlevelShared;
 using Rg.Plugins.Popup;
 using Xamarin.Essentials;
 
+[assembly: Xamarin.Forms.Dependency(typeof(Ixlevel.Forms.SocialLogins.AppleSignInServiceWeb))]
 namespace Ixlevel.Forms.Droid
 {
 	/// <summary>
