@@ -29,6 +29,9 @@ namespace Ixlevel.Forms.Pages
 
       lvChat.SizeChanged += LvChat_SizeChanged;
       lvChat.MeasureInvalidated += LvChat_MeasureInvalidated;
+
+      // The chat is pushed on the navigation stack; the title's close button (ChatVM.CmdRight) pops it.
+      OnCloseClicked += async () => await Navigation.PopAsync();
     }
 
     void LvChat_MeasureInvalidated(object sender, EventArgs e)

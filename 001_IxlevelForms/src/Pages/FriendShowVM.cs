@@ -439,8 +439,8 @@ namespace Ixlevel.Forms.Pages
         /// </summary>
         void UpdateUI()
         {
-            PropUpdate("HasFetchedData;Friend;Stats;StatsWonLost;StatsVisible;IsVisibleNewGame;IsVisibleFriendAdd;IsVisibleFriendRemove;IsVisibleBlockAdd;IsVisibleBlockRemove");
-            PropUpdate("DuoGamesVisible;DuoGamesAgainst;DuoGamesAgainstValue;DuoGamesWonByMe;DuoGamesWonByMeValue;DuoGamesTied;DuoGamesTiedValue;DuoGamesWonByThem;DuoGamesWonByThemValue;IxlevelScore;IxlevelScoreValue;LeaderboardRank;LeaderboardRankValue;");
+            PropUpdate("HasFetchedData;Friend;Stats;StatsWonLost;StatsVisible;BlockedVisible;IsVisibleNewGame;IsVisibleFriendAdd;IsVisibleFriendRemove;IsVisibleBlockAdd;IsVisibleBlockRemove");
+            PropUpdate("DuoGamesVisible;DuoGamesAgainst;DuoGamesAgainstValue;DuoGamesWonByMe;DuoGamesWonByMeValue;DuoGamesWonByMeVisible;DuoGamesTied;DuoGamesTiedValue;DuoGamesTiedVisible;DuoGamesWonByThem;DuoGamesWonByThemValue;DuoGamesWonByThemVisible;IxlevelScore;IxlevelScoreValue;LeaderboardRank;LeaderboardRankValue;");
         }
 
         #endregion

@@ -154,7 +154,8 @@ namespace Ixlevel.Forms.Pages
 					}
 					else
 					{
-						// navigate to user profile
+						// navigate to user profile; the list is reloaded on return, as the profile may add or remove the friend
+						ShouldReload = true;
 						var p = new FriendShowPage(friend);
 						await parent.Navigation.PushAsync(p);
 					}
