@@ -80,7 +80,7 @@ namespace DeviceStandIn
 		public const string Help = "tap <text> | type <entry>=<text> | enter <entry> | toggle <switch> | context <row>=<action> | back | wait [seconds] | net off|on | push gid=<n> [rd=c] | screen | quit";
 
 		/// <summary>
-		/// The shown page, then modal pages over it, then popups over both; each layer lists its visible labels, entries, buttons, switches and list rows in tree order.
+		/// The shown page, then modal pages over it, then popups over both; each layer lists its visible labels, entries, buttons, switches and list rows in tree order, and the images one can tap.
 		/// </summary>
 		public static string Render() => loop.Invoke(() =>
 		{
@@ -255,6 +255,10 @@ namespace DeviceStandIn
 						string imageName = AutomationProperties.GetName(imageButton) ?? imageButton.Source?.ToString();
 						Add(new Item { Kind = "button", Text = imageName, Element = imageButton, Tap = () => imageButton.SendClicked(), Line = "button: " + imageName }, row);
 						return;
+					case Image image when Tapper(image, row, true) is Action imageTap:
+						string source = image.Source is UriImageSource uri ? uri.Uri?.ToString() : image.Source is FileImageSource file ? file.File : image.Source?.GetType().Name;
+						Add(new Item { Kind = "image", Text = source ?? "", Element = image, Tap = imageTap, Line = "image: " + source + " [tap]" }, row);
+						return;
 					case InputView input when input is Entry || input is Editor || input is SearchBar:
 						string placeholder = Clean(input.Placeholder);
 						string value = input is Entry e && e.IsPassword ? new string('*', (input.Text ?? "").Length) : Clean(input.Text);
@@ -366,20 +370,21 @@ namespace DeviceStandIn
 		}
 
 		/// <summary>
-		/// A tap on a view goes to the nearest tap gesture at or above it (within its row), else to the row.
+		/// A tap on a view goes to the nearest tap gesture at or above it (within its row), else to the row; with
+		/// commandOnly (an image), only to a gesture that runs a command, else nowhere.
 		/// </summary>
-		static Action Tapper(View view, Item row)
+		static Action Tapper(View view, Item row, bool commandOnly = false)
 		{
 			for (Element element = view; element != null && !(element is Page) && element != row?.Element; element = element.Parent)
 			{
-				var gesture = (element as View)?.GestureRecognizers.OfType<TapGestureRecognizer>().FirstOrDefault();
+				var gesture = (element as View)?.GestureRecognizers.OfType<TapGestureRecognizer>().FirstOrDefault(g => !commandOnly || g.Command != null);
 				if (gesture != null)
 				{
 					var tapped = (View)element;
 					return () => gesture.SendTapped(tapped);
 				}
 			}
-			return row?.Tap;
+			return commandOnly ? null : row?.Tap;
 		}
 
 		/// <summary>
