@@ -47,6 +47,35 @@ namespace Ixlevel.Tests
             return Screen = ReadScreen();
         }
 
+        /// <summary>
+        /// Waits (up to about 20 seconds) until the screen shows the text, and returns the screen.
+        /// </summary>
+        public string WaitFor(string text)
+        {
+            for (int i = 0; i < 40 && !Screen.Contains(text); i++)
+                Send("wait 0.5");
+            return Screen;
+        }
+
+        /// <summary>
+        /// A fresh phone on the game server at this port that passes the welcome wizard, creates the profile <paramref name="name"/>
+        /// (also its username; password "secret", e-mail name@test.dk) and is logged in with it on MainPage.
+        /// </summary>
+        public static DeviceProcess LogInNewUser(int port, string name)
+        {
+            var device = new DeviceProcess("127.0.0.1:" + port);
+            device.WaitFor("Okay, continue");
+            device.Send("tap Okay, continue");
+            device.Send("tap Okay, continue");
+            device.Send("tap Create new profile");
+            foreach (string entry in new[] { "1=" + name, "2=" + name, "3=secret", "4=" + name + "@test.dk", "5=" + name + "@test.dk" })
+                device.Send("type " + entry);
+            device.Send("tap New profile");
+            if (!device.WaitFor("== page: MainPage").StartsWith("== page: MainPage"))
+                throw new Exception("No MainPage after creating " + name + ".\n" + device.Screen + "\nLog:\n" + device.Log);
+            return device;
+        }
+
         string ReadScreen()
         {
             var screen = new StringBuilder();
