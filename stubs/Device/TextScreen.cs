@@ -359,6 +359,8 @@ namespace DeviceStandIn
 
 			foreach (var toolbarItem in page.ToolbarItems)
 				Add(new Item { Kind = "button", Text = Clean(toolbarItem.Text), Element = toolbarItem, Tap = () => ((IMenuItemController)toolbarItem).Activate(), Line = "toolbar: " + Clean(toolbarItem.Text) }, null);
+			if (NavigationPage.GetTitleView(page) is View titleView)
+				Walk(titleView, null);
 			Walk(page, null);
 			return items;
 		}
