@@ -1,6 +1,7 @@
 using System;
 using System.Threading.Tasks;
 using System.Collections.Generic;
+using System.Linq;
 using System.Net.Http;
 using System.Threading;
 using Xamarin.Essentials;
@@ -79,8 +80,17 @@ namespace Ixlevel.Forms.SocialLogins
             Log.Current.WriteLine("Launching AppleId signin browser!");
             currentState = Util.Current.GenerateState();
             currentNonce = Util.Current.GenerateNonce();
-            await Browser.OpenAsync(string.Format(ApiUri + "?state={0}&nonce={1}", currentState, currentNonce));
-            // Waits until Callback completes the task. If no callback arrives, this never returns.
+            try
+            {
+                // The redirect to the callback scheme comes back through the web authenticator (WebAuthenticationCallbackActivity)
+                // and is handed to Callback; closing the browser cancels the sign-in.
+                var result = await WebAuthenticator.AuthenticateAsync(new Uri(string.Format(ApiUri + "?state={0}&nonce={1}", currentState, currentNonce)), new Uri(CallbackUriScheme + "://"));
+                Callback(CallbackUriScheme + "://#" + string.Join("&", result.Properties.Select(p => p.Key + "=" + Uri.EscapeDataString(p.Value))));
+            }
+            catch (TaskCanceledException)
+            {
+                return null;
+            }
             return await tcsAccount.Task;
         }
 
