@@ -185,9 +185,12 @@ namespace Ixlevel.Forms.Helpers
             return (session != null ? session.ImageServerUrl : "") + photo + "?size=" + type;
         }
 
+        /// <summary>
+        /// Null while there is no image server to make an absolute address with (before a login).
+        /// </summary>
         public Uri GetPhotoUri(string photo, string type)
         {
-            return new Uri(GetPhotoUrl(photo, type), UriKind.RelativeOrAbsolute);
+            return Uri.TryCreate(GetPhotoUrl(photo, type), UriKind.Absolute, out Uri uri) ? uri : null;
         }
 
         /// <summary>
