@@ -77,7 +77,7 @@ namespace DeviceStandIn
 			return Render();
 		}
 
-		public const string Help = "tap <text> | type <entry>=<text> | enter <entry> | toggle <switch> | context <row>=<action> | back | wait [seconds] | net off|on | push gid=<n> [rd=c] | screen | quit";
+		public const string Help = "tap <text> | type <entry>=<text> | enter <entry> | toggle <switch> | context <row>=<action> | back | wait [seconds] | net off|on | push gid=<n> [rd=c] | sleep | resume | screen | quit";
 
 		/// <summary>
 		/// The shown page, then modal pages over it, then popups over both; each layer lists its visible labels, entries, buttons, switches and list rows in tree order.
@@ -157,6 +157,12 @@ namespace DeviceStandIn
 					foreach (var pair in arg.Split(' ', StringSplitOptions.RemoveEmptyEntries))
 						intent.PutExtra(pair.Split('=')[0], pair.Substring(pair.IndexOf('=') + 1));
 					Android.App.Application.Context.StartActivity(intent);
+					return null;
+				case "sleep":
+					Application.Current.SendSleep();
+					return null;
+				case "resume":
+					Application.Current.SendResume();
 					return null;
 				default:
 					return "unknown command '" + verb + "': " + Help;
