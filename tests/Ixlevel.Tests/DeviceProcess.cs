@@ -14,8 +14,12 @@ namespace Ixlevel.Tests
         readonly Process process;
         readonly StringBuilder log = new StringBuilder();
 
-        public DeviceProcess(string server = "127.0.0.1:1")
+        /// <summary>
+        /// The phone's data folder: a new one unless given (the same folder again is a restart of that phone).
+        /// </summary>
+        public DeviceProcess(string server = "127.0.0.1:1", string dataDir = null)
         {
+            DataDir = dataDir ?? Path.Combine(Path.GetTempPath(), "ixlevel-test-" + Guid.NewGuid().ToString("N"));
             var start = new ProcessStartInfo("dotnet", Path.Combine(AppContext.BaseDirectory, "Device.dll"))
             {
                 RedirectStandardInput = true,
@@ -23,13 +27,15 @@ namespace Ixlevel.Tests
                 RedirectStandardError = true,
                 UseShellExecute = false
             };
-            start.Environment["IXLEVEL_DATA_DIR"] = Path.Combine(Path.GetTempPath(), "ixlevel-test-" + Guid.NewGuid().ToString("N"));
+            start.Environment["IXLEVEL_DATA_DIR"] = DataDir;
             start.Environment["IXLEVEL_SERVER"] = server;
             process = Process.Start(start);
             process.ErrorDataReceived += (s, e) => { lock (log) log.AppendLine(e.Data); };
             process.BeginErrorReadLine();
             Screen = ReadScreen();
         }
+
+        public string DataDir { get; }
 
         /// <summary>
         /// The last screen printed.
@@ -48,11 +54,11 @@ namespace Ixlevel.Tests
         }
 
         /// <summary>
-        /// Waits (up to about 20 seconds) until the screen shows the text, and returns the screen.
+        /// Waits (up to about 20 seconds) until the screen shows the text (or no longer shows it), and returns the screen.
         /// </summary>
-        public string WaitFor(string text)
+        public string WaitFor(string text, bool shown = true)
         {
-            for (int i = 0; i < 40 && !Screen.Contains(text); i++)
+            for (int i = 0; i < 40 && Screen.Contains(text) != shown; i++)
                 Send("wait 0.5");
             return Screen;
         }
