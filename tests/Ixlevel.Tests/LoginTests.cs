@@ -1,25 +1,157 @@
+using System;
+using System.IO;
 using Xunit;
 
 namespace Ixlevel.Tests
 {
-    public class LoginTests
+    public class LoginTests : IDisposable
     {
+        readonly GameServer.Server server = new GameServer.Server { Log = _ => { } };
+
+        public LoginTests()
+        {
+            server.Start(0, 0);
+        }
+
+        public void Dispose()
+        {
+            server.Stop();
+        }
+
+        /// <summary>
+        /// A fresh phone past the welcome wizard, on the login page.
+        /// </summary>
+        DeviceProcess NewPhone()
+        {
+            var device = new DeviceProcess("127.0.0.1:" + server.Port);
+            device.WaitFor("Okay, continue");
+            device.Send("tap Okay, continue");
+            device.Send("tap Okay, continue");
+            return device;
+        }
+
         [Fact]
         public void NewProfileIsCreatedAndTheLoginPageLogsItIn()
         {
-            var server = new GameServer.Server { Log = _ => { } };
-            server.Start(0, 0);
-            try
+            using (var device = DeviceProcess.LogInNewUser(server.Port, "anna"))
             {
-                using (var device = DeviceProcess.LogInNewUser(server.Port, "anna"))
-                {
-                    Assert.Contains("SocialLoginResponse (IsSuccess: True", device.Log);
-                    Assert.DoesNotContain("xception", device.Log);
-                }
+                Assert.Contains("SocialLoginResponse (IsSuccess: True", device.Log);
+                Assert.DoesNotContain("xception", device.Log);
             }
-            finally
+        }
+
+        [Fact]
+        public void ProfileCreateChecksTheFieldsAndShowsTheServersRefusals()
+        {
+            DeviceProcess.LogInNewUser(server.Port, "taken").Dispose();
+            using (var device = NewPhone())
             {
-                server.Stop();
+                device.Send("tap Create new profile");
+                foreach (var (entries, alert) in new[] {
+                    ("1=ab", "The name must have at least 3 letters."),
+                    ("1=Bo Test|2=bo|3=pw1", "Username and password must have at least 3 letters."),
+                    ("2=taken|4=bo@x.dk|5=bo@y.dk", "The two emails are not the same."),
+                    ("4=bo-x|5=bo-x", "The email is not valid."),
+                    ("4=bo@x.dk|5=bo@x.dk", "This username is already taken."),
+                    ("2=bo1|4=taken@test.dk|5=taken@test.dk", "This email is already used by another profile.") })
+                {
+                    foreach (string entry in entries.Split('|'))
+                        device.Send("type " + entry);
+                    device.Send("tap New profile");
+                    Assert.Contains(alert, device.WaitFor(alert));
+                    device.Send("tap Okay");
+                }
+                Assert.Contains("== modal: ProfileCreatePage", device.Screen);
+            }
+        }
+
+        [Fact]
+        public void LogInWithUsernameAndPasswordWrongPasswordOrEmptyFields()
+        {
+            DeviceProcess.LogInNewUser(server.Port, "carl").Dispose();
+            using (var device = NewPhone())
+            {
+                Assert.Contains("Username and password must have at least 3 letters.", device.Send("tap Log in"));
+                Assert.DoesNotContain("Package OUT >> SocialLogin", device.Log);
+                device.Send("tap Okay");
+                device.Send("type 1=carl");
+                device.Send("type 2=wrong");
+                device.Send("tap Log in");
+                Assert.Contains("The username or password is wrong.", device.WaitFor("== popup: PopupAlert"));
+                device.Send("tap Okay");
+                device.Send("type 2=secret");
+                device.Send("tap Log in");
+                Assert.StartsWith("== page: MainPage", device.WaitFor("== page: MainPage"));
+            }
+        }
+
+        [Fact]
+        public void RestartLogsInByItselfButNotAfterLogout()
+        {
+            string dataDir = DeviceProcess.LogInNewUser(server.Port, "dora").DataDir;
+            using (var device = new DeviceProcess("127.0.0.1:" + server.Port, dataDir))
+            {
+                Assert.StartsWith("== page: MainPage", device.WaitFor("== page: MainPage"));
+                device.Send("tap Settings");
+                device.Send("tap Log out");
+                device.Send("tap Yes");
+                Assert.StartsWith("== page: UserLoginPage", device.WaitFor("== page: UserLoginPage"));
+            }
+            using (var device = new DeviceProcess("127.0.0.1:" + server.Port, dataDir))
+            {
+                device.Send("wait 2");
+                Assert.StartsWith("== page: UserLoginPage", device.Screen);
+                Assert.DoesNotContain("Package OUT >> SocialLogin", device.Log);
+            }
+        }
+
+        [Fact]
+        public void CancelledSocialSignInsReturnAndLeaveThePageUsable()
+        {
+            using (var device = NewPhone())
+            {
+                foreach (var (button, alert) in new[] { ("Sign in with Apple", "The sign in failed."), ("Log in with Facebook", "The Facebook sign in failed."), ("Log in with Google", "The Google sign in failed.") })
+                {
+                    Assert.Contains(alert, device.Send("tap " + button));
+                    device.Send("tap Okay");
+                }
+                Assert.Contains("== modal: ProfileCreatePage", device.Send("tap Create new profile"));
+            }
+        }
+
+        [Fact]
+        public void ContactSupportOpensFromTheTitleAndCloses()
+        {
+            using (var device = NewPhone())
+            {
+                Assert.Contains("== modal: ContactPage", device.Send("tap \\uF1CD"));
+                Assert.DoesNotContain("== modal:", device.Send("tap Close window"));
+            }
+        }
+
+        [Fact]
+        public void WelcomeWizardShowsOnceAndAnOldFacebookLoginAsksToSignInAgain()
+        {
+            string dataDir;
+            using (var device = new DeviceProcess("127.0.0.1:" + server.Port))
+            {
+                dataDir = device.DataDir;
+                Assert.Contains("Welcome to the quiz", device.WaitFor("== modal: PopupWizard"));
+                Assert.Contains("The app has been updated", device.Send("tap Okay, continue"));
+                Assert.DoesNotContain("== modal:", device.Send("tap Okay, continue"));
+            }
+            using (var device = new DeviceProcess("127.0.0.1:" + server.Port, dataDir))
+                Assert.DoesNotContain("== modal:", device.Send("wait 1"));
+
+            dataDir = Path.Combine(Path.GetTempPath(), "ixlevel-test-" + Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(dataDir);
+            File.WriteAllText(Path.Combine(dataDir, "preferences.json"), "{ \"FacebookId\": \"42\" }");
+            using (var device = new DeviceProcess("127.0.0.1:" + server.Port, dataDir))
+            {
+                device.WaitFor("Okay, continue");
+                Assert.Contains("Log in with Facebook again", device.Send("tap Okay, continue"));
+                Assert.Contains("Log in with Facebook again", device.Send("tap \\uF39E  Facebook"));
+                Assert.Contains("AuthenticateAsync: https://auth.login-portal.example/mobileauth/Facebook", device.Log);
             }
         }
     }
