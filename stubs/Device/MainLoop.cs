@@ -63,17 +63,18 @@ namespace DeviceStandIn
 		}
 
 		/// <summary>
-		/// Waits until nothing has run for quietMs (timers and replies may keep it busy: at most maxMs).
+		/// Waits until nothing has run for quietMs (timers and replies may keep it busy: at most maxMs); false when it never went quiet.
 		/// </summary>
-		public void WaitIdle(int quietMs = 300, int maxMs = 5000)
+		public bool WaitIdle(int quietMs = 300, int maxMs = 5000)
 		{
 			var waited = Stopwatch.StartNew();
 			while (waited.ElapsedMilliseconds < maxMs)
 			{
 				if (Volatile.Read(ref pending) == 0 && sinceWork.ElapsedMilliseconds >= quietMs)
-					return;
+					return true;
 				Thread.Sleep(10);
 			}
+			return false;
 		}
 
 		void Run()

@@ -73,7 +73,32 @@ namespace DeviceStandIn
 			{
 				Console.Error.WriteLine("! " + command + ": " + ex);
 			}
-			loop.WaitIdle();
+			return Settle();
+		}
+
+		/// <summary>
+		/// The screen once the app is idle; a page that polls (a popup waiting for its answer) never is, so then the screen once it stops changing.
+		/// </summary>
+		static string Settle()
+		{
+			if (loop.WaitIdle(300, 1000))
+				return Render();
+			string last = Render();
+			var stable = System.Diagnostics.Stopwatch.StartNew();
+			var total = System.Diagnostics.Stopwatch.StartNew();
+			while (total.ElapsedMilliseconds < 4000)
+			{
+				if (loop.WaitIdle(300, 250))
+					return Render();
+				string now = Render();
+				if (now != last)
+				{
+					last = now;
+					stable.Restart();
+				}
+				else if (stable.ElapsedMilliseconds >= 500)
+					return now;
+			}
 			return Render();
 		}
 
