@@ -76,6 +76,36 @@ namespace Ixlevel.Tests
         }
 
         [Fact]
+        public void ProfileShowsTheStatsTheDuelRecordAndTheAchievementsAndOpensThePhotos()
+        {
+            using (var bob = DeviceProcess.LogInNewUser(server.Port, "bob"))
+            using (var alice = DeviceProcess.LogInNewUser(server.Port, "alice"))
+            {
+                alice.Send("tap New game");
+                alice.Send("tap New quiz against a random opponent");
+                alice.WaitFor("Invitation sent");
+                alice.Send("tap Okay");
+                bob.WaitFor("row: alice |");
+                bob.Send("context alice=Give up");
+                bob.Send("tap Yes");
+                alice.WaitFor("Won");
+
+                OpenProfileFromSearch(alice, "bob");
+                Assert.Contains("label: Games won\nlabel: 0 of 1\n", alice.Screen);
+                Assert.Contains("label: Games against bob\nlabel: 1\nlabel: Games won\nlabel: 100%\n", alice.Screen);
+                Assert.DoesNotContain("tied", alice.Screen);
+                Assert.Contains("label: First game [tap]\nlabel: Achievements\n", alice.Screen);
+                Assert.DoesNotContain("First win", alice.Screen);
+
+                alice.Send("tap First game");
+                Assert.Contains("== popup: PopupAchievement", alice.Screen);
+                alice.Send("back");
+                alice.Send("tap ProfileFull");
+                Assert.Contains("== popup: PopupPhoto", alice.Screen);
+            }
+        }
+
+        [Fact]
         public void AddingAndRemovingOnTheProfileShowsInTheFriendsList()
         {
             using (DeviceProcess.LogInNewUser(server.Port, "bob"))
