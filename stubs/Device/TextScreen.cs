@@ -77,7 +77,7 @@ namespace DeviceStandIn
 			return Render();
 		}
 
-		public const string Help = "tap <text> | type <entry>=<text> | enter <entry> | toggle <switch> | context <row>=<action> | back | wait [seconds] | net off|on | push gid=<n> [rd=c] | screen | quit";
+		public const string Help = "tap <text> | type <entry>=<text> | enter <entry> | toggle <switch> | context <row>=<action> | refresh | back | wait [seconds] | net off|on | push gid=<n> [rd=c] | screen | quit";
 
 		/// <summary>
 		/// The shown page, then modal pages over it, then popups over both; each layer lists its visible labels, entries, buttons, switches and list rows in tree order.
@@ -142,6 +142,12 @@ namespace DeviceStandIn
 						return "no row '" + target + "' with the action '" + value + "'";
 					((IMenuItemController)action).Activate();
 					return null;
+				case "refresh":
+					var list = Lists(Layers().Last().page).FirstOrDefault(l => l.IsPullToRefreshEnabled);
+					if (list == null)
+						return "refresh: no list to pull";
+					list.BeginRefresh();
+					return null;
 				case "back":
 					var (_, _, root) = Layers().Last();
 					if (root is PopupPage popup)
@@ -161,6 +167,17 @@ namespace DeviceStandIn
 				default:
 					return "unknown command '" + verb + "': " + Help;
 			}
+		}
+
+		/// <summary>
+		/// The visible lists on the page, in tree order.
+		/// </summary>
+		static IEnumerable<ListView> Lists(Element element)
+		{
+			if (element is VisualElement visual && !visual.IsVisible)
+				return new ListView[0];
+			return (element is ListView list ? new[] { list } : new ListView[0])
+				.Concat(((IElementController)element).LogicalChildren.ToList().SelectMany(Lists));
 		}
 
 		/// <summary>
@@ -308,6 +325,8 @@ namespace DeviceStandIn
 
 			void WalkList(ListView list)
 			{
+				if (list.IsRefreshing)
+					Add(new Item { Kind = "busy", Text = "", Line = "busy..." }, null);
 				if (list.Header is View header)
 					Walk(header, null);
 				var templated = ((ITemplatedItemsView<Cell>)list).TemplatedItems;
