@@ -20,11 +20,12 @@ namespace JalbeZo.Bases
         }
 
         /// <summary>
-        /// Shows page modally (a sheet on iOS, full screen here).
+        /// Shows page modally (a sheet on iOS, full screen here), in a navigation page of its own:
+        /// the sheet's title bar is its NavigationPage.TitleView, and it pushes further pages.
         /// </summary>
         public async Task PushModalSheetAsync(Page page)
         {
-            await Navigation.PushModalAsync(page);
+            await Navigation.PushModalAsync(new NavigationPage(page));
         }
 
         protected override async void OnAppearing()
