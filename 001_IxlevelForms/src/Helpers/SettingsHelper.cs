@@ -284,9 +284,9 @@ namespace Ixlevel.Forms.Helpers
         {
             get
             {
-                // The default needs a loaded session. It throws if no difficulty matches the
-                // language, or if there is no session.
-                return Preferences.Get("GameNewDifficultyId", Session.Current.Session.Difficulties.Find(d => d.LanguageId == GameNewLanguageId).DifficultyId);
+                // The default needs a loaded session: the language's first difficulty, 0 when it
+                // has none.
+                return Preferences.Get("GameNewDifficultyId", Session.Current.Difficulties.Find(d => d.LanguageId == GameNewLanguageId)?.DifficultyId ?? 0);
             }
             set
             {
@@ -298,8 +298,8 @@ namespace Ixlevel.Forms.Helpers
         {
             get
             {
-                // The default needs at least one game type in the session.
-                return Preferences.Get("GameNewGameTypeId", Session.Current.Session.GameTypes[0].GameTypeId);
+                // The default is the session's first game type, 0 when it has none.
+                return Preferences.Get("GameNewGameTypeId", Session.Current.GameTypes.Count > 0 ? Session.Current.GameTypes[0].GameTypeId : 0);
             }
             set
             {

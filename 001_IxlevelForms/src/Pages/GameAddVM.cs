@@ -316,6 +316,7 @@ namespace Ixlevel.Forms.Pages
                 catch (Exception ex)
                 {
                     Log.Current.Exception(ex);
+                    IsCommandBusy = false;
                     return;
                 }
 
@@ -456,7 +457,7 @@ namespace Ixlevel.Forms.Pages
                     if (game.GameId != -1)
                     {
                         if (game.GameId == -2)
-                            await UIPopupAlert("PageGameAddNoOpponentFoundTitle", "PageGameAddNoOpponentFoundTitle", "Okay");
+                            await UIPopupAlert("PageGameAddNoOpponentFoundTitle", "PageGameAddNoOpponentFoundMessage", "Okay");
                         else if (game.GameId == -3)
                             await UIPopupAlert("PageGameAddOlderVersion", "PageGameAddOlderVersionMessage", "Okay");
                         else if (game.GameId == -5)
