@@ -20,13 +20,13 @@ namespace IxlevelShared
         #region USER INTERFACE ONLY PROPERTIES.
 
         /// <summary>
-        /// Translates Name used directly as a key, whereas NameUI prefixes the key with "GameType".
+        /// NameUI's text, marked when selected.
         /// </summary>
         public string NameAcc
         {
             get
             {
-                return Ixlevel.Forms.Extensions.Extension.Translate(this.Name) + (IsSelected ? " (valgt)" : "");
+                return Ixlevel.Forms.Extensions.Extension.Translate("GameType" + this.Name) + (IsSelected ? " (valgt)" : "");
             }
         }
 
