@@ -47,10 +47,15 @@ namespace Ixlevel.Tests
                 Assert.Matches("label: Your turn\\s+row: bob \\| Last played 0m \\| Your turn \\| Classic \\| New \\| 15 questions left  \\[context: Give up\\]", alice.Screen);
                 Assert.Matches("label: Their turn\\s+row: alice \\|", bob.WaitFor("row: alice"));
 
+                foreach (string command in new[] { "tap alice |", "tap Chat", "type 1=Hi", "enter 1" })
+                    bob.Send(command);
+                Assert.Contains("row: 1 | bob | Last played", alice.WaitFor("row: 1 | bob"));
+
+                int loads = Regex.Matches(alice.Log, "OUT >> GamesGetList").Count;
                 alice.Send("refresh");
                 alice.WaitFor("busy...", false);
-                Assert.Equal(2, Regex.Matches(alice.Log, "OUT >> GamesGetList").Count);
-                Assert.Contains("row: bob", alice.Screen);
+                Assert.Equal(loads + 1, Regex.Matches(alice.Log, "OUT >> GamesGetList").Count);
+                Assert.Contains("row: 1 | bob", alice.Screen);
             }
         }
 

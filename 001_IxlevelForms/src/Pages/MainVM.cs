@@ -128,8 +128,13 @@ namespace Ixlevel.Forms.Pages
 			CmdPullToRefresh = new Command(async (ctx) =>
 			{
 				IsRefreshing = true;
-				await Socket.Current.SendPackageAsync(new bssCommandPackage(Settings.Current.ProtocolVersion, "GamesGetList", new bssUserRequest(Session.Current.User.UserId)));
+				await LoadGames();
 			});
+		}
+
+		Task LoadGames()
+		{
+			return Socket.Current.SendPackageAsync(new bssCommandPackage(Settings.Current.ProtocolVersion, "GamesGetList", new bssUserRequest(Session.Current.User.UserId)));
 		}
 
 		async Task Open(Page page)
@@ -173,14 +178,20 @@ namespace Ixlevel.Forms.Pages
 		{
 			await base.OnInit(reload);
 			IsRefreshing = true;
-			await Socket.Current.SendPackageAsync(new bssCommandPackage(Settings.Current.ProtocolVersion, "GamesGetList", new bssUserRequest(Session.Current.User.UserId)));
+			await LoadGames();
 		}
 
+		/// <summary>
+		/// Back from another page the list is shown as the session has it, then as the server
+		/// has it (the chats' unread counts are the server's).
+		/// </summary>
 		public override async Task OnAppearing()
 		{
 			await base.OnAppearing();
 			UpdateGameGroups();
 			Propdate("Tokens;TokensAccessability");
+			if (IsInitialized)
+				await LoadGames();
 		}
 
 		void UpdateGameGroups()
@@ -232,6 +243,11 @@ namespace Ixlevel.Forms.Pages
 					var game = JsonConvert.DeserializeObject<bssGame>(e.Json);
 					if (game.GameId > 0)
 						Device.BeginInvokeOnMainThread(() => { SetGame(game); UpdateGameGroups(); });
+					break;
+				case "ChatAddLine":
+					// a line for a game's chat while the list is shown: its unread count
+					if (IsVisible)
+						LoadGames();
 					break;
 				case "GameHideResponse":
 					var hidden = JsonConvert.DeserializeObject<bssBooleanResponse>(e.Json);
