@@ -234,7 +234,8 @@ namespace Ixlevel.Forms.Pages
 						Session.Current.Games = games;
 						IsRefreshing = false;
 						UpdateGameGroups();
-						if (Session.Current.RedirectGameId > 0)
+						// a main page left by a logout keeps its hook; the app's own page opens the game
+						if (Session.Current.RedirectGameId > 0 && parent.Parent == Application.Current.MainPage)
 							OpenRedirectGame();
 					});
 					break;
