@@ -353,7 +353,7 @@ namespace DeviceStandIn
 						Walk(view, row);
 						break;
 				}
-				var parts = items.Skip(first + 1).Where(i => i.Row == row).Select(i => i.Kind == "switch" ? i.Line : i.Kind == "entry" ? i.Line : i.Text).Where(t => t != "");
+				var parts = items.Skip(first + 1).Where(i => i.Row == row).Select(i => i.Kind == "switch" || i.Kind == "entry" || i.Kind == "image" ? i.Line : i.Text).Where(t => t != "");
 				row.Text = string.Join(" | ", parts);
 				row.Line = "row: " + row.Text + (actions.Any() ? "  [context: " + string.Join(", ", actions) + "]" : "");
 			}
