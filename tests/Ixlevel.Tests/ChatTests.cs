@@ -2,6 +2,7 @@ using System;
 using System.IO;
 using System.Net.Http;
 using System.Text.RegularExpressions;
+using System.Threading.Tasks;
 using Xunit;
 
 namespace Ixlevel.Tests
@@ -28,10 +29,7 @@ namespace Ixlevel.Tests
         /// </summary>
         static void OpenChats(DeviceProcess alice, DeviceProcess bob)
         {
-            alice.Send("tap New game");
-            alice.Send("tap New quiz against a random opponent");
-            alice.WaitFor("Invitation sent");
-            alice.Send("tap Okay");
+            MainPageTests.NewRandomGame(alice);
             foreach (var (device, opponent) in new[] { (alice, "bob |"), (bob, "alice |") })
             {
                 device.WaitFor("row: " + opponent);
@@ -65,6 +63,13 @@ namespace Ixlevel.Tests
                 Assert.Matches("row: Today at \\d\\d:\\d\\d \\| First line\nrow: Second line\n", chat);
                 Assert.Equal(1, Count(chat, "First line"));
                 Assert.Equal(1, Count(chat, "Second line"));
+
+                foreach (string command in new[] { "tap Close window", "back", "context bob=Give up", "tap Yes", "context Lost=Hide", "tap Yes" })
+                    alice.Send(command);
+                alice.WaitFor("Lost", false);
+                bob.Send("tap Close window");
+                bob.Send("tap Chat");
+                Assert.Contains("== popup: PopupAlert\nlabel: Game finished\nlabel: This game is finished.", bob.WaitFor("This game is finished."));
             }
         }
 
@@ -83,6 +88,10 @@ namespace Ixlevel.Tests
                 Assert.Contains("entry 1: Skriv en besked ... = \n", alice.Screen);
                 Assert.DoesNotContain("is typing", bob.WaitFor("Hello bob"));
                 Assert.Contains("OUT >> ChatRead", bob.Log);
+
+                alice.Send("type 1=And");
+                bob.WaitFor("alice is typing");
+                Assert.DoesNotContain("is typing", bob.Send("wait 11"));
             }
         }
 
@@ -113,7 +122,7 @@ namespace Ixlevel.Tests
         }
 
         [Fact]
-        public void APhotoFromDiskIsResizedUploadedAndArrivesAsAPhotoLine()
+        public async Task APhotoFromDiskIsResizedUploadedAndArrivesAsAPhotoLine()
         {
             string photo = Path.Combine(Path.GetTempPath(), "ixlevel-chat-" + Guid.NewGuid().ToString("N") + ".bmp");
             File.WriteAllBytes(photo, Bitmap(1600, 1200));
@@ -128,7 +137,7 @@ namespace Ixlevel.Tests
                 string url = Regex.Match(alice.WaitFor("/photos/chat_"), "image: (http://\\S+/photos/chat_\\S+) \\[tap\\]").Groups[1].Value;
 
                 Assert.Contains("image: " + url + " [tap]", bob.WaitFor(url));
-                byte[] jpeg = new HttpClient().GetByteArrayAsync(url).Result;
+                byte[] jpeg = await new HttpClient().GetByteArrayAsync(url);
                 Assert.Equal(new byte[] { 0xFF, 0xD8 }, jpeg[..2]);
                 int sof = Regex.Match(System.Text.Encoding.Latin1.GetString(jpeg), "\xFF[\xC0\xC2]").Index;
                 Assert.Equal(1024, jpeg[sof + 7] << 8 | jpeg[sof + 8]);

@@ -81,10 +81,7 @@ namespace Ixlevel.Tests
             using (var bob = DeviceProcess.LogInNewUser(server.Port, "bob"))
             using (var alice = DeviceProcess.LogInNewUser(server.Port, "alice"))
             {
-                alice.Send("tap New game");
-                alice.Send("tap New quiz against a random opponent");
-                alice.WaitFor("Invitation sent");
-                alice.Send("tap Okay");
+                MainPageTests.NewRandomGame(alice);
                 bob.WaitFor("row: alice |");
                 bob.Send("context alice=Give up");
                 bob.Send("tap Yes");
