@@ -77,7 +77,7 @@ namespace DeviceStandIn
 			return Render();
 		}
 
-		public const string Help = "tap <text> | type <entry>=<text> | enter <entry> | toggle <switch> | context <row>=<action> | back | wait [seconds] | net off|on | push gid=<n> [rd=c] | screen | quit";
+		public const string Help = "tap <text> | type <entry>=<text> | enter <entry> | toggle <switch> | context <row>=<action> | back | wait [seconds] | net off|on | push gid=<n> [rd=c] | push token | open <url> | page <class> | screen | quit";
 
 		/// <summary>
 		/// The shown page, then modal pages over it, then popups over both; each layer lists its visible labels, entries, buttons, switches and list rows in tree order.
@@ -153,10 +153,28 @@ namespace DeviceStandIn
 						return "back: nothing to go back to";
 					return null;
 				case "push":
+					if (arg == "token")
+					{
+						Firebase.Iid.FirebaseInstanceId.Instance.RefreshToken();
+						return null;
+					}
 					var intent = new Intent(Android.App.Application.Context, ActivityStack.Top.GetType());
 					foreach (var pair in arg.Split(' ', StringSplitOptions.RemoveEmptyEntries))
 						intent.PutExtra(pair.Split('=')[0], pair.Substring(pair.IndexOf('=') + 1));
 					Android.App.Application.Context.StartActivity(intent);
+					return null;
+				case "open":
+					var link = new Uri(arg);
+					var handler = ActivityStack.Top.GetType().Assembly.GetTypes().FirstOrDefault(t => t.GetCustomAttributes<IntentFilterAttribute>().Any(f => f.DataScheme == link.Scheme));
+					if (handler == null)
+						return "no activity takes '" + link.Scheme + "' links";
+					Android.App.Application.Context.StartActivity(new Intent(Android.App.Application.Context, handler) { Data = link });
+					return null;
+				case "page":
+					var pageType = Application.Current.GetType().Assembly.GetTypes().FirstOrDefault(t => t.Name == arg && typeof(Page).IsAssignableFrom(t));
+					if (pageType == null)
+						return "no page class '" + arg + "'";
+					Application.Current.MainPage.Navigation.PushModalAsync((Page)Activator.CreateInstance(pageType));
 					return null;
 				default:
 					return "unknown command '" + verb + "': " + Help;

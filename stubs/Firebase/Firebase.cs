@@ -1,5 +1,7 @@
 // Stand-in for the push service's Android bindings (app, instance id, messaging): no push service here; the device gets a token of its own.
 using System;
+using System.Linq;
+using System.Reflection;
 using Android.App;
 using Android.Content;
 
@@ -18,9 +20,19 @@ namespace Firebase.Iid
 		public static FirebaseInstanceId Instance { get; } = new FirebaseInstanceId();
 
 		/// <summary>
-		/// Made once per device run.
+		/// Made once per device run, and anew on each refresh.
 		/// </summary>
-		public string Token { get; } = "device-" + Guid.NewGuid().ToString("N");
+		public string Token { get; private set; } = "device-" + Guid.NewGuid().ToString("N");
+
+		/// <summary>
+		/// The push service replaces the token and starts the app's service whose intent filter takes the token event, which hears OnTokenRefresh.
+		/// </summary>
+		public void RefreshToken()
+		{
+			Token = "device-" + Guid.NewGuid().ToString("N");
+			var service = ActivityStack.Top.GetType().Assembly.GetTypes().First(t => t.GetCustomAttributes<IntentFilterAttribute>().Any(f => f.Actions.Contains("com.google.firebase.INSTANCE_ID_EVENT")));
+			((FirebaseInstanceIdService)Activator.CreateInstance(service)).OnTokenRefresh();
+		}
 
 		public Android.Gms.Tasks.Task GetInstanceId()
 		{

@@ -1,4 +1,4 @@
-// Stand-in for Mono.Android's Android.Content: Context (system services, starting activities) and Intent with extras.
+// Stand-in for Mono.Android's Android.Content: Context (system services, starting activities) and Intent with extras and data.
 using System;
 using Android.OS;
 
@@ -44,6 +44,11 @@ namespace Android.Content
 		/// Null until an extra is put, as on Android.
 		/// </summary>
 		public Bundle Extras { get; private set; }
+
+		/// <summary>
+		/// The URL a view intent opens (Android's Uri).
+		/// </summary>
+		public Uri Data { get; set; }
 
 		public Intent PutExtra(string name, string value)
 		{

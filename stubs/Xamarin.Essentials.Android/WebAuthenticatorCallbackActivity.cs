@@ -1,4 +1,4 @@
-// Stand-in for Xamarin.Essentials' Android-only WebAuthenticatorCallbackActivity: the activity a sign-in redirect opens; it closes itself.
+// Stand-in for Xamarin.Essentials' Android-only WebAuthenticatorCallbackActivity: the activity a sign-in redirect opens; it completes the pending sign-in with the redirect and closes itself.
 using Android.App;
 using Android.OS;
 
@@ -9,6 +9,7 @@ namespace Xamarin.Essentials
 		protected override void OnCreate(Bundle savedInstanceState)
 		{
 			base.OnCreate(savedInstanceState);
+			WebAuthenticator.Complete(Intent.Data);
 			Finish();
 		}
 	}

@@ -1,4 +1,4 @@
-// Stand-in for Xamarin.Essentials Browser and WebAuthenticator: no browser or sign-in service here; opening a page is logged, sign-in ends as if the user cancelled.
+// Stand-in for Xamarin.Essentials Browser and WebAuthenticator: no browser or sign-in service here; opening a page is logged, sign-in waits for the redirect to the app's callback scheme.
 using System;
 using System.Collections.Generic;
 using System.Threading.Tasks;
@@ -25,10 +25,26 @@ namespace Xamarin.Essentials
 
     public static class WebAuthenticator
     {
+        static TaskCompletionSource<WebAuthenticatorResult> pending;
+
         public static Task<WebAuthenticatorResult> AuthenticateAsync(Uri url, Uri callbackUrl)
         {
-            Console.Error.WriteLine("WebAuthenticator.AuthenticateAsync: " + url);
-            return Task.FromException<WebAuthenticatorResult>(new TaskCanceledException());
+            Console.Error.WriteLine("WebAuthenticator.AuthenticateAsync: " + url + " (waiting for the redirect to " + callbackUrl + ")");
+            pending = new TaskCompletionSource<WebAuthenticatorResult>(TaskCreationOptions.RunContinuationsAsynchronously);
+            return pending.Task;
+        }
+
+        /// <summary>
+        /// The callback activity hands on the redirect: its query and fragment pairs (left escaped) become the result.
+        /// </summary>
+        public static void Complete(Uri redirect)
+        {
+            var result = new WebAuthenticatorResult();
+            foreach (var pair in (redirect.Query.TrimStart('?') + "&" + redirect.Fragment.TrimStart('#')).Split('&'))
+                if (pair.IndexOf('=') > 0)
+                    result.Properties[pair.Substring(0, pair.IndexOf('='))] = pair.Substring(pair.IndexOf('=') + 1);
+            result.AccessToken = result.Properties.TryGetValue("access_token", out var token) ? token : "";
+            pending?.TrySetResult(result);
         }
     }
 }
