@@ -1,0 +1,72 @@
+using System;
+using System.Linq;
+using System.Threading;
+using IxlevelShared;
+using Xunit;
+
+namespace Ixlevel.Tests
+{
+    public class AndroidTests : IDisposable
+    {
+        readonly GameServer.Server server = new GameServer.Server { Log = _ => { } };
+
+        public AndroidTests() => server.Start(0, 0);
+
+        public void Dispose() => server.Stop();
+
+        bssRegisterDevice RegisteredDevice(string notToken)
+        {
+            for (int i = 0; i < 100; i++, Thread.Sleep(100))
+            {
+                var device = server.Devices.ToArray().FirstOrDefault(d => d.DeviceToken != notToken);
+                if (device != null)
+                    return device;
+            }
+            throw new Exception("No device registered");
+        }
+
+        [Fact]
+        public void StartRegistersThePushTokenAndARefreshRegistersTheNewOne()
+        {
+            using (var device = new DeviceProcess("127.0.0.1:" + server.Port))
+            {
+                var first = RegisteredDevice(null);
+                Assert.Contains("Storing PushToken in local persisted property : " + first.DeviceToken, device.Log);
+                Assert.Equal((int)bssPlatform.AndroidApp, first.PushType);
+
+                device.Send("push token");
+                var second = RegisteredDevice(first.DeviceToken);
+                Assert.Equal(first.DeviceId, second.DeviceId);
+                Assert.Single(server.Devices);
+            }
+        }
+
+        [Fact]
+        public void InterstitialLoadedAtStartShowsOnceAndCloses()
+        {
+            using (var device = new DeviceProcess("127.0.0.1:" + server.Port))
+            {
+                Assert.Contains("Interstitial loaded: YOUR_ADMOB_INTERSTITIAL_AD_ID_ANDROID", device.Log);
+                device.Send("page StylesPage");
+                Assert.Contains("== modal: Ad", device.Send("tap Interstitial"));
+                Assert.DoesNotContain("== modal: Ad", device.Send("tap Close ad"));
+                Assert.DoesNotContain("== modal: Ad", device.Send("tap Interstitial"));
+            }
+        }
+
+        [Fact]
+        public void FacebookSignInCompletesWithTheRedirectToTheCallbackActivity()
+        {
+            using (var device = new DeviceProcess("127.0.0.1:" + server.Port))
+            {
+                device.WaitFor("Okay, continue");
+                device.Send("tap Okay, continue");
+                device.Send("tap Okay, continue");
+                device.Send("tap Facebook");
+                device.Send("open quizmoapp://#id=4711&access_token=t1&name=Ann+Berg&email=ann%40test.dk");
+                Assert.StartsWith("== page: MainPage", device.WaitFor("== page: MainPage"));
+                Assert.Contains("\"ProviderUserId\":\"4711\",\"Name\":\"Ann Berg\",\"Email\":\"ann@test.dk\"", device.Log);
+            }
+        }
+    }
+}
