@@ -25,6 +25,13 @@ namespace Ixlevel.Tests
             throw new Exception("No device registered");
         }
 
+        static string WaitFor(DeviceProcess device, string text)
+        {
+            for (int i = 0; i < 40 && !device.Screen.Contains(text); i++)
+                device.Send("wait 0.5");
+            return device.Screen;
+        }
+
         [Fact]
         public void StartRegistersThePushTokenAndARefreshRegistersTheNewOne()
         {
@@ -59,12 +66,12 @@ namespace Ixlevel.Tests
         {
             using (var device = new DeviceProcess("127.0.0.1:" + server.Port))
             {
-                device.WaitFor("Okay, continue");
+                WaitFor(device, "Okay, continue");
                 device.Send("tap Okay, continue");
                 device.Send("tap Okay, continue");
                 device.Send("tap Facebook");
                 device.Send("open quizmoapp://#id=4711&access_token=t1&name=Ann+Berg&email=ann%40test.dk");
-                Assert.StartsWith("== page: MainPage", device.WaitFor("== page: MainPage"));
+                Assert.StartsWith("== page: MainPage", WaitFor(device, "== page: MainPage"));
                 Assert.Contains("\"ProviderUserId\":\"4711\",\"Name\":\"Ann Berg\",\"Email\":\"ann@test.dk\"", device.Log);
             }
         }
