@@ -35,14 +35,14 @@ namespace Xamarin.Essentials
         }
 
         /// <summary>
-        /// The callback activity hands on the redirect: its query and fragment pairs (left escaped) become the result.
+        /// The callback activity hands on the redirect: its query and fragment pairs become the result.
         /// </summary>
         public static void Complete(Uri redirect)
         {
             var result = new WebAuthenticatorResult();
             foreach (var pair in (redirect.Query.TrimStart('?') + "&" + redirect.Fragment.TrimStart('#')).Split('&'))
                 if (pair.IndexOf('=') > 0)
-                    result.Properties[pair.Substring(0, pair.IndexOf('='))] = pair.Substring(pair.IndexOf('=') + 1);
+                    result.Properties[pair.Substring(0, pair.IndexOf('='))] = Uri.UnescapeDataString(pair.Substring(pair.IndexOf('=') + 1));
             result.AccessToken = result.Properties.TryGetValue("access_token", out var token) ? token : "";
             pending?.TrySetResult(result);
         }
