@@ -21,6 +21,7 @@ namespace DeviceStandIn
 	public static class TextScreen
 	{
 		static MainLoop loop;
+		static Uri signInRedirect;
 		static List<Page> shown = new List<Page>();
 		static readonly ConditionalWeakTable<ItemsView, Dictionary<object, View>> itemViews = new ConditionalWeakTable<ItemsView, Dictionary<object, View>>();
 
@@ -36,12 +37,26 @@ namespace DeviceStandIn
 			app = app ?? Assembly.Load("Ixlevel.Forms.Droid");
 			var launcher = app.GetTypes().First(t => t.GetCustomAttribute<ActivityAttribute>()?.MainLauncher == true);
 			loop = new MainLoop { AfterEach = TrackShownPage };
+			WebAuthenticator.OpenSignInPage = OpenSignIn;
 			loop.Send(_ =>
 			{
 				DeviceSettings.Apply();
 				Android.App.Application.Context.StartActivity(new Intent(Android.App.Application.Context, launcher));
 			}, null);
 			loop.WaitIdle();
+		}
+
+		/// <summary>
+		/// The sign-in page redirects to the URL the person gave (signin), which Android hands to the activity taking its scheme; with none, it is closed.
+		/// </summary>
+		static bool OpenSignIn(Uri page)
+		{
+			var redirect = signInRedirect;
+			signInRedirect = null;
+			var activity = redirect == null ? null : ActivityStack.Top.GetType().Assembly.GetTypes().FirstOrDefault(t => t.GetCustomAttributes<IntentFilterAttribute>().Any(f => f.DataScheme == redirect.Scheme));
+			if (activity != null)
+				Android.App.Application.Context.StartActivity(new Intent(Android.App.Application.Context, activity) { Data = redirect });
+			return activity != null;
 		}
 
 		/// <summary>
@@ -73,11 +88,36 @@ namespace DeviceStandIn
 			{
 				Console.Error.WriteLine("! " + command + ": " + ex);
 			}
-			loop.WaitIdle();
+			return Settle();
+		}
+
+		/// <summary>
+		/// The screen once the app is idle; a page that polls (a popup waiting for its answer) never is, so then the screen once it stops changing.
+		/// </summary>
+		static string Settle()
+		{
+			if (loop.WaitIdle(300, 1000))
+				return Render();
+			string last = Render();
+			var stable = System.Diagnostics.Stopwatch.StartNew();
+			var total = System.Diagnostics.Stopwatch.StartNew();
+			while (total.ElapsedMilliseconds < 4000)
+			{
+				if (loop.WaitIdle(300, 250))
+					return Render();
+				string now = Render();
+				if (now != last)
+				{
+					last = now;
+					stable.Restart();
+				}
+				else if (stable.ElapsedMilliseconds >= 500)
+					return now;
+			}
 			return Render();
 		}
 
-		public const string Help = "tap <text> | type <entry>=<text> | enter <entry> | toggle <switch> | context <row>=<action> | back | wait [seconds] | net off|on | push gid=<n> [rd=c] | push token | open <url> | page <class> | screen | quit";
+		public const string Help = "tap <text> | type <entry>=<text> | enter <entry> | toggle <switch> | context <row>=<action> | back | wait [seconds] | net off|on | push gid=<n> [rd=c] | push token | signin <redirect> | page <class> | sleep | resume | screen | quit";
 
 		/// <summary>
 		/// The shown page, then modal pages over it, then popups over both; each layer lists its visible labels, entries, buttons, switches and list rows in tree order.
@@ -163,18 +203,20 @@ namespace DeviceStandIn
 						intent.PutExtra(pair.Split('=')[0], pair.Substring(pair.IndexOf('=') + 1));
 					Android.App.Application.Context.StartActivity(intent);
 					return null;
-				case "open":
-					var link = new Uri(arg);
-					var handler = ActivityStack.Top.GetType().Assembly.GetTypes().FirstOrDefault(t => t.GetCustomAttributes<IntentFilterAttribute>().Any(f => f.DataScheme == link.Scheme));
-					if (handler == null)
-						return "no activity takes '" + link.Scheme + "' links";
-					Android.App.Application.Context.StartActivity(new Intent(Android.App.Application.Context, handler) { Data = link });
+				case "signin":
+					signInRedirect = new Uri(arg);
 					return null;
 				case "page":
 					var pageType = Application.Current.GetType().Assembly.GetTypes().FirstOrDefault(t => t.Name == arg && typeof(Page).IsAssignableFrom(t));
 					if (pageType == null)
 						return "no page class '" + arg + "'";
 					Application.Current.MainPage.Navigation.PushModalAsync((Page)Activator.CreateInstance(pageType));
+					return null;
+				case "sleep":
+					Application.Current.SendSleep();
+					return null;
+				case "resume":
+					Application.Current.SendResume();
 					return null;
 				default:
 					return "unknown command '" + verb + "': " + Help;

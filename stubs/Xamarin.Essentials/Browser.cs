@@ -1,4 +1,4 @@
-// Stand-in for Xamarin.Essentials Browser and WebAuthenticator: no browser or sign-in service here; opening a page is logged, sign-in waits for the redirect to the app's callback scheme.
+// Stand-in for Xamarin.Essentials Browser and WebAuthenticator: no browser or sign-in service here; opening a page is logged; a web sign-in is cancelled unless the device's browser hands its redirect to the app's callback activity.
 using System;
 using System.Collections.Generic;
 using System.Threading.Tasks;
@@ -27,10 +27,18 @@ namespace Xamarin.Essentials
     {
         static TaskCompletionSource<WebAuthenticatorResult> pending;
 
+        /// <summary>
+        /// The device's browser: opens the sign-in page, false when the person closes it at once (the sign-in is cancelled); else its
+        /// redirect to the callback scheme comes back through the callback activity (Complete).
+        /// </summary>
+        public static Func<Uri, bool> OpenSignInPage = url => false;
+
         public static Task<WebAuthenticatorResult> AuthenticateAsync(Uri url, Uri callbackUrl)
         {
-            Console.Error.WriteLine("WebAuthenticator.AuthenticateAsync: " + url + " (waiting for the redirect to " + callbackUrl + ")");
+            Console.Error.WriteLine("WebAuthenticator.AuthenticateAsync: " + url);
             pending = new TaskCompletionSource<WebAuthenticatorResult>(TaskCreationOptions.RunContinuationsAsynchronously);
+            if (!OpenSignInPage(url))
+                pending.TrySetCanceled();
             return pending.Task;
         }
 
