@@ -1,4 +1,5 @@
 using System;
+using System.IO;
 using System.Linq;
 using System.Threading;
 using IxlevelShared;
@@ -66,6 +67,21 @@ namespace Ixlevel.Tests
                 device.Send("tap Facebook");
                 Assert.StartsWith("== page: MainPage", device.WaitFor("== page: MainPage"));
                 Assert.Contains("\"ProviderUserId\":\"4711\",\"Name\":\"Ann Berg\",\"Email\":\"ann@test.dk\"", device.Log);
+            }
+        }
+
+        [Fact]
+        public void OldSettingsLoginSkipsTheWelcomeAndLogsInByItself()
+        {
+            DeviceProcess.LogInNewUser(server.Port, "olduser").Dispose();
+            string dataDir = Path.Combine(Path.GetTempPath(), "ixlevel-test-" + Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(dataDir);
+            File.WriteAllText(Path.Combine(dataDir, "preferences.json"), "{ \"Username\": \"olduser\", \"Password\": \"secret\" }");
+            using (var device = new DeviceProcess("127.0.0.1:" + server.Port, dataDir))
+            {
+                Assert.DoesNotContain("Welcome to the quiz", device.WaitFor("Okay, continue"));
+                device.Send("tap Okay, continue");
+                Assert.StartsWith("== page: MainPage", device.WaitFor("== page: MainPage"));
             }
         }
     }
