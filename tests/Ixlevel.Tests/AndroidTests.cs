@@ -43,6 +43,22 @@ namespace Ixlevel.Tests
         }
 
         [Fact]
+        public void PushIntentReachesTheRunningActivityAndAGidThatIsNoNumberThrows()
+        {
+            using (var device = new DeviceProcess("127.0.0.1:" + server.Port))
+            {
+                device.Send("push rd=c");
+                Assert.Contains("[PUSH] Session.Current.RedirectToChat = true", device.Log);
+                Assert.DoesNotContain("[PUSH] Invoking", device.Log);
+                device.Send("push gid=x7");
+                Assert.Contains("FormatException", device.Log);
+                Assert.Contains("at Ixlevel.Forms.Droid.MainActivity.OnNewIntent", device.Log);
+                device.Send("push gid=7");
+                Assert.Contains("[PUSH] Invoking Session.Current.OnPushRecieved", device.Log);
+            }
+        }
+
+        [Fact]
         public void InterstitialLoadedAtStartShowsOnceAndCloses()
         {
             using (var device = new DeviceProcess("127.0.0.1:" + server.Port))
