@@ -117,7 +117,7 @@ namespace DeviceStandIn
 			return Render();
 		}
 
-		public const string Help = "tap <text> | type <entry>=<text> | enter <entry> | toggle <switch> | context <row>=<action> | back | wait [seconds] | net off|on | push gid=<n> [rd=c] | push token | signin <redirect> | page <class> | sleep | resume | screen | quit";
+		public const string Help = "tap <text> | type <entry>=<text> | enter <entry> | toggle <switch> | context <row>=<action> | refresh | back | wait [seconds] | net off|on | push gid=<n> [rd=c] | push token | signin <redirect> | sleep | resume | screen | quit";
 
 		/// <summary>
 		/// The shown page, then modal pages over it, then popups over both; each layer lists its visible labels, entries, buttons, switches and list rows in tree order.
@@ -182,6 +182,12 @@ namespace DeviceStandIn
 						return "no row '" + target + "' with the action '" + value + "'";
 					((IMenuItemController)action).Activate();
 					return null;
+				case "refresh":
+					var list = Lists(Layers().Last().page).FirstOrDefault(l => l.IsPullToRefreshEnabled);
+					if (list == null)
+						return "refresh: no list to pull";
+					list.BeginRefresh();
+					return null;
 				case "back":
 					var (_, _, root) = Layers().Last();
 					if (root is PopupPage popup)
@@ -206,12 +212,6 @@ namespace DeviceStandIn
 				case "signin":
 					signInRedirect = new Uri(arg);
 					return null;
-				case "page":
-					var pageType = Application.Current.GetType().Assembly.GetTypes().FirstOrDefault(t => t.Name == arg && typeof(Page).IsAssignableFrom(t));
-					if (pageType == null)
-						return "no page class '" + arg + "'";
-					Application.Current.MainPage.Navigation.PushModalAsync((Page)Activator.CreateInstance(pageType));
-					return null;
 				case "sleep":
 					Application.Current.SendSleep();
 					return null;
@@ -221,6 +221,17 @@ namespace DeviceStandIn
 				default:
 					return "unknown command '" + verb + "': " + Help;
 			}
+		}
+
+		/// <summary>
+		/// The visible lists on the page, in tree order.
+		/// </summary>
+		static IEnumerable<ListView> Lists(Element element)
+		{
+			if (element is VisualElement visual && !visual.IsVisible)
+				return new ListView[0];
+			return (element is ListView list ? new[] { list } : new ListView[0])
+				.Concat(((IElementController)element).LogicalChildren.ToList().SelectMany(Lists));
 		}
 
 		/// <summary>
@@ -368,6 +379,8 @@ namespace DeviceStandIn
 
 			void WalkList(ListView list)
 			{
+				if (list.IsRefreshing)
+					Add(new Item { Kind = "busy", Text = "", Line = "busy..." }, null);
 				if (list.Header is View header)
 					Walk(header, null);
 				var templated = ((ITemplatedItemsView<Cell>)list).TemplatedItems;
@@ -378,6 +391,8 @@ namespace DeviceStandIn
 						var group = templated.GetGroup(g);
 						if (group.HeaderContent is TextCell groupHeader)
 							Add(new Item { Kind = "group", Text = Clean(groupHeader.Text), Line = "group: " + Clean(groupHeader.Text) }, null);
+						else if (group.HeaderContent is ViewCell headerCell && headerCell.View != null)
+							Walk(headerCell.View, null);
 						for (int i = 0; i < group.Count; i++)
 						{
 							int gi = g, ii = i;

@@ -61,10 +61,10 @@ namespace Ixlevel.Tests
         [Fact]
         public void InterstitialLoadedAtStartShowsOnceAndCloses()
         {
-            using (var device = new DeviceProcess("127.0.0.1:" + server.Port))
+            using (var device = DeviceProcess.LogInNewUser(server.Port, "anna"))
             {
                 Assert.Contains("Interstitial loaded: YOUR_ADMOB_INTERSTITIAL_AD_ID_ANDROID", device.Log);
-                device.Send("page StylesPage");
+                device.Send("tap \\uF188");
                 Assert.Contains("== modal: Ad", device.Send("tap Interstitial"));
                 Assert.DoesNotContain("== modal: Ad", device.Send("tap Close ad"));
                 Assert.DoesNotContain("== modal: Ad", device.Send("tap Interstitial"));
