@@ -73,6 +73,10 @@ namespace DeviceStandIn
 				{
 					Thread.Sleep(TimeSpan.FromSeconds(arg == "" ? 1 : double.Parse(arg, System.Globalization.CultureInfo.InvariantCulture)));
 				}
+				else if (verb == "reader")
+				{
+					((Android.Views.Accessibility.AccessibilityManager)Android.App.Application.Context.GetSystemService(Android.Content.Context.AccessibilityService)).IsTouchExplorationEnabled = arg == "on";
+				}
 				else if (verb == "net")
 				{
 					Connectivity.SetNetworkAccess(arg == "off" ? NetworkAccess.None : NetworkAccess.Internet);
@@ -117,7 +121,7 @@ namespace DeviceStandIn
 			return Render();
 		}
 
-		public const string Help = "tap <text> | type <entry>=<text> | enter <entry> | toggle <switch> | context <row>=<action> | refresh | back | wait [seconds] | net off|on | push gid=<n> [rd=c] | push token | signin <redirect> | sleep | resume | screen | quit";
+		public const string Help = "tap <text> | type <entry>=<text> | enter <entry> | toggle <switch> | context <row>=<action> | refresh | back | wait [seconds] | net off|on | reader on|off | push gid=<n> [rd=c] | push token | signin <redirect> | sleep | resume | screen | quit";
 
 		/// <summary>
 		/// The shown page, then modal pages over it, then popups over both; each layer lists its visible labels, entries, buttons, switches and list rows in tree order.

@@ -38,5 +38,10 @@ namespace Android.Views.Accessibility
 	public class AccessibilityManager : Java.Lang.Object
 	{
 		internal static readonly AccessibilityManager Instance = new AccessibilityManager();
+
+		/// <summary>
+		/// On while a screen reader runs; the device's text screen switches it (reader on|off).
+		/// </summary>
+		public bool IsTouchExplorationEnabled { get; set; }
 	}
 }

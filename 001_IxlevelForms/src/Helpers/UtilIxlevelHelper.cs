@@ -59,7 +59,7 @@ namespace Ixlevel.Forms.Helpers
         public double AvatarFullRounding { get; set; } = 25;
         public double AvatarChatRounding { get; set; } = 15;
 
-        public bool IsVoiceOver { get; set; }
+        public bool IsVoiceOver => Xamarin.Forms.DependencyService.Get<Ixlevel.Forms.Dependency.IAccessibilityHelper>()?.IsVoiceOver() ?? false;
 
         /// <summary>
         /// Time left until the date as "2d 03:04:05", or "00:00:00" once it has passed.

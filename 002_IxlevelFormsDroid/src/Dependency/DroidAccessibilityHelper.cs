@@ -1,0 +1,19 @@
+using Android.Views.Accessibility;
+using Ixlevel.Forms.Dependency;
+using Plugin.CurrentActivity;
+
+[assembly: Xamarin.Forms.Dependency(typeof(Ixlevel.Forms.Droid.Dependency.DroidAccessibilityHelper))]
+namespace Ixlevel.Forms.Droid.Dependency
+{
+    public class DroidAccessibilityHelper : IAccessibilityHelper
+    {
+        /// <summary>
+        /// A screen reader (TalkBack) is on when touch exploration is enabled on MainActivity's AccessibilityManager.
+        /// </summary>
+        public bool IsVoiceOver()
+        {
+            AccessibilityManager am = (CrossCurrentActivity.Current.Activity as MainActivity)?.am;
+            return am != null && am.IsTouchExplorationEnabled;
+        }
+    }
+}
