@@ -112,6 +112,7 @@ namespace Ixlevel.Forms.Pages
                                                                       "Yes", "No") == 0)
                                                 {
                                                     await UIShowSpinner(Translation.Current.GetTranslation("SpinnerType.Default"), 30);
+                                                    PhotoFilename = "";
                                                     bssUserUpdatePhoto bss = new bssUserUpdatePhoto(Session.Current.User.UserId, "", Settings.Current.DeviceUdid);
                                                     await Socket.Current.SendPackageAsync(new bssCommandPackage(Settings.Current.ProtocolVersion, "UserUpdatePhoto", bss));
                                                 }
@@ -119,6 +120,7 @@ namespace Ixlevel.Forms.Pages
                                             else if (answer.Equals("Camera"))
                                             {
                                                 var photoResult = await MediaPicker.CapturePhotoAsync();
+                                                await UploadPhoto(photoResult);
                                             }
                                             else if (answer.Equals("Picker"))
                                             {

@@ -105,6 +105,7 @@ namespace Ixlevel.Forms.Pages
 					else if (mode.Equals("Shop"))
 					{
 						var page = new ShopPage();
+						page.OnCloseClicked += async () => await parent.Navigation.PopAsync();
 						await parent.Navigation.PushAsync(page);
 					}
 

@@ -168,6 +168,8 @@ namespace Ixlevel.Forms.Pages
 		}
 		
 		public bool IsInAppAvailable = true;
+
+		public long Tokens => Session.Current.User.Tokens;
 		
 
 
@@ -491,7 +493,7 @@ namespace Ixlevel.Forms.Pages
 				
 				await UIHideSpinner();
 				// Purchase failed, or was cancelled by the user
-				// Show failed message, reset interface e.g clear selectio
+				await UIPopupAlert("IAPShop", "ShopPageMessageBad", "Okay");
 			}
 			catch (Exception ex) {
 				Log.Current.WriteLine("Issue connecting: " + ex);
