@@ -265,6 +265,9 @@ namespace DeviceStandIn
 						int switchIndex = Next("switch");
 						Add(new Item { Kind = "switch", Text = switchIndex + " " + lastLabel, Element = toggle, Line = "switch " + switchIndex + ": " + lastLabel + " = " + (toggle.IsToggled ? "on" : "off") }, row);
 						return;
+					case WebView web:
+						Add(new Item { Kind = "web", Text = "", Line = "web: " + ((web.Source as UrlWebViewSource)?.Url ?? (web.Source as HtmlWebViewSource)?.Html) }, row);
+						return;
 					case ActivityIndicator spinner:
 						if (spinner.IsRunning)
 							Add(new Item { Kind = "busy", Text = "", Line = "busy..." }, row);
@@ -359,6 +362,8 @@ namespace DeviceStandIn
 
 			foreach (var toolbarItem in page.ToolbarItems)
 				Add(new Item { Kind = "button", Text = Clean(toolbarItem.Text), Element = toolbarItem, Tap = () => ((IMenuItemController)toolbarItem).Activate(), Line = "toolbar: " + Clean(toolbarItem.Text) }, null);
+			if (NavigationPage.GetTitleView(page) is View titleView)
+				Walk(titleView, null);
 			Walk(page, null);
 			return items;
 		}
