@@ -77,7 +77,7 @@ namespace DeviceStandIn
 			return Render();
 		}
 
-		public const string Help = "tap <text> | type <entry>=<text> | enter <entry> | toggle <switch> | context <row>=<action> | back | wait [seconds] | net off|on | push gid=<n> [rd=c] | screen | quit";
+		public const string Help = "tap <text>[#n] | type <entry>=<text> | enter <entry> | toggle <switch> | context <row>=<action> | back | wait [seconds] | net off|on | push gid=<n> [rd=c] | screen | quit";
 
 		/// <summary>
 		/// The shown page, then modal pages over it, then popups over both; each layer lists its visible labels, entries, buttons, switches and list rows in tree order.
@@ -386,15 +386,18 @@ namespace DeviceStandIn
 		}
 
 		/// <summary>
-		/// Searches the layers from the top: an exact text first, else the first text that contains it.
+		/// Searches the layers from the top: an exact text first, else the first text that contains it; "text#n" takes the n-th of them.
 		/// </summary>
 		static Item Find(string text, Func<Item, bool> filter)
 		{
+			int hash = text.LastIndexOf('#'), skip = 0;
+			if (hash > 0 && int.TryParse(text.Substring(hash + 1), out int nth))
+				(text, skip) = (text.Substring(0, hash), nth - 1);
 			foreach (var (_, page, _) in Layers().AsEnumerable().Reverse())
 			{
 				var items = Items(page).Where(filter).ToList();
-				var found = items.FirstOrDefault(i => string.Equals(i.Text, text, StringComparison.OrdinalIgnoreCase) || i.Text.StartsWith(text + " "))
-					?? items.FirstOrDefault(i => Contains(i.Text, text));
+				var found = items.Where(i => string.Equals(i.Text, text, StringComparison.OrdinalIgnoreCase) || i.Text.StartsWith(text + " ")).Skip(skip).FirstOrDefault()
+					?? items.Where(i => Contains(i.Text, text)).Skip(skip).FirstOrDefault();
 				if (found != null)
 					return found;
 			}
