@@ -14,8 +14,12 @@ namespace Ixlevel.Tests
         readonly Process process;
         readonly StringBuilder log = new StringBuilder();
 
-        public DeviceProcess(string server = "127.0.0.1:1")
+        /// <summary>
+        /// The phone's data folder: a new one unless given (the same folder again is a restart of that phone).
+        /// </summary>
+        public DeviceProcess(string server = "127.0.0.1:1", string dataDir = null)
         {
+            DataDir = dataDir ?? Path.Combine(Path.GetTempPath(), "ixlevel-test-" + Guid.NewGuid().ToString("N"));
             var start = new ProcessStartInfo("dotnet", Path.Combine(AppContext.BaseDirectory, "Device.dll"))
             {
                 RedirectStandardInput = true,
@@ -23,13 +27,15 @@ namespace Ixlevel.Tests
                 RedirectStandardError = true,
                 UseShellExecute = false
             };
-            start.Environment["IXLEVEL_DATA_DIR"] = Path.Combine(Path.GetTempPath(), "ixlevel-test-" + Guid.NewGuid().ToString("N"));
+            start.Environment["IXLEVEL_DATA_DIR"] = DataDir;
             start.Environment["IXLEVEL_SERVER"] = server;
             process = Process.Start(start);
             process.ErrorDataReceived += (s, e) => { lock (log) log.AppendLine(e.Data); };
             process.BeginErrorReadLine();
             Screen = ReadScreen();
         }
+
+        public string DataDir { get; }
 
         /// <summary>
         /// The last screen printed.
@@ -45,6 +51,35 @@ namespace Ixlevel.Tests
         {
             process.StandardInput.WriteLine(command);
             return Screen = ReadScreen();
+        }
+
+        /// <summary>
+        /// Waits (up to about 20 seconds) until the screen shows the text (or no longer shows it), and returns the screen.
+        /// </summary>
+        public string WaitFor(string text, bool shown = true)
+        {
+            for (int i = 0; i < 40 && Screen.Contains(text) != shown; i++)
+                Send("wait 0.5");
+            return Screen;
+        }
+
+        /// <summary>
+        /// A fresh phone on the game server at this port that passes the welcome wizard, creates the profile <paramref name="name"/>
+        /// (also its username; password "secret", e-mail name@test.dk) and is logged in with it on MainPage.
+        /// </summary>
+        public static DeviceProcess LogInNewUser(int port, string name)
+        {
+            var device = new DeviceProcess("127.0.0.1:" + port);
+            device.WaitFor("Okay, continue");
+            device.Send("tap Okay, continue");
+            device.Send("tap Okay, continue");
+            device.Send("tap Create new profile");
+            foreach (string entry in new[] { "1=" + name, "2=" + name, "3=secret", "4=" + name + "@test.dk", "5=" + name + "@test.dk" })
+                device.Send("type " + entry);
+            device.Send("tap New profile");
+            if (!device.WaitFor("== page: MainPage").StartsWith("== page: MainPage"))
+                throw new Exception("No MainPage after creating " + name + ".\n" + device.Screen + "\nLog:\n" + device.Log);
+            return device;
         }
 
         string ReadScreen()
