@@ -15,9 +15,9 @@ namespace Ixlevel.Tests
         readonly StringBuilder log = new StringBuilder();
 
         /// <summary>
-        /// The phone's data folder: a new one unless given (the same folder again is a restart of that phone).
+        /// The phone's data folder: a new one unless given (the same folder again is a restart of that phone); env: more settings, "NAME=value".
         /// </summary>
-        public DeviceProcess(string server = "127.0.0.1:1", string dataDir = null)
+        public DeviceProcess(string server = "127.0.0.1:1", string dataDir = null, params string[] env)
         {
             DataDir = dataDir ?? Path.Combine(Path.GetTempPath(), "ixlevel-test-" + Guid.NewGuid().ToString("N"));
             var start = new ProcessStartInfo("dotnet", Path.Combine(AppContext.BaseDirectory, "Device.dll"))
@@ -29,6 +29,8 @@ namespace Ixlevel.Tests
             };
             start.Environment["IXLEVEL_DATA_DIR"] = DataDir;
             start.Environment["IXLEVEL_SERVER"] = server;
+            foreach (string setting in env)
+                start.Environment[setting.Split('=')[0]] = setting.Substring(setting.IndexOf('=') + 1);
             process = Process.Start(start);
             process.ErrorDataReceived += (s, e) => { lock (log) log.AppendLine(e.Data); };
             process.BeginErrorReadLine();
@@ -67,9 +69,9 @@ namespace Ixlevel.Tests
         /// A fresh phone on the game server at this port that passes the welcome wizard, creates the profile <paramref name="name"/>
         /// (also its username; password "secret", e-mail name@test.dk) and is logged in with it on MainPage.
         /// </summary>
-        public static DeviceProcess LogInNewUser(int port, string name)
+        public static DeviceProcess LogInNewUser(int port, string name, params string[] env)
         {
-            var device = new DeviceProcess("127.0.0.1:" + port);
+            var device = new DeviceProcess("127.0.0.1:" + port, null, env);
             device.WaitFor("Okay, continue");
             device.Send("tap Okay, continue");
             device.Send("tap Okay, continue");

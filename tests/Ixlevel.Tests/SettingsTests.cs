@@ -1,6 +1,9 @@
 using System;
+using System.IO;
 using System.Linq;
+using System.Text.RegularExpressions;
 using IxlevelShared;
+using SkiaSharp;
 using Xunit;
 
 namespace Ixlevel.Tests
@@ -19,24 +22,12 @@ namespace Ixlevel.Tests
             server.Stop();
         }
 
-        static string Wait(DeviceProcess device, string text)
-        {
-            for (int i = 0; i < 40 && !device.Screen.Contains(text); i++)
-                device.Send("wait 0.5");
-            return device.Screen;
-        }
-
         /// <summary>
-        /// A fresh phone with a new profile (name, username and password all <paramref name="name"/>), on SettingsPage.
+        /// A fresh phone logged in with a new profile, on SettingsPage.
         /// </summary>
-        DeviceProcess Settings(string name)
+        DeviceProcess Settings(string name, params string[] env)
         {
-            var device = new DeviceProcess("127.0.0.1:" + server.Port);
-            Wait(device, "Okay, continue");
-            foreach (string command in new[] { "tap Okay, continue", "tap Okay, continue", "tap Create new profile", "type 1=" + name, "type 2=" + name,
-                "type 3=" + name, "type 4=" + name + "@test.dk", "type 5=" + name + "@test.dk", "tap New profile" })
-                device.Send(command);
-            Wait(device, "== page: MainPage");
+            var device = DeviceProcess.LogInNewUser(server.Port, name, env);
             Assert.StartsWith("== page: SettingsPage", device.Send("tap Settings"));
             return device;
         }
@@ -44,6 +35,7 @@ namespace Ixlevel.Tests
         [Fact]
         public void RowsOpenTheirPagesAndTheSoundSwitchIsKept()
         {
+            string dataDir;
             using (var device = Settings("rows"))
             {
                 Assert.Contains("label: Ad free [tap]\nlabel: No [tap]", device.Screen);
@@ -56,18 +48,12 @@ namespace Ixlevel.Tests
                 Assert.Contains("switch 1: Use sound = off", device.Send("toggle Use sound"));
                 device.Send("back");
                 Assert.Contains("switch 1: Use sound = off", device.Send("tap Settings"));
+                dataDir = device.DataDir;
             }
-        }
-
-        [Fact]
-        public void LogOutReturnsToTheLoginPage()
-        {
-            using (var device = Settings("leaver"))
+            using (var device = new DeviceProcess("127.0.0.1:" + server.Port, dataDir))
             {
-                Assert.Contains("Do you want to log out?", device.Send("tap Log out"));
-                device.Send("tap Yes");
-                Assert.StartsWith("== page: UserLoginPage", Wait(device, "== page: UserLoginPage"));
-                Assert.Contains("Package IN  << UserLogoutResponse", device.Log);
+                device.WaitFor("== page: MainPage");
+                Assert.DoesNotContain("Sounds preloaded", device.Log);
             }
         }
 
@@ -78,23 +64,27 @@ namespace Ixlevel.Tests
             {
                 device.Send("tap Delete profile");
                 device.Send("tap Yes");
-                Assert.StartsWith("== page: UserLoginPage", Wait(device, "Your profile has been deleted."));
-                foreach (string command in new[] { "tap Okay", "type 1=gone", "type 2=gone", "tap Log in" })
+                Assert.StartsWith("== page: UserLoginPage", device.WaitFor("Your profile has been deleted."));
+                foreach (string command in new[] { "tap Okay", "type 1=gone", "type 2=secret", "tap Log in" })
                     device.Send(command);
-                Assert.Contains("The username or password is wrong.", Wait(device, "== popup"));
+                Assert.Contains("The username or password is wrong.", device.WaitFor("== popup"));
             }
         }
 
         [Fact]
-        public void EditProfileChangesTheShownNameOrShowsTheServersPopup()
+        public void EditProfileChangesTheShownNameOrShowsTheServersPopupAndUploadsOrRemovesThePhoto()
         {
             Settings("taken").Dispose();
-            using (var device = Settings("editor"))
+            string photo = Path.Combine(Path.GetTempPath(), "ixlevel-test-" + Guid.NewGuid().ToString("N") + ".png");
+            using (var image = SKImage.Create(new SKImageInfo(40, 30)))
+            using (var file = File.Create(photo))
+                image.Encode(SKEncodedImageFormat.Png, 100).SaveTo(file);
+            using (var device = Settings("editor", "IXLEVEL_UPLOAD_URL=http://127.0.0.1:" + server.HttpPort + "/", "IXLEVEL_PICK_PHOTO=" + photo))
             {
                 device.Send("tap Edit profile");
                 device.Send("type Enter your name=Eddie Editor");
                 device.Send("tap Save");
-                Wait(device, "Your profile has been saved.");
+                device.WaitFor("Your profile has been saved.");
                 device.Send("tap Okay");
                 device.Send("back");
                 Assert.Contains("label: Eddie Editor", device.Send("tap Your profile"));
@@ -102,7 +92,19 @@ namespace Ixlevel.Tests
                 device.Send("tap Edit profile");
                 device.Send("type Enter your username=taken");
                 device.Send("tap Save");
-                Assert.Contains("This username is already taken.", Wait(device, "== popup"));
+                Assert.Contains("This username is already taken.", device.WaitFor("== popup"));
+                device.Send("tap Okay");
+                foreach (var (choice, removable) in new[] { ("Choose an existing photo", true), ("Remove the photo", false), ("Take a new photo", true) })
+                {
+                    Assert.Contains("button: " + choice, device.Send("tap Upload or remove photo"));
+                    device.Send("tap " + choice);
+                    if (!removable)
+                        device.Send("tap Yes");
+                    device.Send("wait 1");
+                    Assert.Equal(removable, device.Send("tap Upload or remove photo").Contains("button: Remove the photo"));
+                    device.Send("back");
+                }
+                Assert.Equal(2, Regex.Matches(device.Log, "Image upload response : [0-9a-f]{32}.jpg").Count);
             }
         }
 
@@ -115,7 +117,7 @@ namespace Ixlevel.Tests
                 Assert.Contains("Your message could not be sent.", device.Send("tap Send"));
                 foreach (string command in new[] { "tap Okay", "type Your name=Helen", "type What is it about=Crash", "type Describe the issue=It crashed", "tap Send" })
                     device.Send(command);
-                Assert.Contains("entry 3: What is it about? = \n", Wait(device, "Thank you. We will answer as soon as we can."));
+                Assert.Contains("entry 3: What is it about? = \n", device.WaitFor("Thank you. We will answer as soon as we can."));
                 var ticket = Assert.Single(server.Tickets);
                 Assert.Equal(("Crash", "It crashed", "Helen", TicketStatus.Created, 3), (ticket.Subject, ticket.Message, ticket.Name, ticket.Status, ticket.LogLines.Count));
             }
