@@ -36,8 +36,8 @@ namespace Ixlevel.Forms.Pages
 		{
 			// Each entry is "key,label;", so the sheet gets two choices keyed Camera and Picker.
 			var list = "";
-			list += "Camera,"+"MediaTakeNewPhoto".Translate()+";";
-			list += "Picker,"+"MediaChooseExistingPhoto".Translate()+";";
+			list += "Camera,"+"MediaTakeNewPhoto"+";";
+			list += "Picker,"+"MediaChooseExistingPhoto"+";";
 
 			var confirm = new PopupActionSheet("ErrorOccurred", "PageBlockedRemoveFriendError", list);
 			await PopupNavigation.Instance.PushAsync(confirm);
