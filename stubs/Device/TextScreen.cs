@@ -102,7 +102,7 @@ namespace DeviceStandIn
 			return Render();
 		}
 
-		public const string Help = "tap <text>[#n] | type <entry>=<text> | enter <entry> | toggle <switch> | context <row>=<action> | back | wait [seconds] | net off|on | push gid=<n> [rd=c] | sleep | resume | screen | quit";
+		public const string Help = "tap <text>[#n] | type <entry>=<text> | enter <entry> | toggle <switch> | context <row>=<action> | refresh | back | wait [seconds] | net off|on | push gid=<n> [rd=c] | sleep | resume | screen | quit";
 
 		/// <summary>
 		/// The shown page, then modal pages over it, then popups over both; each layer lists its visible labels, entries, buttons, switches and list rows in tree order.
@@ -167,6 +167,12 @@ namespace DeviceStandIn
 						return "no row '" + target + "' with the action '" + value + "'";
 					((IMenuItemController)action).Activate();
 					return null;
+				case "refresh":
+					var list = Lists(Layers().Last().page).FirstOrDefault(l => l.IsPullToRefreshEnabled);
+					if (list == null)
+						return "refresh: no list to pull";
+					list.BeginRefresh();
+					return null;
 				case "back":
 					var (_, _, root) = Layers().Last();
 					if (root is PopupPage popup)
@@ -192,6 +198,17 @@ namespace DeviceStandIn
 				default:
 					return "unknown command '" + verb + "': " + Help;
 			}
+		}
+
+		/// <summary>
+		/// The visible lists on the page, in tree order.
+		/// </summary>
+		static IEnumerable<ListView> Lists(Element element)
+		{
+			if (element is VisualElement visual && !visual.IsVisible)
+				return new ListView[0];
+			return (element is ListView list ? new[] { list } : new ListView[0])
+				.Concat(((IElementController)element).LogicalChildren.ToList().SelectMany(Lists));
 		}
 
 		/// <summary>
@@ -342,6 +359,8 @@ namespace DeviceStandIn
 
 			void WalkList(ListView list)
 			{
+				if (list.IsRefreshing)
+					Add(new Item { Kind = "busy", Text = "", Line = "busy..." }, null);
 				if (list.Header is View header)
 					Walk(header, null);
 				var templated = ((ITemplatedItemsView<Cell>)list).TemplatedItems;
@@ -352,6 +371,8 @@ namespace DeviceStandIn
 						var group = templated.GetGroup(g);
 						if (group.HeaderContent is TextCell groupHeader)
 							Add(new Item { Kind = "group", Text = Clean(groupHeader.Text), Line = "group: " + Clean(groupHeader.Text) }, null);
+						else if (group.HeaderContent is ViewCell headerCell && headerCell.View != null)
+							Walk(headerCell.View, null);
 						for (int i = 0; i < group.Count; i++)
 						{
 							int gi = g, ii = i;
