@@ -172,5 +172,27 @@ namespace Ixlevel.Tests
                 Assert.DoesNotContain(line, device.Send("enter 1"));
             }
         }
+
+        [Fact]
+        public void DebugGalleryShowsEachPopupKindAndOpensTheGame()
+        {
+            using (DeviceProcess.LogInNewUser(server.Port, "rival"))
+            using (var device = DeviceProcess.LogInNewUser(server.Port, "gallery"))
+            {
+                MainPageTests.NewRandomGame(device);
+                Assert.StartsWith("== page: StylesPage", device.Send("tap \\uF188"));
+                foreach (var (button, shown, answer) in new[] { ("Alert", "label: Min titel", "tap button 1"), ("Action sheet", "button: [btn1]", "tap btn1"),
+                    ("Notification", "label: Test message", "tap Test message"), ("Spinner", "label: Tester fester", "wait 6"), ("Game card", "label: Biologi til 400", "tap Harold Robbins"),
+                    ("", "label: Your answer is correct.", "tap SCORE"), ("Popup alert", "label: The friend could not be removed.", "tap Okay"),
+                    ("Popup action sheet", "button: Take a new photo", "tap Choose an existing photo"), ("Popup game card", "label: Tester til 100", "back"), ("Interstitial", "== modal: Ad", "back") })
+                {
+                    Assert.Contains(shown, button == "" ? device.Screen : device.Send("tap " + button));
+                    Assert.DoesNotContain(shown, device.Send(answer));
+                }
+                Assert.Contains("(GamePlayPage2)", device.Send("tap Game page timing"));
+                device.Send("back");
+                Assert.StartsWith("== page: MainPage", device.Send("tap \\uF00D"));
+            }
+        }
     }
 }
