@@ -135,6 +135,13 @@ namespace DeviceStandIn
 				foreach (var item in Items(page).Where(i => i.Row == null || i.Kind == "row"))
 					text.AppendLine(item.Line);
 			}
+			foreach (var alert in Xamarin.Forms.Forms.Alerts)
+			{
+				text.AppendLine("== alert: " + Clean(alert.Title));
+				text.AppendLine("label: " + Clean(alert.Message));
+				foreach (string button in new[] { alert.Accept, alert.Cancel }.Where(b => b != null))
+					text.AppendLine("button: " + Clean(button));
+			}
 			text.AppendLine("----");
 			return text.ToString();
 		});
@@ -151,6 +158,15 @@ namespace DeviceStandIn
 			switch (verb)
 			{
 				case "tap":
+					var alert = Xamarin.Forms.Forms.Alerts.LastOrDefault();
+					if (alert != null)
+					{
+						if (arg != alert.Accept && arg != alert.Cancel)
+							return "the alert '" + alert.Title + "' waits for its answer";
+						Xamarin.Forms.Forms.Alerts.Remove(alert);
+						alert.SetResult(arg == alert.Accept);
+						return null;
+					}
 					var tap = Find(arg, i => i.Tap != null);
 					if (tap == null)
 						return "nothing to tap with the text '" + arg + "'";
@@ -255,6 +271,8 @@ namespace DeviceStandIn
 			return layers;
 		}
 
+		static readonly FieldInfo PendingActions = typeof(Page).GetField("_pendingActions", BindingFlags.Instance | BindingFlags.NonPublic);
+
 		static Page Leaf(Page page)
 		{
 			while (true)
@@ -277,6 +295,14 @@ namespace DeviceStandIn
 			var now = new List<Page>();
 			for (var page = main?.Navigation.ModalStack.LastOrDefault() ?? main; page != null; page = page is IPageContainer<Page> c ? c.CurrentPage : page is FlyoutPage f ? (f.IsPresented ? f.Flyout : f.Detail) : null)
 				now.Add(page);
+			// As a renderer does: what a shown page held for the platform (DisplayAlert) goes out.
+			foreach (var pending in now.Select(p => (List<Action>)PendingActions.GetValue(p)).Where(l => l.Count > 0))
+			{
+				var actions = pending.ToArray();
+				pending.Clear();
+				foreach (var action in actions)
+					action();
+			}
 			if (now.SequenceEqual(shown))
 				return;
 			var before = shown;

@@ -13,6 +13,16 @@ namespace Xamarin.Forms
 		public static bool IsInitialized { get; private set; }
 
 		/// <summary>
+		/// The alerts pages show (Page.DisplayAlert), oldest first, until one of their buttons answers (the device's screen shows them).
+		/// </summary>
+		public static readonly System.Collections.Generic.List<AlertArguments> Alerts = new System.Collections.Generic.List<AlertArguments>();
+
+		static Forms()
+		{
+			MessagingCenter.Subscribe<Page, AlertArguments>(Alerts, "Xamarin.SendAlert", (page, alert) => Alerts.Add(alert));
+		}
+
+		/// <summary>
 		/// Called on the main thread: its SynchronizationContext becomes the one Xamarin.Forms posts to.
 		/// </summary>
 		public static void Init(Context activity, Bundle bundle)

@@ -150,10 +150,15 @@ namespace Ixlevel.Tests
                 Assert.Contains("label: Device\nlabel: Stand-in Virtual Phone", about);
                 Assert.Contains("label: AppLanguage\nlabel: Dansk", device.Send("tap da"));
                 Assert.Contains("label: AppLanguage\nlabel: English", device.Send("tap None"));
-                Assert.Contains("GoogleIsLoggedIn   : False", device.Send("tap Revoke all"));
+                string revoked = device.Send("tap Revoke all");
+                Assert.Contains("GoogleIsLoggedIn   : False", revoked);
+                Assert.Contains("== alert: Clear social logins\nlabel: All social logins have been revoked!\nbutton: Okay", revoked);
+                device.Send("tap Okay");
                 Assert.StartsWith("== page: DebuggerPage", device.Send("tap Show loglines"));
-                foreach (string command in new[] { "back", "tap Clear", "back", "back" })
-                    device.Send(command);
+                device.Send("back");
+                Assert.Contains("== alert: Clear preferences", device.Send("tap Clear"));
+                foreach (string command in new[] { "tap Okay", "back", "back" })
+                    Assert.DoesNotContain("== alert:", device.Send(command));
                 Assert.Contains("switch 1: Use sound = on", device.Send("tap Settings"));
             }
         }
