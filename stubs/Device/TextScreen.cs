@@ -318,6 +318,8 @@ namespace DeviceStandIn
 						var group = templated.GetGroup(g);
 						if (group.HeaderContent is TextCell groupHeader)
 							Add(new Item { Kind = "group", Text = Clean(groupHeader.Text), Line = "group: " + Clean(groupHeader.Text) }, null);
+						else if (group.HeaderContent is ViewCell headerCell && headerCell.View != null)
+							Walk(headerCell.View, null);
 						for (int i = 0; i < group.Count; i++)
 						{
 							int gi = g, ii = i;
@@ -359,6 +361,8 @@ namespace DeviceStandIn
 
 			foreach (var toolbarItem in page.ToolbarItems)
 				Add(new Item { Kind = "button", Text = Clean(toolbarItem.Text), Element = toolbarItem, Tap = () => ((IMenuItemController)toolbarItem).Activate(), Line = "toolbar: " + Clean(toolbarItem.Text) }, null);
+			if (NavigationPage.GetTitleView(page) is View titleView)
+				Walk(titleView, null);
 			Walk(page, null);
 			return items;
 		}
