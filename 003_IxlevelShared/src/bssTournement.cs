@@ -29,7 +29,11 @@ namespace IxlevelShared
         public List<bssTournementPlayer> TournementPlayers { get; set; } = new List<bssTournementPlayer>();
         public List<bssTournementQuestion> TournementQuestions { get; set; } = new List<bssTournementQuestion>();
 
-        public int PlayersCount { get => PlayerIds.Count; }
+        /// <summary>
+        /// Counts TournementPlayers, which the player pushes keep current (PlayerIds only the
+        /// user's own join and cancel).
+        /// </summary>
+        public int PlayersCount { get => TournementPlayers.Count; }
 
         /// <summary>
         /// The question the user has come to (see bssTournementPlayer.TournementPosition); 0 without

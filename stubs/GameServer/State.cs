@@ -1,6 +1,6 @@
 // Stand-in for the game's server: its state, kept in memory (users, sessions, friends, blocks, games, chats,
 // tournaments, tickets, devices), and its data file gamedata.json (languages, difficulties, game types,
-// categories and their questions, achievements, help text, tournaments).
+// categories and their questions, achievements, help text, tournaments and the results of ended ones).
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -53,6 +53,8 @@ namespace GameServer
 			public int PlayersMax;
 			public int LanguageId;
 			public int QuestionCount;
+			/// <summary>The results of a tournament that has ended (its players are no users here).</summary>
+			public List<bssTournementPlayer> Players = new List<bssTournementPlayer>();
 		}
 
 		GameData data;
@@ -111,6 +113,12 @@ namespace GameServer
 						CorrectAnswer = q.CorrectAnswer
 					});
 					position++;
+				}
+				foreach (var p in dt.Players)
+				{
+					p.TournementId = t.TournementId;
+					t.PlayerIds.Add(p.UserId);
+					t.TournementPlayers.Add(p);
 				}
 				t.StartPoint = t.TournementQuestions.FirstOrDefault()?.Point ?? 0;
 				t.EndPoint = t.TournementQuestions.LastOrDefault()?.Point ?? 0;

@@ -1,6 +1,7 @@
 // Stand-in for the game's server: tournaments (GetTournements, TournementJoin, TournementCancel, TournementUpdate).
-// Joining, cancelling and each answer are pushed to the other players as TournementPlayerAdd, TournementPlayerRemove
-// and TournementPlayerUpdate (bssTournementPlayerUpdate). The entry fee and refund are the client's own TokenAdd.
+// Joining and cancelling are pushed to the players, the user too (its client keeps the players list from them), as
+// TournementPlayerAdd and TournementPlayerRemove; each answer to the other players as TournementPlayerUpdate
+// (bssTournementPlayerUpdate). The entry fee and refund are the client's own TokenAdd.
 using System;
 using System.Linq;
 using IxlevelShared;
@@ -37,7 +38,7 @@ namespace GameServer
 					var player = new bssTournementPlayer { TournementId = t.TournementId, UserId = user.UserId, Name = DisplayName(user), Photo = user.Photo, Created = DateTime.Now };
 					t.PlayerIds.Add(user.UserId);
 					t.TournementPlayers.Add(player);
-					PushPlayers(t, user.UserId, "TournementPlayerAdd", player);
+					PushPlayers(t, user.UserId, "TournementPlayerAdd", player, true);
 				}
 				Send(c, "TournementJoinResponse", new bssTournementResponse { IsSuccess = true, Tournements = { TournamentFor(t, r.UserId) } });
 			});
@@ -57,7 +58,7 @@ namespace GameServer
 				var player = t.TournementPlayers.Find(p => p.UserId == r.UserId);
 				t.PlayerIds.Remove(r.UserId);
 				t.TournementPlayers.Remove(player);
-				PushPlayers(t, r.UserId, "TournementPlayerRemove", player);
+				PushPlayers(t, r.UserId, "TournementPlayerRemove", player, true);
 				Send(c, "TournementCancelResponse", new bssTournementResponse { IsSuccess = true, Tournements = { TournamentFor(t, r.UserId) } });
 			});
 
@@ -79,17 +80,19 @@ namespace GameServer
 			});
 		}
 
-		/// <summary>The tournament as the user sees it: Me is the user's own player entry.</summary>
+		/// <summary>The tournament as the user sees it: Me is the user's own player entry; once ended, the winner has the pool.</summary>
 		bssTournement TournamentFor(bssTournement t, long userId)
 		{
 			var view = JsonConvert.DeserializeObject<bssTournement>(JsonConvert.SerializeObject(t));
 			view.Me = view.TournementPlayers.Find(p => p.UserId == userId) ?? new bssTournementPlayer { TournementId = t.TournementId, UserId = userId };
+			if (t.EndDate < DateTime.Now && view.TournementPlayers.Count > 0)
+				view.GetToplist(1, false, 0)[0].WinningTokens = view.GetTotalTokens();
 			return view;
 		}
 
-		void PushPlayers(bssTournement t, long userId, string command, bssTournementPlayer player)
+		void PushPlayers(bssTournement t, long userId, string command, bssTournementPlayer player, bool toUser = false)
 		{
-			foreach (long other in t.PlayerIds.Where(id => id != userId))
+			foreach (long other in t.PlayerIds.Where(id => id != userId).Append(toUser ? userId : 0))
 				Push(other, command, new bssTournementPlayerUpdate { TournementId = t.TournementId, UserId = userId, TournementPlayer = player });
 		}
 	}

@@ -99,7 +99,7 @@ namespace Ixlevel.Forms.Converters
                     }
                     return tournement.PlayersCount.ToString();
                 }
-                if (p.Equals("TournementDetails"))
+                if (p.Equals("TournementDetails") || p.Equals("GameDetails"))
                 {
 
                     string ret = "";

@@ -33,6 +33,9 @@ namespace Ixlevel.Forms.Pages
         public ICommand CmdNotify { get; private set; }
         public ICommand CmdResult { get; private set; }
         public ICommand CmdPullToRefresh { get; private set; }
+        public ICommand CmdTournementClicked { get; private set; }
+
+        public bssTournement ClickedTournement { get; set; }
 
 
         public bool IsRefreshing {
@@ -77,10 +80,14 @@ namespace Ixlevel.Forms.Pages
                 }
                 else if (t.EntryTokens > 0 && Session.Current.User.Tokens < t.EntryTokens)
                 {
-                    await this.UIPopupAlert("TournementTokensNotEnoughTitle", 
+                    int answer = await this.UIPopupAlert("TournementTokensNotEnoughTitle", 
                                             "!" + "TournementTokensNotEnoughMessage".Translate().Replace("<tokens>", t.EntryTokens.ToString()),
                                             "Yes",
                                             "No");
+                    if (answer.Equals(0))
+                    {
+                        await parent.Navigation.PushAsync(new ShopPage());
+                    }
                 }
                 else if (t.EntryTokens > 0)
                 {
@@ -121,16 +128,16 @@ namespace Ixlevel.Forms.Pages
 
                     if (t.EntryTokens > 0 && Session.Current.User.Tokens < t.EntryTokens)
                     {
-                        await this.UIPopupAlert("Du har ikke nok tokens!",
-                                                "Det koster " + t.EntryTokens.ToString() +
+                        await this.UIPopupAlert("!Du har ikke nok tokens!",
+                                                "!Det koster " + t.EntryTokens.ToString() +
                                                 " tokens at deltage i denne turnering! Men du har ikke nok tokens til at kunne deltage! Ønsker du at købe flere tokens ?",
                                                 "Yes",
                                                 "No");
                     }
                     else if (t.EntryTokens > 0)
                     {
-                        int selected = await this.UIPopupAlert("Det koster tokens!",
-                                                            "Det koster " + t.EntryTokens.ToString() + " tokens at deltage i denne quiz! Ønsker du at fortsætte ?",
+                        int selected = await this.UIPopupAlert("!Det koster tokens!",
+                                                            "!Det koster " + t.EntryTokens.ToString() + " tokens at deltage i denne quiz! Ønsker du at fortsætte ?",
                                                             "Yes",
                                                             "No");
                         if (selected.Equals(0))
@@ -176,8 +183,27 @@ namespace Ixlevel.Forms.Pages
             );
 
             CmdResult = new Command(
+                async (ctx) =>
+                {
+                    tourPlayPage = new TourPlayPage(int.Parse(ctx.ToString()));
+                    tourPlayPage.OnCloseClicked += async () =>
+                    {
+                        await parent.Navigation.PopAsync();
+                    };
+                    await parent.Navigation.PushAsync(tourPlayPage);
+                }
+            );
+
+            // The list has no selection, so the tap brings its ItemTappedEventArgs; a player opens
+            // the tournament as CmdPlayNow does.
+            CmdTournementClicked = new Command(
                 (ctx) =>
                 {
+                    var t = (bssTournement)((ItemTappedEventArgs)ctx).Item;
+                    if (t.PlayerIds.Contains(Session.Current.User.UserId))
+                    {
+                        CmdPlayNow.Execute(t.TournementId);
+                    }
                 }
             );
 

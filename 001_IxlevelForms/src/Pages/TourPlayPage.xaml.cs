@@ -34,10 +34,11 @@ namespace Ixlevel.Forms.Pages
         public void ScrollToSelf()
         {
             var vm = (TourPlayPageVM)BindingContext;
-            // Single throws when the leaderboard has no row for the signed-in user or has more
-            // than one, so this should only run once the list holds exactly one entry for them.
-            var self = vm.Toplist.Single(p => p.UserId == Session.Current.User.UserId);
-            Toplist.ScrollTo(self, ScrollToPosition.Center, true);
+            // A user who is not on the toplist (an expired tournament's result) has no row to
+            // scroll to.
+            var self = vm.Toplist.SingleOrDefault(p => p.UserId == Session.Current.User.UserId);
+            if (self != null)
+                Toplist.ScrollTo(self, ScrollToPosition.Center, true);
         }
 
         /// <summary>
