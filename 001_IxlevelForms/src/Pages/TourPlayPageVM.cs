@@ -136,6 +136,11 @@ namespace Ixlevel.Forms.Pages
                     TournementPlayerUpdate(e.Json);
                     break;
 
+                // The join's fee can be answered after this page has come up.
+                case ("TokenAddResponse"):
+                    Session.Current.User.Tokens = JsonConvert.DeserializeObject<bssBooleanResponse>(e.Json).Value;
+                    break;
+
                 case ("PingResponse"):
                     bssStringResponse strRes = JsonConvert.DeserializeObject<bssStringResponse>(e.Json);
                     Log.Current.WriteLine(strRes.Value, false);
