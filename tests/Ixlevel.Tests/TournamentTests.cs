@@ -47,13 +47,14 @@ namespace Ixlevel.Tests
         }
 
         [Fact]
-        public void ListGroupsActiveUpcomingAndFinished()
+        public void ListGroupsActiveUpcomingAndFinishedAndCloses()
         {
             using (var phone = Tournaments("anna"))
             {
                 Assert.Matches(@"label: Active\nrow: Weekly quiz \|.*\| 0 / 100 \|.*\| Play\n", phone.Screen);
                 Assert.Matches(@"label: Upcoming\nrow: Weekend cup \|.*\| Reserve\n", phone.Screen);
                 Assert.Matches(@"label: Finished\nrow: Last month's quiz \|.*\| Result\n", phone.Screen);
+                Assert.StartsWith("== page: MainPage", phone.Send("tap Close window"));
             }
         }
 

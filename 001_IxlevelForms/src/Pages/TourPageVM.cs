@@ -283,6 +283,10 @@ namespace Ixlevel.Forms.Pages
                     TournementPlayerRemove(e.Json);
                     break;
 
+                case "TournementPlayerUpdate":
+                    TournementPlayerUpdate(e.Json);
+                    break;
+
                 case "TournementUpdate":
                     TournementUpdate(e.Json);
                     break;
