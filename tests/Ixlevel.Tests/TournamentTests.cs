@@ -47,13 +47,17 @@ namespace Ixlevel.Tests
         }
 
         [Fact]
-        public void ListGroupsActiveUpcomingAndFinishedAndCloses()
+        public void ListGroupsActiveUpcomingAndFinishedRefreshesAndCloses()
         {
             using (var phone = Tournaments("anna"))
             {
                 Assert.Matches(@"label: Active\nrow: Weekly quiz \|.*\| 0 / 100 \|.*\| Play\n", phone.Screen);
                 Assert.Matches(@"label: Upcoming\nrow: Weekend cup \|.*\| Reserve\n", phone.Screen);
                 Assert.Matches(@"label: Finished\nrow: Last month's quiz \|.*\| Result\n", phone.Screen);
+                LeaderboardTests.Call(server.Port, "TournementJoin", new bssTournementRequest(LeaderboardTests.NewUser(server.Port, "bodil"), 1));
+                phone.Send("refresh");
+                Assert.Matches(@"Weekly quiz \|.*\| 1 / 100 \|", phone.WaitFor("1 / 100"));
+                Assert.Equal(2, phone.Log.Split("OUT >> GetTournements").Length - 1);
                 Assert.StartsWith("== page: MainPage", phone.Send("tap Close window"));
             }
         }
