@@ -21,6 +21,7 @@ namespace DeviceStandIn
 	public static class TextScreen
 	{
 		static MainLoop loop;
+		static Uri signInRedirect;
 		static List<Page> shown = new List<Page>();
 		static readonly ConditionalWeakTable<ItemsView, Dictionary<object, View>> itemViews = new ConditionalWeakTable<ItemsView, Dictionary<object, View>>();
 
@@ -36,12 +37,26 @@ namespace DeviceStandIn
 			app = app ?? Assembly.Load("Ixlevel.Forms.Droid");
 			var launcher = app.GetTypes().First(t => t.GetCustomAttribute<ActivityAttribute>()?.MainLauncher == true);
 			loop = new MainLoop { AfterEach = TrackShownPage };
+			WebAuthenticator.OpenSignInPage = OpenSignIn;
 			loop.Send(_ =>
 			{
 				DeviceSettings.Apply();
 				Android.App.Application.Context.StartActivity(new Intent(Android.App.Application.Context, launcher));
 			}, null);
 			loop.WaitIdle();
+		}
+
+		/// <summary>
+		/// The sign-in page redirects to the URL the person gave (signin), which Android hands to the activity taking its scheme; with none, it is closed.
+		/// </summary>
+		static bool OpenSignIn(Uri page)
+		{
+			var redirect = signInRedirect;
+			signInRedirect = null;
+			var activity = redirect == null ? null : ActivityStack.Top.GetType().Assembly.GetTypes().FirstOrDefault(t => t.GetCustomAttributes<IntentFilterAttribute>().Any(f => f.DataScheme == redirect.Scheme));
+			if (activity != null)
+				Android.App.Application.Context.StartActivity(new Intent(Android.App.Application.Context, activity) { Data = redirect });
+			return activity != null;
 		}
 
 		/// <summary>
@@ -102,7 +117,7 @@ namespace DeviceStandIn
 			return Render();
 		}
 
-		public const string Help = "tap <text> | type <entry>=<text> | enter <entry> | toggle <switch> | context <row>=<action> | back | wait [seconds] | net off|on | push gid=<n> [rd=c] | sleep | resume | screen | quit";
+		public const string Help = "tap <text> | type <entry>=<text> | enter <entry> | toggle <switch> | context <row>=<action> | refresh | back | wait [seconds] | net off|on | push gid=<n> [rd=c] | push token | signin <redirect> | sleep | resume | screen | quit";
 
 		/// <summary>
 		/// The shown page, then modal pages over it, then popups over both; each layer lists its visible labels, entries, buttons, switches and list rows in tree order.
@@ -167,6 +182,12 @@ namespace DeviceStandIn
 						return "no row '" + target + "' with the action '" + value + "'";
 					((IMenuItemController)action).Activate();
 					return null;
+				case "refresh":
+					var list = Lists(Layers().Last().page).FirstOrDefault(l => l.IsPullToRefreshEnabled);
+					if (list == null)
+						return "refresh: no list to pull";
+					list.BeginRefresh();
+					return null;
 				case "back":
 					var (_, _, root) = Layers().Last();
 					if (root is PopupPage popup)
@@ -178,10 +199,18 @@ namespace DeviceStandIn
 						return "back: nothing to go back to";
 					return null;
 				case "push":
+					if (arg == "token")
+					{
+						Firebase.Iid.FirebaseInstanceId.Instance.RefreshToken();
+						return null;
+					}
 					var intent = new Intent(Android.App.Application.Context, ActivityStack.Top.GetType());
 					foreach (var pair in arg.Split(' ', StringSplitOptions.RemoveEmptyEntries))
 						intent.PutExtra(pair.Split('=')[0], pair.Substring(pair.IndexOf('=') + 1));
 					Android.App.Application.Context.StartActivity(intent);
+					return null;
+				case "signin":
+					signInRedirect = new Uri(arg);
 					return null;
 				case "sleep":
 					Application.Current.SendSleep();
@@ -192,6 +221,17 @@ namespace DeviceStandIn
 				default:
 					return "unknown command '" + verb + "': " + Help;
 			}
+		}
+
+		/// <summary>
+		/// The visible lists on the page, in tree order.
+		/// </summary>
+		static IEnumerable<ListView> Lists(Element element)
+		{
+			if (element is VisualElement visual && !visual.IsVisible)
+				return new ListView[0];
+			return (element is ListView list ? new[] { list } : new ListView[0])
+				.Concat(((IElementController)element).LogicalChildren.ToList().SelectMany(Lists));
 		}
 
 		/// <summary>
@@ -339,6 +379,8 @@ namespace DeviceStandIn
 
 			void WalkList(ListView list)
 			{
+				if (list.IsRefreshing)
+					Add(new Item { Kind = "busy", Text = "", Line = "busy..." }, null);
 				if (list.Header is View header)
 					Walk(header, null);
 				var templated = ((ITemplatedItemsView<Cell>)list).TemplatedItems;
