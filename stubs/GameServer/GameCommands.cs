@@ -1,6 +1,7 @@
 // Stand-in for the game's server: the game commands (GamesGetList, GameCreate, GameAnswer, GameHide, GameGiveUp).
-// Players take turns answering a question of the board; a right answer scores the question's Point, a wrong one
-// a strike; when every question is answered the one with more points wins (FlagWinnerUserId 0: a tie).
+// Players take turns answering a question of the board; a right answer takes the question and scores its Point, a
+// wrong one is a strike and leaves the question open; when every question is taken the one with more points wins
+// (FlagWinnerUserId 0: a tie).
 // A changed game is pushed to the other player as "GameUpdate" (bssGame as that player sees it).
 using System;
 using System.Linq;
@@ -89,7 +90,7 @@ namespace GameServer
 				Push(opponent.UserId, "GameUpdate", GameFor(g, opponent.UserId));
 			});
 
-			// answered out of turn, twice or after the end: the game comes back unchanged
+			// answered out of turn, a taken question or after the end: the game comes back unchanged
 			On("GameAnswer", (c, json) =>
 			{
 				var a = Read<GameAnswer>(json);
@@ -98,16 +99,19 @@ namespace GameServer
 				if (q != null && !g.isGameFinished && g.CurrentUserId == a.UserId && q.AnsweredUserId == 0)
 				{
 					bool first = g.UserId1 == a.UserId;
-					q.AnsweredUserId = a.UserId;
-					q.AnsweredCorrect = a.Answer == q.Question.CorrectAnswer;
-					q.LifelineWasUsed = a.LifelineWasUsed;
+					if (a.Answer == q.Question.CorrectAnswer)
+					{
+						q.AnsweredUserId = a.UserId;
+						q.AnsweredCorrect = true;
+						q.LifelineWasUsed = a.LifelineWasUsed;
+					}
 					if (q.AnsweredCorrect && first) g.UserPoints1 += q.Point;
 					if (q.AnsweredCorrect && !first) g.UserPoints2 += q.Point;
 					if (!q.AnsweredCorrect && first) g.StrikesUser1++;
 					if (!q.AnsweredCorrect && !first) g.StrikesUser2++;
 					g.CurrentUserId = first ? g.UserId2 : g.UserId1;
 					g.LastPlayed = DateTime.Now;
-					if (g.Categories.All(x => x.Questions.All(y => y.AnsweredUserId != 0)))
+					if (g.Categories.All(x => x.Questions.All(y => y.AnsweredCorrect)))
 						Finish(g, g.UserPoints1 > g.UserPoints2 ? g.UserId1 : g.UserPoints2 > g.UserPoints1 ? g.UserId2 : 0);
 					Push(first ? g.UserId2 : g.UserId1, "GameUpdate", GameFor(g, first ? g.UserId2 : g.UserId1));
 				}

@@ -32,8 +32,8 @@ namespace Ixlevel.Forms.Pages
 
         public double CellWidthTwo => CellWidth2;
         public Thickness CategoryCellPadding => new Thickness(0);
-        public double GameCategoryHeight => 40;
-        public double GameButtonHeight => 60;
+        public double GameCategoryHeight => (double)Application.Current.Resources["GameCategoryHeight"];
+        public double GameButtonHeight => (double)Application.Current.Resources["GameButtonHeight"];
 
         public GamePlayVM(GamePlayPage parentPage, bssGame game) : this(parentPage, game, parentPage.SetBadge)
         {
@@ -69,8 +69,13 @@ namespace Ixlevel.Forms.Pages
             });
         }
 
+        /// <summary>
+        /// Back from the chat or the shop: the main page may have taken in a newer copy of the game meanwhile.
+        /// </summary>
         public override System.Threading.Tasks.Task OnAppearing()
         {
+            Game = Session.Current.Games.Find(g => g.GameId == Game.GameId) ?? Game;
+            Propdate("Game;Score");
             setBadge(Game.ChatUnread);
             return base.OnAppearing();
         }
@@ -80,7 +85,7 @@ namespace Ixlevel.Forms.Pages
             if (Settings.Current.UseSound)
                 Sound.Current.PlaySound(question.AnsweredCorrect ? "correct_sound.mp3" : "incorrect_sound.mp3");
 
-            await PopupNavigation.Instance.PushAsync(new PopupGameCardResult(question.AnsweredCorrect, (question.AnsweredCorrect ? question.Point : 0).ToString()), true);
+            await PopupNavigation.Instance.PushAsync(new PopupGameCardResult(question.AnsweredCorrect, question.Point.ToString()), true);
 
             await Socket.Current.SendPackageAsync(new bssCommandPackage(Settings.Current.ProtocolVersion, "GameAnswer",
                 new { UserId = Session.Current.User.UserId, GameId = Game.GameId, QuestionId = question.QuestionId, Answer = answer, LifelineWasUsed = question.LifelineWasUsed }));
@@ -107,7 +112,7 @@ namespace Ixlevel.Forms.Pages
                         if (i >= 0)
                             Session.Current.Games[i] = game;
                         Game = game;
-                        Propdate("Game;Score;Title");
+                        Propdate("Game;Score");
                         setBadge(Game.ChatUnread);
                     });
                     break;

@@ -240,6 +240,16 @@ namespace Ixlevel.Forms.Templates
 
 				await PopupNavigation.Instance.RemovePageAsync(popupAlert);
 
+				// "Go to the shop" closes the card unanswered (the timer stops, the question stays
+				// open) and opens the shop.
+				if (answer==0)
+				{
+					IsAnswered=true;
+					await PopupNavigation.Instance.RemovePageAsync(this, true);
+					var shop = new Pages.ShopPage();
+					shop.OnCloseClicked += async () => await shop.Navigation.PopAsync();
+					await Application.Current.MainPage.Navigation.PushAsync(shop);
+				}
 				return;
 			}
 
