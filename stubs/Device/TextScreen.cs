@@ -73,11 +73,36 @@ namespace DeviceStandIn
 			{
 				Console.Error.WriteLine("! " + command + ": " + ex);
 			}
-			loop.WaitIdle();
+			return Settle();
+		}
+
+		/// <summary>
+		/// The screen once the app is idle; a page that polls (a popup waiting for its answer) never is, so then the screen once it stops changing.
+		/// </summary>
+		static string Settle()
+		{
+			if (loop.WaitIdle(300, 1000))
+				return Render();
+			string last = Render();
+			var stable = System.Diagnostics.Stopwatch.StartNew();
+			var total = System.Diagnostics.Stopwatch.StartNew();
+			while (total.ElapsedMilliseconds < 4000)
+			{
+				if (loop.WaitIdle(300, 250))
+					return Render();
+				string now = Render();
+				if (now != last)
+				{
+					last = now;
+					stable.Restart();
+				}
+				else if (stable.ElapsedMilliseconds >= 500)
+					return now;
+			}
 			return Render();
 		}
 
-		public const string Help = "tap <text> | type <entry>=<text> | enter <entry> | toggle <switch> | context <row>=<action> | back | wait [seconds] | net off|on | push gid=<n> [rd=c] | screen | quit";
+		public const string Help = "tap <text> | type <entry>=<text> | enter <entry> | toggle <switch> | context <row>=<action> | back | wait [seconds] | net off|on | push gid=<n> [rd=c] | sleep | resume | screen | quit";
 
 		/// <summary>
 		/// The shown page, then modal pages over it, then popups over both; each layer lists its visible labels, entries, buttons, switches and list rows in tree order.
@@ -157,6 +182,12 @@ namespace DeviceStandIn
 					foreach (var pair in arg.Split(' ', StringSplitOptions.RemoveEmptyEntries))
 						intent.PutExtra(pair.Split('=')[0], pair.Substring(pair.IndexOf('=') + 1));
 					Android.App.Application.Context.StartActivity(intent);
+					return null;
+				case "sleep":
+					Application.Current.SendSleep();
+					return null;
+				case "resume":
+					Application.Current.SendResume();
 					return null;
 				default:
 					return "unknown command '" + verb + "': " + Help;
