@@ -21,6 +21,7 @@ namespace DeviceStandIn
 	public static class TextScreen
 	{
 		static MainLoop loop;
+		static Uri signInRedirect;
 		static List<Page> shown = new List<Page>();
 		static readonly ConditionalWeakTable<ItemsView, Dictionary<object, View>> itemViews = new ConditionalWeakTable<ItemsView, Dictionary<object, View>>();
 
@@ -36,12 +37,26 @@ namespace DeviceStandIn
 			app = app ?? Assembly.Load("Ixlevel.Forms.Droid");
 			var launcher = app.GetTypes().First(t => t.GetCustomAttribute<ActivityAttribute>()?.MainLauncher == true);
 			loop = new MainLoop { AfterEach = TrackShownPage };
+			WebAuthenticator.OpenSignInPage = OpenSignIn;
 			loop.Send(_ =>
 			{
 				DeviceSettings.Apply();
 				Android.App.Application.Context.StartActivity(new Intent(Android.App.Application.Context, launcher));
 			}, null);
 			loop.WaitIdle();
+		}
+
+		/// <summary>
+		/// The sign-in page redirects to the URL the person gave (signin), which Android hands to the activity taking its scheme; with none, it is closed.
+		/// </summary>
+		static bool OpenSignIn(Uri page)
+		{
+			var redirect = signInRedirect;
+			signInRedirect = null;
+			var activity = redirect == null ? null : ActivityStack.Top.GetType().Assembly.GetTypes().FirstOrDefault(t => t.GetCustomAttributes<IntentFilterAttribute>().Any(f => f.DataScheme == redirect.Scheme));
+			if (activity != null)
+				Android.App.Application.Context.StartActivity(new Intent(Android.App.Application.Context, activity) { Data = redirect });
+			return activity != null;
 		}
 
 		/// <summary>
@@ -57,6 +72,10 @@ namespace DeviceStandIn
 				if (verb == "wait")
 				{
 					Thread.Sleep(TimeSpan.FromSeconds(arg == "" ? 1 : double.Parse(arg, System.Globalization.CultureInfo.InvariantCulture)));
+				}
+				else if (verb == "reader")
+				{
+					((Android.Views.Accessibility.AccessibilityManager)Android.App.Application.Context.GetSystemService(Android.Content.Context.AccessibilityService)).IsTouchExplorationEnabled = arg == "on";
 				}
 				else if (verb == "net")
 				{
@@ -102,7 +121,7 @@ namespace DeviceStandIn
 			return Render();
 		}
 
-		public const string Help = "tap <text> | type <entry>=<text> | enter <entry> | toggle <switch> | context <row>=<action> | refresh | back | wait [seconds] | net off|on | push gid=<n> [rd=c] | sleep | resume | screen | quit";
+		public const string Help = "tap <text>[#n] | type <entry>=<text> | enter <entry> | toggle <switch> | context <row>=<action> | refresh | back | wait [seconds] | net off|on | reader on|off | push gid=<n> [rd=c] | push token | signin <redirect> | sleep | resume | screen | quit";
 
 		/// <summary>
 		/// The shown page, then modal pages over it, then popups over both; each layer lists its visible labels, entries, buttons, switches and list rows in tree order, and the images one can tap.
@@ -115,6 +134,13 @@ namespace DeviceStandIn
 				text.AppendLine("== " + kind + ": " + (Clean(page.Title) == "" ? page.GetType().Name : Clean(page.Title) + " (" + page.GetType().Name + ")"));
 				foreach (var item in Items(page).Where(i => i.Row == null || i.Kind == "row"))
 					text.AppendLine(item.Line);
+			}
+			foreach (var alert in Xamarin.Forms.Forms.Alerts)
+			{
+				text.AppendLine("== alert: " + Clean(alert.Title));
+				text.AppendLine("label: " + Clean(alert.Message));
+				foreach (string button in new[] { alert.Accept, alert.Cancel }.Where(b => b != null))
+					text.AppendLine("button: " + Clean(button));
 			}
 			text.AppendLine("----");
 			return text.ToString();
@@ -132,6 +158,15 @@ namespace DeviceStandIn
 			switch (verb)
 			{
 				case "tap":
+					var alert = Xamarin.Forms.Forms.Alerts.LastOrDefault();
+					if (alert != null)
+					{
+						if (arg != alert.Accept && arg != alert.Cancel)
+							return "the alert '" + alert.Title + "' waits for its answer";
+						Xamarin.Forms.Forms.Alerts.Remove(alert);
+						alert.SetResult(arg == alert.Accept);
+						return null;
+					}
 					var tap = Find(arg, i => i.Tap != null);
 					if (tap == null)
 						return "nothing to tap with the text '" + arg + "'";
@@ -184,10 +219,18 @@ namespace DeviceStandIn
 						return "back: nothing to go back to";
 					return null;
 				case "push":
+					if (arg == "token")
+					{
+						Firebase.Iid.FirebaseInstanceId.Instance.RefreshToken();
+						return null;
+					}
 					var intent = new Intent(Android.App.Application.Context, ActivityStack.Top.GetType());
 					foreach (var pair in arg.Split(' ', StringSplitOptions.RemoveEmptyEntries))
 						intent.PutExtra(pair.Split('=')[0], pair.Substring(pair.IndexOf('=') + 1));
 					Android.App.Application.Context.StartActivity(intent);
+					return null;
+				case "signin":
+					signInRedirect = new Uri(arg);
 					return null;
 				case "sleep":
 					Application.Current.SendSleep();
@@ -228,6 +271,8 @@ namespace DeviceStandIn
 			return layers;
 		}
 
+		static readonly FieldInfo PendingActions = typeof(Page).GetField("_pendingActions", BindingFlags.Instance | BindingFlags.NonPublic);
+
 		static Page Leaf(Page page)
 		{
 			while (true)
@@ -250,6 +295,14 @@ namespace DeviceStandIn
 			var now = new List<Page>();
 			for (var page = main?.Navigation.ModalStack.LastOrDefault() ?? main; page != null; page = page is IPageContainer<Page> c ? c.CurrentPage : page is FlyoutPage f ? (f.IsPresented ? f.Flyout : f.Detail) : null)
 				now.Add(page);
+			// As a renderer does: what a shown page held for the platform (DisplayAlert) goes out.
+			foreach (var pending in now.Select(p => (List<Action>)PendingActions.GetValue(p)).Where(l => l.Count > 0))
+			{
+				var actions = pending.ToArray();
+				pending.Clear();
+				foreach (var action in actions)
+					action();
+			}
 			if (now.SequenceEqual(shown))
 				return;
 			var before = shown;
@@ -316,6 +369,9 @@ namespace DeviceStandIn
 					case Switch toggle:
 						int switchIndex = Next("switch");
 						Add(new Item { Kind = "switch", Text = switchIndex + " " + lastLabel, Element = toggle, Line = "switch " + switchIndex + ": " + lastLabel + " = " + (toggle.IsToggled ? "on" : "off") }, row);
+						return;
+					case WebView web:
+						Add(new Item { Kind = "web", Text = "", Line = "web: " + ((web.Source as UrlWebViewSource)?.Url ?? (web.Source as HtmlWebViewSource)?.Html) }, row);
 						return;
 					case ActivityIndicator spinner:
 						if (spinner.IsRunning)
@@ -440,15 +496,18 @@ namespace DeviceStandIn
 		}
 
 		/// <summary>
-		/// Searches the layers from the top: an exact text first, else the first text that contains it.
+		/// Searches the layers from the top: an exact text first, else the first text that contains it; "text#n" takes the n-th of them.
 		/// </summary>
 		static Item Find(string text, Func<Item, bool> filter)
 		{
+			int hash = text.LastIndexOf('#'), skip = 0;
+			if (hash > 0 && int.TryParse(text.Substring(hash + 1), out int nth))
+				(text, skip) = (text.Substring(0, hash), nth - 1);
 			foreach (var (_, page, _) in Layers().AsEnumerable().Reverse())
 			{
 				var items = Items(page).Where(filter).ToList();
-				var found = items.FirstOrDefault(i => string.Equals(i.Text, text, StringComparison.OrdinalIgnoreCase) || i.Text.StartsWith(text + " "))
-					?? items.FirstOrDefault(i => Contains(i.Text, text));
+				var found = items.Where(i => string.Equals(i.Text, text, StringComparison.OrdinalIgnoreCase) || i.Text.StartsWith(text + " ")).Skip(skip).FirstOrDefault()
+					?? items.Where(i => Contains(i.Text, text)).Skip(skip).FirstOrDefault();
 				if (found != null)
 					return found;
 			}

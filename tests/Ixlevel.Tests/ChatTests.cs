@@ -126,10 +126,8 @@ namespace Ixlevel.Tests
         {
             string photo = Path.Combine(Path.GetTempPath(), "ixlevel-chat-" + Guid.NewGuid().ToString("N") + ".bmp");
             File.WriteAllBytes(photo, Bitmap(1600, 1200));
-            var pick = ("IXLEVEL_PICK_PHOTO", photo);
-            var upload = ("IXLEVEL_UPLOAD_URL", server.HttpUrl);
             using (var bob = DeviceProcess.LogInNewUser(server.Port, "bob"))
-            using (var alice = DeviceProcess.LogInNewUser(server.Port, "alice", pick, upload))
+            using (var alice = DeviceProcess.LogInNewUser(server.Port, "alice", "IXLEVEL_PICK_PHOTO=" + photo, "IXLEVEL_UPLOAD_URL=" + server.HttpUrl))
             {
                 OpenChats(alice, bob);
                 alice.Send("tap \\uF030");
