@@ -46,7 +46,7 @@ namespace Ixlevel.Tests
                 alice.WaitFor("Remove friend");
                 alice.Send("back");
                 alice.Send("tap Close window");
-                Assert.Contains("row: bob  [context: Remove]", alice.WaitFor("row: bob"));
+                Assert.Contains("label: B\nrow: bob  [context: Remove]", alice.WaitFor("row: bob"));
 
                 alice.Send("tap bob");
                 Assert.StartsWith("== page: FriendShowPage", alice.WaitFor("Remove friend"));
