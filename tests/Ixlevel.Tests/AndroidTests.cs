@@ -100,5 +100,18 @@ namespace Ixlevel.Tests
                 Assert.StartsWith("== page: MainPage", device.WaitFor("== page: MainPage"));
             }
         }
+
+        [Fact]
+        public void WithTheScreenReaderOnAQuestionCardGivesHalfAsMuchTimeAgain()
+        {
+            using (var bob = DeviceProcess.LogInNewUser(server.Port, "bob"))
+            using (var anna = DeviceProcess.LogInNewUser(server.Port, "anna"))
+            {
+                MainPageTests.NewRandomGame(anna);
+                anna.Send("tap bob");
+                anna.Send("reader on");
+                Assert.Matches("label: 00:4[0-5]", anna.Send("tap 100"));
+            }
+        }
     }
 }

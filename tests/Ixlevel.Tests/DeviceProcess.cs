@@ -106,8 +106,9 @@ namespace Ixlevel.Tests
                 if (!process.WaitForExit(5000))
                     process.Kill();
             }
-            catch (InvalidOperationException)
+            catch (Exception ex) when (ex is InvalidOperationException || ex is System.IO.IOException)
             {
+                // The device has already stopped; what the test saw stands.
             }
             process.Dispose();
         }
