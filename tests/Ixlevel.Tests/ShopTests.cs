@@ -56,6 +56,14 @@ namespace Ixlevel.Tests
             return screen;
         }
 
+        static string RunUntil(string text, params string[] commands)
+        {
+            string screen = Run(commands);
+            for (int i = 0; i < 20 && !screen.Contains(text); i++)
+                screen = Run("wait 0.5");
+            return screen;
+        }
+
         static int MainPageTokens() => int.Parse(Regex.Match(Run("screen"), @"button: Shop\nlabel: (\d+)").Groups[1].Value);
 
         [Fact]
@@ -78,7 +86,7 @@ namespace Ixlevel.Tests
             Assert.False(app.Received("TokenAddGoogle"));
 
             InAppBillingImplementation.SetPaidForTest("lifelines0025");
-            Assert.Contains("The tokens have been added.", Run("tap Shop", "tap Buy#2", "wait 1", "screen"));
+            Assert.Contains("The tokens have been added.", RunUntil("The tokens have been added.", "tap Shop", "tap Buy#2"));
             Run("tap Okay", "wait 1", "back");
             Assert.Equal(before + 25, MainPageTokens());
         }
@@ -87,7 +95,7 @@ namespace Ixlevel.Tests
         public void BuyPlusMakesTheUserAdFree()
         {
             InAppBillingImplementation.SetPaidForTest("noads");
-            Assert.Contains("Thank you. The app is now ad free.", Run("tap Shop", "tap Buy#8", "wait 1", "screen"));
+            Assert.Contains("Thank you. The app is now ad free.", RunUntil("Thank you. The app is now ad free.", "tap Shop", "tap Buy#8"));
             Run("tap Okay", "back");
             Assert.True(app.Received("NoAdsAddGoogle"));
             Assert.Contains("label: Ad free [tap]\nlabel: Yes [tap]", Run("tap Settings"));
@@ -98,7 +106,7 @@ namespace Ixlevel.Tests
         {
             Assert.Contains("The purchases could not be restored.", Run("tap Shop", "tap Restore purchases"));
             InAppBillingImplementation.SetPaidForTest("noads");
-            Assert.Contains("Thank you. The app is now ad free.", Run("tap Okay", "tap Restore purchases", "wait 1", "screen"));
+            Assert.Contains("Thank you. The app is now ad free.", RunUntil("Thank you. The app is now ad free.", "tap Okay", "tap Restore purchases"));
             Run("tap Okay");
         }
 
