@@ -106,7 +106,7 @@ namespace Ixlevel.Tests
         {
             Assert.Contains("The purchases could not be restored.", Run("tap Shop", "tap Restore purchases"));
             InAppBillingImplementation.SetPaidForTest("noads");
-            Assert.Contains("Thank you. The app is now ad free.", RunUntil("Thank you. The app is now ad free.", "tap Okay", "tap Restore purchases"));
+            Assert.Contains("Thank you. The app is now ad free.", RunUntil("Thank you. The app is now ad free.", "tap Okay", "back", "tap Shop", "tap Restore purchases"));
             Run("tap Okay");
         }
 
