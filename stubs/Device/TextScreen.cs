@@ -55,9 +55,28 @@ namespace DeviceStandIn
 			signInRedirect = null;
 			var activity = redirect == null ? null : ActivityStack.Top.GetType().Assembly.GetTypes().FirstOrDefault(t => t.GetCustomAttributes<IntentFilterAttribute>().Any(f => f.DataScheme == redirect.Scheme));
 			if (activity != null)
-				Android.App.Application.Context.StartActivity(new Intent(Android.App.Application.Context, activity) { Data = redirect });
+				Android.App.Application.Context.StartActivity(new Intent(Android.App.Application.Context, activity) { Data = AnswerFor(page, redirect) });
 			return activity != null;
 		}
+
+		/// <summary>
+		/// Like the sign-in service, the redirect hands back the request's state and, where the request names a nonce and the given
+		/// redirect has no id_token, an unsigned id_token (header.payload. in base64url) whose claims carry that nonce.
+		/// </summary>
+		static Uri AnswerFor(Uri page, Uri redirect)
+		{
+			var request = System.Web.HttpUtility.ParseQueryString(page.Query);
+			var pairs = new List<string>();
+			if (request["state"] != null)
+				pairs.Add("state=" + Uri.EscapeDataString(request["state"]));
+			if (request["nonce"] != null && !redirect.OriginalString.Contains("id_token="))
+				pairs.Add("id_token=" + Base64Url("{\"alg\":\"none\"}") + "." + Base64Url(System.Text.Json.JsonSerializer.Serialize(new { nonce = request["nonce"] })) + ".");
+			if (pairs.Count == 0)
+				return redirect;
+			return new Uri(redirect.OriginalString + (redirect.OriginalString.Contains('#') ? "&" : "#") + string.Join("&", pairs));
+		}
+
+		static string Base64Url(string text) => Convert.ToBase64String(Encoding.UTF8.GetBytes(text)).TrimEnd('=').Replace('+', '-').Replace('/', '_');
 
 		/// <summary>
 		/// Runs one command (see Help) and returns the screen after it.

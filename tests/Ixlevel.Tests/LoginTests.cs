@@ -37,6 +37,8 @@ namespace Ixlevel.Tests
             {
                 Assert.Contains("SocialLoginResponse (IsSuccess: True", device.Log);
                 Assert.DoesNotContain("xception", device.Log);
+                device.Send("tap Settings");
+                Assert.Contains("entry 1: Enter your name = anna", device.Send("tap Edit profile"));
             }
         }
 
@@ -106,7 +108,7 @@ namespace Ixlevel.Tests
         }
 
         [Fact]
-        public void CancelledSocialSignInsReturnAndLeaveThePageUsable()
+        public void CancelledSocialSignInsReturnAndACompletedAppleSignInLogsIn()
         {
             using (var device = NewPhone())
             {
@@ -116,6 +118,11 @@ namespace Ixlevel.Tests
                     device.Send("tap Okay");
                 }
                 Assert.Contains("== modal: ProfileCreatePage", device.Send("tap Create new profile"));
+                device.Send("tap Close window");
+                device.Send("signin quizmoapp://#user_id=a7&name=Ann&email=ann%40test.dk");
+                device.Send("tap Sign in with Apple");
+                Assert.StartsWith("== page: MainPage", device.WaitFor("== page: MainPage"));
+                Assert.Contains("\"Provider\":\"Apple\",\"Username\":\"\",\"Password\":\"\",\"ProviderUserId\":\"a7\",\"Name\":\"Ann\"", device.Log);
             }
         }
 

@@ -74,7 +74,7 @@ namespace Ixlevel.Forms.Pages
                 this.UIShowSpinner(Translation.Current.GetTranslation("SpinnerType.CreateProfile"), 30);
                 await Socket.Current.SendPackageAsync(
                     new bssCommandPackage(Settings.Current.ProtocolVersion, "UserCreate",
-                                          new bssUserCreate(this.Username, Password, this.Email, Util.Current.GetDeviceModelAndOS() + " (" + Util.Current.GetAppVersionAndBuild() + ")", Settings.Current.DeviceUdid, 0, Settings.Current.AppLanguageId, "")));
+                                          new bssUserCreate(this.Username, Password, this.Email, Util.Current.GetDeviceModelAndOS() + " (" + Util.Current.GetAppVersionAndBuild() + ")", Settings.Current.DeviceUdid, 0, Settings.Current.AppLanguageId, this.Name)));
                 IsCommandBusy = false;
             });
         }
