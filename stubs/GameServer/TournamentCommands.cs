@@ -1,8 +1,9 @@
 // Stand-in for the game's server: tournaments (GetTournements, TournementJoin, TournementCancel, TournementUpdate).
-// Joining and cancelling are pushed to the players, the user too (its client keeps the players list from them), as
-// TournementPlayerAdd and TournementPlayerRemove; each answer to the other players as TournementPlayerUpdate
-// (bssTournementPlayerUpdate). The entry fee and refund are the client's own TokenAdd.
+// Joining and cancelling are pushed to every connected user, the user too (each client keeps the players of the
+// tournaments it has loaded from them), as TournementPlayerAdd and TournementPlayerRemove; each answer to the other
+// players as TournementPlayerUpdate (bssTournementPlayerUpdate). The entry fee and refund are the client's own TokenAdd.
 using System;
+using System.Collections.Generic;
 using System.Linq;
 using IxlevelShared;
 using Newtonsoft.Json;
@@ -90,9 +91,12 @@ namespace GameServer
 			return view;
 		}
 
-		void PushPlayers(bssTournement t, long userId, string command, bssTournementPlayer player, bool toUser = false)
+		/// <summary>A player's update goes to the other players; a player joining or leaving (toEveryone) to every connected user, whose loaded tournaments follow it.</summary>
+		void PushPlayers(bssTournement t, long userId, string command, bssTournementPlayer player, bool toEveryone = false)
 		{
-			foreach (long other in t.PlayerIds.Where(id => id != userId).Append(toUser ? userId : 0))
+			List<long> users;
+			lock (clients) users = toEveryone ? clients.Select(c => c.UserId).Where(id => id > 0).Distinct().ToList() : t.PlayerIds.Where(id => id != userId).ToList();
+			foreach (long other in users)
 				Push(other, command, new bssTournementPlayerUpdate { TournementId = t.TournementId, UserId = userId, TournementPlayer = player });
 		}
 	}

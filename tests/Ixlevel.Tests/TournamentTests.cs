@@ -97,6 +97,8 @@ namespace Ixlevel.Tests
                 Assert.Contains("you do not have enough", phone.Send("tap Play"));
                 phone.Send("tap Yes");
                 Assert.StartsWith("== page: ShopPage", phone.WaitFor("== page: ShopPage"));
+                phone.Send("tap Close window");
+                Assert.StartsWith("== page: TourPage", phone.WaitFor("== page: TourPage"));
             }
         }
 
@@ -123,15 +125,25 @@ namespace Ixlevel.Tests
             using (var anna = Tournaments("anna"))
             using (var bodil = Tournaments("bodil"))
             {
+                anna.Send("tap Reserve");
+                anna.Send("tap Yes");
+                Assert.Matches(@"Weekend cup \|.*\| 1 / 50 \|", bodil.WaitFor("1 / 50"));
+                anna.WaitFor("reserved");
+                anna.Send("tap Okay");
+                anna.Send("tap Cancel");
+                Assert.Matches(@"Weekend cup \|.*\| 0 / 50 \|", bodil.WaitFor("1 / 50", false));
+                anna.WaitFor("cancelled");
+                anna.Send("tap Okay");
                 anna.Send("tap Play");
                 anna.Send("tap Yes");
                 anna.WaitFor("row: 1 | . | anna | 0 | 0");
                 bodil.Send("tap Play");
                 bodil.Send("tap Yes");
                 Assert.Contains("row: 2 | . | bodil | 0 | 0", anna.WaitFor("bodil"));
-                bodil.WaitFor("== page: TourPlayPage");
-                AnswerFirst(bodil);
-                Assert.Matches(@"row: 1 \| \. \| bodil \| [1-9]\d* \| 0\nrow: 2 \| \. \| anna \| 0 \| 0", anna.WaitFor("row: 1 | . | bodil"));
+                Assert.Contains("row: 1 | . | anna | 0 | 0\nrow: 2 | . | bodil | 0 | 0", bodil.WaitFor("row: 2 | . | bodil"));
+                AnswerFirst(anna);
+                Assert.Matches(@"row: 1 \| \. \| anna \| [1-9]\d* \| 0\nrow: 2 \| \. \| bodil \| 0 \| 0", bodil.WaitFor("row: 1 | . | anna | 0 |", false));
+                Assert.DoesNotContain("xception", bodil.Log);
             }
         }
 

@@ -86,7 +86,9 @@ namespace Ixlevel.Forms.Pages
                                             "No");
                     if (answer.Equals(0))
                     {
-                        await parent.Navigation.PushAsync(new ShopPage());
+                        var page = new ShopPage();
+                        page.OnCloseClicked += async () => await parent.Navigation.PopAsync();
+                        await parent.Navigation.PushAsync(page);
                     }
                 }
                 else if (t.EntryTokens > 0)
