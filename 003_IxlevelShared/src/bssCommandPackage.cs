@@ -92,8 +92,8 @@ namespace IxlevelShared
         }
 
         /// <summary>
-        /// Serializes Obj and leaves null members out. If serialization throws, returns an empty
-        /// string.
+        /// Serializes Obj and leaves null members out. If serialization throws, it is tried once
+        /// more with unspecified date-time handling.
         /// </summary>
         public string GetJson()
         {
@@ -117,8 +117,7 @@ namespace IxlevelShared
                     NullValueHandling = NullValueHandling.Ignore
                 };
                 string test = JsonConvert.SerializeObject(this.Obj, jss);
-
-
+                return test;
             }
             return "";
         }

@@ -10,8 +10,8 @@ namespace IxlevelShared
         List<bssFriend> _userBlocked = new List<bssFriend>();
         public List<bssFriend> UserBlocked
         {
-            // A null list returns an unstored empty list, so items added to it are dropped.
-            get { return _userBlocked ?? new List<bssFriend>(); }
+            // A null list is replaced by a stored empty one, so items added to it are kept.
+            get { return _userBlocked ?? (_userBlocked = new List<bssFriend>()); }
             set { _userBlocked = value; }
         }
     }

@@ -91,9 +91,8 @@ namespace IxlevelShared
         private String _name = "";
         public String Name
         {
-            // Falls back to Username while _name is empty. If _name was set to null, Equals
-            // throws.
-            get { if (_name.Equals("")) return Username; return this._name; }
+            // Falls back to Username while _name is null or empty.
+            get { if (String.IsNullOrEmpty(_name)) return Username; return this._name; }
             set { this._name = value; }
         }
         public String Sort = "";

@@ -22,5 +22,13 @@ namespace Ixlevel.Tests
             Assert.Equal(7, ping.UserId);
             Assert.Equal("dev-1", ping.Udid);
         }
+
+        [Fact]
+        public void FriendWithoutANameShowsTheUsername()
+        {
+            var friend = JsonConvert.DeserializeObject<bssFriend>("{\"Username\":\"ann\",\"Name\":null}");
+
+            Assert.Equal("ann", friend.Name);
+        }
     }
 }

@@ -4,6 +4,7 @@ using Android.OS;
 using Android.Views;
 using Android.Views.InputMethods;
 using Ixlevel.Forms.Dependency;
+using Plugin.CurrentActivity;
 
 [assembly: Xamarin.Forms.Dependency(typeof(Ixlevel.Forms.Droid.Dependency.DroidKeyboardHelper))]
 namespace Ixlevel.Forms.Droid.Dependency
@@ -12,11 +13,10 @@ namespace Ixlevel.Forms.Droid.Dependency
     {
         public void HideKeyboard()
         {
-            var context = Android.App.Application.Context;
+            var context = CrossCurrentActivity.Current.Activity ?? Android.App.Application.Context;
             InputMethodManager inputMethodManager = context.GetSystemService(Context.InputMethodService) as InputMethodManager;
 
-            // The application context is not normally an Activity, in which case nothing is
-            // hidden.
+            // The keyboard belongs to the activity on top; without one nothing is hidden.
             if (inputMethodManager != null && context is Activity)
             {
                 var activity = context as Activity;
