@@ -91,6 +91,7 @@ namespace Ixlevel.Tests
         public void RestartLogsInByItselfButNotAfterLogout()
         {
             string dataDir = DeviceProcess.LogInNewUser(server.Port, "dora").DataDir;
+            Assert.DoesNotContain("secret", File.ReadAllText(Path.Combine(dataDir, "preferences.json")));
             using (var device = new DeviceProcess("127.0.0.1:" + server.Port, dataDir))
             {
                 Assert.StartsWith("== page: MainPage", device.WaitFor("== page: MainPage"));
@@ -105,6 +106,19 @@ namespace Ixlevel.Tests
                 Assert.StartsWith("== page: UserLoginPage", device.Screen);
                 Assert.DoesNotContain("Package OUT >> SocialLogin", device.Log);
             }
+        }
+
+        [Fact]
+        public void APasswordKeptInPreferencesByAnEarlierVersionStillLogsInAndMovesOut()
+        {
+            DeviceProcess.LogInNewUser(server.Port, "elin").Dispose();
+            string dataDir = Path.Combine(Path.GetTempPath(), "ixlevel-test-" + Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(dataDir);
+            File.WriteAllText(Path.Combine(dataDir, "preferences.json"), "{ \"Username\": \"elin\", \"Password\": \"secret\", \"Autologin\": \"True\", \"AutologinProvider\": \"Ixlevel\", " +
+                "\"ShouldShow_Once_Welcome\": \"True\", \"ShouldShow_ByVersion_AppUpdatePage_1.0\": \"True\", \"ShouldShow_Once_LoginConverted\": \"True\" }");
+            using (var device = new DeviceProcess("127.0.0.1:" + server.Port, dataDir))
+                Assert.StartsWith("== page: MainPage", device.WaitFor("== page: MainPage"));
+            Assert.DoesNotContain("secret", File.ReadAllText(Path.Combine(dataDir, "preferences.json")));
         }
 
         [Fact]

@@ -201,12 +201,18 @@ namespace Ixlevel.Forms.Helpers
         {
             get
             {
-                return Preferences.Get("Password", "");
+                // A password an earlier version kept in plain Preferences moves to SecureStorage.
+                if (Preferences.ContainsKey("Password"))
+                {
+                    Password = Preferences.Get("Password", "");
+                    Preferences.Remove("Password");
+                }
+                return SecureStorage.GetAsync("Password").Result ?? "";
             }
             set
             {
-                // Stored in plain Preferences.
-                Preferences.Set("Password", value);
+                // Kept in SecureStorage, not in plain Preferences.
+                SecureStorage.SetAsync("Password", value ?? "").Wait();
             }
         }
 
