@@ -133,10 +133,14 @@ namespace Ixlevel.Tests
                 }
                 Assert.Contains("== modal: ProfileCreatePage", device.Send("tap Create new profile"));
                 device.Send("tap Close window");
-                device.Send("signin quizmoapp://#user_id=a7&name=Ann&email=ann%40test.dk");
+                device.Send("signin quizmoapp://#user_id=a7&name=Ann&email=ann%40test.dk&access_token=at7&refresh_token=rt7");
                 device.Send("tap Sign in with Apple");
                 Assert.StartsWith("== page: MainPage", device.WaitFor("== page: MainPage"));
                 Assert.Contains("\"Provider\":\"Apple\",\"Username\":\"\",\"Password\":\"\",\"ProviderUserId\":\"a7\",\"Name\":\"Ann\"", device.Log);
+                string preferences = File.ReadAllText(Path.Combine(device.DataDir, "preferences.json"));
+                Assert.DoesNotContain("at7", preferences);
+                Assert.DoesNotContain("rt7", preferences);
+                Assert.Contains("\"AppleRefreshToken\": \"rt7\"", File.ReadAllText(Path.Combine(device.DataDir, "securestorage.json")));
             }
         }
 

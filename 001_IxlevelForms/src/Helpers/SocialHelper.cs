@@ -8,9 +8,9 @@ namespace Ixlevel.Forms.Helpers
 {
     /// <summary>
     /// Holds sign-in state for the Apple, Facebook and Google providers. Every property reads and
-    /// writes Xamarin.Essentials Preferences under a key equal to its own name, so values persist
-    /// across app restarts and are shared by every SocialHelper instance. Missing string keys read
-    /// as "" and missing flags read as false.
+    /// writes Xamarin.Essentials Preferences under a key equal to its own name (the access and
+    /// refresh tokens SecureStorage), so values persist across app restarts and are shared by
+    /// every SocialHelper instance. Missing string keys read as "" and missing flags read as false.
     /// </summary>
     public class SocialHelper
     {
@@ -98,11 +98,12 @@ namespace Ixlevel.Forms.Helpers
         {
             get
             {
-                return Preferences.Get("AppleAccessToken", "");
+                return SecureStorage.GetAsync("AppleAccessToken").Result ?? "";
             }
             set
             {
-                Preferences.Set("AppleAccessToken", value);
+                SecureStorage.SetAsync("AppleAccessToken", value ?? "").Wait();
+                Preferences.Remove("AppleAccessToken");
             }
 
         }
@@ -111,11 +112,12 @@ namespace Ixlevel.Forms.Helpers
         {
             get
             {
-                return Preferences.Get("AppleRefreshToken", "");
+                return SecureStorage.GetAsync("AppleRefreshToken").Result ?? "";
             }
             set
             {
-                Preferences.Set("AppleRefreshToken", value);
+                SecureStorage.SetAsync("AppleRefreshToken", value ?? "").Wait();
+                Preferences.Remove("AppleRefreshToken");
             }
 
         }
@@ -230,6 +232,7 @@ namespace Ixlevel.Forms.Helpers
                 AppleName = socialAccount.Name;
                 AppleEmail = socialAccount.Email;
                 AppleAccessToken = socialAccount.AccessToken;
+                AppleRefreshToken = socialAccount.RefreshToken;
                 AppleVerified = socialAccount.Verified;
 
                 return true;
@@ -242,6 +245,7 @@ namespace Ixlevel.Forms.Helpers
                 AppleName = "";
                 AppleEmail = "";
                 AppleAccessToken = "";
+                AppleRefreshToken = "";
 
                 AppleVerified = "";
 
@@ -359,11 +363,12 @@ namespace Ixlevel.Forms.Helpers
         {
             get
             {
-                return Preferences.Get("FacebookAccessToken", "");
+                return SecureStorage.GetAsync("FacebookAccessToken").Result ?? "";
             }
             set
             {
-                Preferences.Set("FacebookAccessToken", value);
+                SecureStorage.SetAsync("FacebookAccessToken", value ?? "").Wait();
+                Preferences.Remove("FacebookAccessToken");
             }
 
         }
@@ -580,11 +585,12 @@ namespace Ixlevel.Forms.Helpers
         {
             get
             {
-                return Preferences.Get("GoogleAccessToken", "");
+                return SecureStorage.GetAsync("GoogleAccessToken").Result ?? "";
             }
             set
             {
-                Preferences.Set("GoogleAccessToken", value);
+                SecureStorage.SetAsync("GoogleAccessToken", value ?? "").Wait();
+                Preferences.Remove("GoogleAccessToken");
             }
 
         }

@@ -42,16 +42,15 @@ namespace Ixlevel.Forms.SocialLogins
             // minutes.
             LastCheckedCredentials = DateTime.Now;
 
-            HttpClient client = new HttpClient();
-            // The refresh_token value is read from the "AppleAccessToken" entry. A missing or
-            // empty entry reports Revoked without any request.
-            string AppleRefreshToken = await SecureStorage.GetAsync("AppleAccessToken") ?? "";
+            using HttpClient client = new HttpClient();
+            // A missing or empty refresh token reports Revoked without any request.
+            string AppleRefreshToken = await SecureStorage.GetAsync("AppleRefreshToken") ?? "";
             if (AppleRefreshToken.Equals(""))
             {
                 return CredentialState.Revoked;
             }
             Uri AppleValidationUrl = new Uri("https://auth.login-portal.example/AppleValidate?refresh_token=" + AppleRefreshToken);
-            HttpResponseMessage va = await client.GetAsync(AppleValidationUrl);
+            using HttpResponseMessage va = await client.GetAsync(AppleValidationUrl);
 
             // Any non-success status reports Unknown, not Revoked.
             if (va.IsSuccessStatusCode)
