@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Text;
 using Xunit;
 
 namespace Ixlevel.Tests
@@ -131,6 +132,9 @@ namespace Ixlevel.Tests
                     Assert.Contains(alert, device.Send("tap " + button));
                     device.Send("tap Okay");
                 }
+                // The answer to an earlier sign-in (its id_token carries another nonce) fails this one.
+                device.Send("signin quizmoapp://#user_id=a7&name=Ann&id_token=" + Base64Url("{\"alg\":\"none\"}") + "." + Base64Url("{\"nonce\":\"earlier\"}") + ".");
+                device.Send("tap Sign in with Apple");
                 Assert.Contains("== modal: ProfileCreatePage", device.Send("tap Create new profile"));
                 device.Send("tap Close window");
                 device.Send("signin quizmoapp://#user_id=a7&name=Ann&email=ann%40test.dk&access_token=at7&refresh_token=rt7");
@@ -143,6 +147,8 @@ namespace Ixlevel.Tests
                 Assert.Contains("\"AppleRefreshToken\": \"rt7\"", File.ReadAllText(Path.Combine(device.DataDir, "securestorage.json")));
             }
         }
+
+        static string Base64Url(string text) => Convert.ToBase64String(Encoding.UTF8.GetBytes(text)).TrimEnd('=').Replace('+', '-').Replace('/', '_');
 
         [Fact]
         public void ContactSupportOpensFromTheTitleAndCloses()

@@ -104,106 +104,111 @@ namespace Ixlevel.Forms.Pages
 				if (!IsCommandBusy)
 				{
 					IsCommandBusy = true;
-					string Provider = (string)ctx;
-
-					if (Provider.Equals(""))
+					try
 					{
-						throw new Exception("You must set af provider string!");
-					}
+						string Provider = (string)ctx;
 
-					if (Provider.Equals("Ixlevel"))
+						if (Provider.Equals(""))
+						{
+							throw new Exception("You must set af provider string!");
+						}
+
+						if (Provider.Equals("Ixlevel"))
+						{
+							if (Username.Equals("") || Password.Equals(""))
+							{
+								await UIPopupAlert("PageProfileEditLoginError", "PageProfileCreateLogin3Letters", "Okay");
+							}
+							else
+							{
+								await UIShowSpinner(Translation.Current.GetTranslation("SpinnerType.LoggingIn"), 30);
+								Settings.Current.AutologinProvider = "Ixlevel";
+								bssSocialLogin s = new bssSocialLogin("Ixlevel", Username, Password, true, Settings.Current.DeviceUdid, Settings.Current.AppLanguageId, Settings.Current.LanguageCode, Settings.Current.CountryCode, Settings.Current.IsDeviceNoAds);
+								Log.Current.WriteLine($"SocialLogin (Ixlevel) user : {Username}");
+								bssCommandPackage cp = new bssCommandPackage(Settings.Current.ProtocolVersion, "SocialLogin", s);
+								await Socket.Current.SendPackageAsync(cp);
+							}
+						}
+
+						if (Provider.Equals("Apple"))
+						{
+							if (!Social.Current.AppleIsLoggedIn)
+							{
+								await Social.Current.AppleSignInAsync();
+							}
+
+							Propdate("SocialStatus");
+
+							if (Social.Current.AppleIsLoggedIn)
+							{
+								UIShowSpinner(Translation.Current.GetTranslation("SpinnerType.LoggingIn"), 30);
+								Settings.Current.AutologinProvider = "Apple";
+								bssSocialLogin s = new bssSocialLogin("Apple", Social.Current.AppleUserId, Social.Current.AppleName, Social.Current.AppleEmail, true, Settings.Current.DeviceUdid, Settings.Current.AppLanguageId, Settings.Current.LanguageCode, Settings.Current.CountryCode, Settings.Current.IsDeviceNoAds);
+								Log.Current.WriteLine($"SocialLogin (Apple) json : {JsonConvert.SerializeObject(s)}");
+								bssCommandPackage cp = new bssCommandPackage(Settings.Current.ProtocolVersion, "SocialLogin", s);
+								await Socket.Current.SendPackageAsync(cp);
+
+							}
+							else
+							{
+								await UIPopupAlert("SigninWithApple", "SigninWithIxlevelError", "Okay");
+							}
+						}
+
+						if (Provider.Equals("Facebook"))
+						{
+							if (!Social.Current.FacebookIsLoggedIn)
+							{
+								await Social.Current.FacebookSignInAsync();
+							}
+
+							Propdate("SocialStatus");
+
+							if (Social.Current.FacebookIsLoggedIn)
+							{
+								UIShowSpinner(Translation.Current.GetTranslation("SpinnerType.LoggingIn"), 30);
+								Settings.Current.AutologinProvider = "Facebook";
+								bssSocialLogin s = new bssSocialLogin("Facebook", Social.Current.FacebookUserId, Social.Current.FacebookName, Social.Current.FacebookEmail, true, Settings.Current.DeviceUdid, Settings.Current.AppLanguageId, Settings.Current.LanguageCode, Settings.Current.CountryCode, Settings.Current.IsDeviceNoAds);
+								Log.Current.WriteLine($"SocialLogin (Facebook) json : {JsonConvert.SerializeObject(s)}");
+								bssCommandPackage cp = new bssCommandPackage(Settings.Current.ProtocolVersion, "SocialLogin", s);
+								await Socket.Current.SendPackageAsync(cp);
+
+							}
+							else
+							{
+								await UIPopupAlert("SignInWithFacebook", "SignInWithFacebookError", "Okay");
+							}
+						}
+
+						if (Provider.Equals("Google"))
+						{
+							if (!Social.Current.GoogleIsLoggedIn)
+							{
+								await Social.Current.GoogleSignInAsync();
+							}
+
+							Propdate("SocialStatus");
+
+							if (Social.Current.GoogleIsLoggedIn)
+							{
+								UIShowSpinner(Translation.Current.GetTranslation("SpinnerType.LoggingIn"), 30);
+								Settings.Current.AutologinProvider = "Google";
+								bssSocialLogin s = new bssSocialLogin("Google", Social.Current.GoogleUserId, Social.Current.GoogleName, Social.Current.GoogleEmail, true, Settings.Current.DeviceUdid, Settings.Current.AppLanguageId, Settings.Current.LanguageCode, Settings.Current.CountryCode, Settings.Current.IsDeviceNoAds);
+								Log.Current.WriteLine($"SocialLogin (Google) json : {JsonConvert.SerializeObject(s)}");
+								bssCommandPackage cp = new bssCommandPackage(Settings.Current.ProtocolVersion, "SocialLogin", s);
+								await Socket.Current.SendPackageAsync(cp);
+
+							}
+							else
+							{
+								await UIPopupAlert("SigninWithGoogle", "SigninWithGoogleError", "Okay");
+							}
+						}
+					}
+					finally
 					{
-						if (Username.Equals("") || Password.Equals(""))
-						{
-							await UIPopupAlert("PageProfileEditLoginError", "PageProfileCreateLogin3Letters", "Okay");
-						}
-						else
-						{
-							await UIShowSpinner(Translation.Current.GetTranslation("SpinnerType.LoggingIn"), 30);
-							Settings.Current.AutologinProvider = "Ixlevel";
-							bssSocialLogin s = new bssSocialLogin("Ixlevel", Username, Password, true, Settings.Current.DeviceUdid, Settings.Current.AppLanguageId, Settings.Current.LanguageCode, Settings.Current.CountryCode, Settings.Current.IsDeviceNoAds);
-							Log.Current.WriteLine($"SocialLogin (Ixlevel) user : {Username}");
-							bssCommandPackage cp = new bssCommandPackage(Settings.Current.ProtocolVersion, "SocialLogin", s);
-							await Socket.Current.SendPackageAsync(cp);
-						}
+						IsCommandBusy = false;
 					}
-
-					if (Provider.Equals("Apple"))
-					{
-						if (!Social.Current.AppleIsLoggedIn)
-						{
-							await Social.Current.AppleSignInAsync();
-						}
-
-						Propdate("SocialStatus");
-
-						if (Social.Current.AppleIsLoggedIn)
-						{
-							UIShowSpinner(Translation.Current.GetTranslation("SpinnerType.LoggingIn"), 30);
-							Settings.Current.AutologinProvider = "Apple";
-							bssSocialLogin s = new bssSocialLogin("Apple", Social.Current.AppleUserId, Social.Current.AppleName, Social.Current.AppleEmail, true, Settings.Current.DeviceUdid, Settings.Current.AppLanguageId, Settings.Current.LanguageCode, Settings.Current.CountryCode, Settings.Current.IsDeviceNoAds);
-							Log.Current.WriteLine($"SocialLogin (Apple) json : {JsonConvert.SerializeObject(s)}");
-							bssCommandPackage cp = new bssCommandPackage(Settings.Current.ProtocolVersion, "SocialLogin", s);
-							await Socket.Current.SendPackageAsync(cp);
-
-						}
-						else
-						{
-							await UIPopupAlert("SigninWithApple", "SigninWithIxlevelError", "Okay");
-						}
-					}
-
-					if (Provider.Equals("Facebook"))
-					{
-						if (!Social.Current.FacebookIsLoggedIn)
-						{
-							await Social.Current.FacebookSignInAsync();
-						}
-
-						Propdate("SocialStatus");
-
-						if (Social.Current.FacebookIsLoggedIn)
-						{
-							UIShowSpinner(Translation.Current.GetTranslation("SpinnerType.LoggingIn"), 30);
-							Settings.Current.AutologinProvider = "Facebook";
-							bssSocialLogin s = new bssSocialLogin("Facebook", Social.Current.FacebookUserId, Social.Current.FacebookName, Social.Current.FacebookEmail, true, Settings.Current.DeviceUdid, Settings.Current.AppLanguageId, Settings.Current.LanguageCode, Settings.Current.CountryCode, Settings.Current.IsDeviceNoAds);
-							Log.Current.WriteLine($"SocialLogin (Facebook) json : {JsonConvert.SerializeObject(s)}");
-							bssCommandPackage cp = new bssCommandPackage(Settings.Current.ProtocolVersion, "SocialLogin", s);
-							await Socket.Current.SendPackageAsync(cp);
-
-						}
-						else
-						{
-							await UIPopupAlert("SignInWithFacebook", "SignInWithFacebookError", "Okay");
-						}
-					}
-
-					if (Provider.Equals("Google"))
-					{
-						if (!Social.Current.GoogleIsLoggedIn)
-						{
-							await Social.Current.GoogleSignInAsync();
-						}
-
-						Propdate("SocialStatus");
-
-						if (Social.Current.GoogleIsLoggedIn)
-						{
-							UIShowSpinner(Translation.Current.GetTranslation("SpinnerType.LoggingIn"), 30);
-							Settings.Current.AutologinProvider = "Google";
-							bssSocialLogin s = new bssSocialLogin("Google", Social.Current.GoogleUserId, Social.Current.GoogleName, Social.Current.GoogleEmail, true, Settings.Current.DeviceUdid, Settings.Current.AppLanguageId, Settings.Current.LanguageCode, Settings.Current.CountryCode, Settings.Current.IsDeviceNoAds);
-							Log.Current.WriteLine($"SocialLogin (Google) json : {JsonConvert.SerializeObject(s)}");
-							bssCommandPackage cp = new bssCommandPackage(Settings.Current.ProtocolVersion, "SocialLogin", s);
-							await Socket.Current.SendPackageAsync(cp);
-
-						}
-						else
-						{
-							await UIPopupAlert("SigninWithGoogle", "SigninWithGoogleError", "Okay");
-						}
-					}
-
-					IsCommandBusy = false;
 				}
 			});
 
