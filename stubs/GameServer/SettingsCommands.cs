@@ -72,6 +72,11 @@ namespace GameServer
 
 			On("SupportCreate", (c, json) =>
 			{
+				if (RefuseTickets)
+				{
+					Send(c, "SupportCreateResponse", new bssBooleanResponse { Result = false });
+					return;
+				}
 				tickets.Add(Read<bssSupport>(json));
 				Send(c, "SupportCreateResponse", new bssBooleanResponse { Result = true, Value = tickets.Count });
 			});

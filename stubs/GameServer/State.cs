@@ -75,6 +75,8 @@ namespace GameServer
 
 		/// <summary>The support tickets the clients sent, newest last.</summary>
 		public IReadOnlyList<bssSupport> Tickets => tickets;
+		/// <summary>While set, support tickets are refused (Result false) and not kept.</summary>
+		public bool RefuseTickets;
 		/// <summary>The devices the clients registered for push.</summary>
 		public IReadOnlyList<bssRegisterDevice> Devices => devices;
 

@@ -115,7 +115,15 @@ namespace Ixlevel.Tests
             {
                 device.Send("tap Contact");
                 Assert.Contains("Your message could not be sent.", device.Send("tap Send"));
-                foreach (string command in new[] { "tap Okay", "type Your name=Helen", "type What is it about=Crash", "type Describe the issue=It crashed", "tap Send" })
+                foreach (string command in new[] { "tap Okay", "type Your name=Helen", "type What is it about=Crash", "type Describe the issue=It crashed" })
+                    device.Send(command);
+                server.RefuseTickets = true;
+                device.Send("tap Send");
+                string refused = device.WaitFor("== popup: PopupAlert");
+                Assert.Contains("Your message could not be sent.", refused);
+                Assert.Contains("entry 3: What is it about? = Crash\n", refused);
+                server.RefuseTickets = false;
+                foreach (string command in new[] { "tap Okay", "tap Send" })
                     device.Send(command);
                 Assert.Contains("entry 3: What is it about? = \n", device.WaitFor("Thank you. We will answer as soon as we can."));
                 var ticket = Assert.Single(server.Tickets);

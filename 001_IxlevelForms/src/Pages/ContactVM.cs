@@ -134,7 +134,11 @@ namespace Ixlevel.Forms.Pages
                             await Socket.Current.SendPackageAsync(new bssCommandPackage(Settings.Current.ProtocolVersion, "SupportCreate", sup));
                         }
                     }
-                    catch (Exception) { }
+                    catch (Exception)
+                    {
+                        await UIHideSpinner();
+                        await UIPopupAlert("ErrorOccurred", "PageContactErrorMessage", "Okay");
+                    }
                     IsCommandBusy = false;
                 }
             });
@@ -151,10 +155,15 @@ namespace Ixlevel.Forms.Pages
             switch (e.Command)
             {
                 case "SupportCreateResponse":
-                    // The parsed response is not checked; every SupportCreateResponse clears the
-                    // form and shows the success alert.
+                    // A refused ticket keeps the form and shows the error alert; only a created one
+                    // clears the form and shows the success alert.
                     bssBooleanResponse b = JsonConvert.DeserializeObject<bssBooleanResponse>(e.Json);
                     UIHideSpinner();
+                    if (!b.Result)
+                    {
+                        UIPopupAlert("ErrorOccurred", "PageContactErrorMessage", "Okay");
+                        break;
+                    }
 
                     Subject = "";
                     Message = "";
