@@ -25,7 +25,7 @@ namespace Ixlevel.Forms.Pages
 			// assignment, not the layout. Start and Stop take the same key, so keep the two
 			// strings identical when renaming.
 			Timing.Current.Start("AboutVM2Create");
-			ctx = new AboutVM2(null);
+			ctx = new AboutVM2(this);
 			// This is assigned inside the timed span, so the figure includes applying the context
 			// to bindings InitializeComponent already created, such as the title text converter.
 			// It is also set before Build, and elements added to Content later inherit this
@@ -113,7 +113,7 @@ namespace Ixlevel.Forms.Pages
 																	Orientation=StackOrientation.Horizontal,
 																	Children = {
 																		new Label() { Text="User Id", TextColor = Color.White, HorizontalOptions = LayoutOptions.StartAndExpand},
-																		new Label() { TextColor = Color.FromHex("#888888"), HorizontalOptions = LayoutOptions.End},
+																		Bind(new Label() { TextColor = Color.FromHex("#888888"), HorizontalOptions = LayoutOptions.End}, "UserId"),
 																	}
 																},
 																new BoxView { HeightRequest = 0.5, Margin=new Thickness(10,10,0,10) },
@@ -124,7 +124,7 @@ namespace Ixlevel.Forms.Pages
 																	Orientation=StackOrientation.Horizontal,
 																	Children = {
 																		new Label() { Text="Name", TextColor = Color.White, HorizontalOptions = LayoutOptions.StartAndExpand},
-																		new Label() { TextColor = Color.FromHex("#888888"), HorizontalOptions = LayoutOptions.End},
+																		Bind(new Label() { TextColor = Color.FromHex("#888888"), HorizontalOptions = LayoutOptions.End}, "UserName"),
 																	}
 																},
 																new BoxView { HeightRequest = 0.5, Margin=new Thickness(10,10,0,10) },
@@ -135,7 +135,7 @@ namespace Ixlevel.Forms.Pages
 																	Orientation=StackOrientation.Horizontal,
 																	Children = {
 																		new Label() { Text="Provider", TextColor = Color.White, HorizontalOptions = LayoutOptions.StartAndExpand},
-																		new Label() { TextColor = Color.FromHex("#888888"), HorizontalOptions = LayoutOptions.End},
+																		Bind(new Label() { TextColor = Color.FromHex("#888888"), HorizontalOptions = LayoutOptions.End}, "UserProvider"),
 																	}
 																},																
 
@@ -146,7 +146,7 @@ namespace Ixlevel.Forms.Pages
 																	Orientation=StackOrientation.Horizontal,
 																	Children = {
 																		new Label() { Text="Provider Id", TextColor = Color.White, HorizontalOptions = LayoutOptions.StartAndExpand},
-																		new Label() { TextColor = Color.FromHex("#888888"), HorizontalOptions = LayoutOptions.End},
+																		Bind(new Label() { TextColor = Color.FromHex("#888888"), HorizontalOptions = LayoutOptions.End}, "UserProviderId"),
 																	}
 																},																
 															}
@@ -171,7 +171,7 @@ namespace Ixlevel.Forms.Pages
 																	Orientation=StackOrientation.Horizontal,
 																	Children = {
 																		new Label() { Text="Server address", TextColor = Color.White, HorizontalOptions = LayoutOptions.StartAndExpand},
-																		new Label() { TextColor = Color.FromHex("#888888"), HorizontalOptions = LayoutOptions.End},
+																		Bind(new Label() { TextColor = Color.FromHex("#888888"), HorizontalOptions = LayoutOptions.End}, "GameServer"),
 																	}
 																},
 															}
@@ -187,7 +187,7 @@ namespace Ixlevel.Forms.Pages
 																		Orientation=StackOrientation.Horizontal,
 																		Children = {
 																			new Label() { Text="Connection state", TextColor = Color.White, HorizontalOptions = LayoutOptions.StartAndExpand},
-																			new Label() { TextColor = Color.FromHex("#888888"), HorizontalOptions = LayoutOptions.End},
+																			Bind(new Label() { TextColor = Color.FromHex("#888888"), HorizontalOptions = LayoutOptions.End}, "GameServerState"),
 																		}
 																	},
 															}
@@ -222,7 +222,7 @@ namespace Ixlevel.Forms.Pages
 																Orientation=StackOrientation.Horizontal,
 																Children = {
 																	new Label() { Text="Device", TextColor = Color.White, HorizontalOptions = LayoutOptions.StartAndExpand},
-																	new Label() { TextColor = Color.FromHex("#888888"), HorizontalOptions = LayoutOptions.End},
+																	Bind(new Label() { TextColor = Color.FromHex("#888888"), HorizontalOptions = LayoutOptions.End}, "Device"),
 																}
 															},
 															new BoxView { HeightRequest = 0.5, Margin=new Thickness(10,10,0,10) },
@@ -234,7 +234,7 @@ namespace Ixlevel.Forms.Pages
 																Orientation=StackOrientation.Horizontal,
 																Children = {
 																	new Label() { Text="DevicePPI", TextColor = Color.White, HorizontalOptions = LayoutOptions.StartAndExpand},
-																	new Label() { TextColor = Color.FromHex("#888888"), HorizontalOptions = LayoutOptions.End},
+																	Bind(new Label() { TextColor = Color.FromHex("#888888"), HorizontalOptions = LayoutOptions.End}, "DeviceSize"),
 																}
 															},
 															new BoxView { HeightRequest = 0.5, Margin=new Thickness(10,10,0,10) },
@@ -258,7 +258,7 @@ namespace Ixlevel.Forms.Pages
 																Orientation=StackOrientation.Horizontal,
 																Children = {
 																	new Label() { Text="DevicePixels", TextColor = Color.White, HorizontalOptions = LayoutOptions.StartAndExpand},
-																	new Label() { TextColor = Color.FromHex("#888888"), HorizontalOptions = LayoutOptions.End},
+																	Bind(new Label() { TextColor = Color.FromHex("#888888"), HorizontalOptions = LayoutOptions.End}, "DevicePixels"),
 																}
 															},
 															new BoxView { HeightRequest = 0.5, Margin=new Thickness(10,10,0,10) },
@@ -270,7 +270,7 @@ namespace Ixlevel.Forms.Pages
 																Orientation=StackOrientation.Horizontal,
 																Children = {
 																	new Label() { Text="DeviceType", TextColor = Color.White, HorizontalOptions = LayoutOptions.StartAndExpand},
-																	new Label() { TextColor = Color.FromHex("#888888"), HorizontalOptions = LayoutOptions.End},
+																	Bind(new Label() { TextColor = Color.FromHex("#888888"), HorizontalOptions = LayoutOptions.End}, "IsSmallDevice"),
 																}
 															},
 															new BoxView { HeightRequest = 0.5, Margin=new Thickness(10,10,0,10) },
@@ -282,7 +282,7 @@ namespace Ixlevel.Forms.Pages
 																Orientation=StackOrientation.Horizontal,
 																Children = {
 																	new Label() { Text="IsDeviceNoAds", TextColor = Color.White, HorizontalOptions = LayoutOptions.StartAndExpand},
-																	new Label() { TextColor = Color.FromHex("#888888"), HorizontalOptions = LayoutOptions.End},
+																	Bind(new Label() { TextColor = Color.FromHex("#888888"), HorizontalOptions = LayoutOptions.End}, "DeviceNoAds"),
 																}
 															},
 															new BoxView { HeightRequest = 0.5, Margin=new Thickness(10,10,0,10) },
@@ -294,7 +294,7 @@ namespace Ixlevel.Forms.Pages
 																Orientation=StackOrientation.Horizontal,
 																Children = {
 																	new Label() { Text="DeviceUdid", TextColor = Color.White, HorizontalOptions = LayoutOptions.StartAndExpand},
-																	new Label() { TextColor = Color.FromHex("#888888"), HorizontalOptions = LayoutOptions.End},
+																	Bind(new Label() { TextColor = Color.FromHex("#888888"), HorizontalOptions = LayoutOptions.End}, "DeviceUdid"),
 																}
 															},
 															new BoxView { HeightRequest = 0.5, Margin=new Thickness(10,10,0,10) },
@@ -306,7 +306,7 @@ namespace Ixlevel.Forms.Pages
 																Orientation=StackOrientation.Horizontal,
 																Children = {
 																	new Label() { Text="PushToken", TextColor = Color.White, HorizontalOptions = LayoutOptions.StartAndExpand},
-																	new Label() { TextColor = Color.FromHex("#888888"), HorizontalOptions = LayoutOptions.End},
+																	Bind(new Label() { TextColor = Color.FromHex("#888888"), HorizontalOptions = LayoutOptions.End}, "PushToken"),
 																}
 															},
 															new BoxView { HeightRequest = 0.5, Margin=new Thickness(10,10,0,10) },
@@ -318,7 +318,7 @@ namespace Ixlevel.Forms.Pages
 																Orientation=StackOrientation.Horizontal,
 																Children = {
 																	new Label() { Text="AppLanguage", TextColor = Color.White, HorizontalOptions = LayoutOptions.StartAndExpand},
-																	new Label() { TextColor = Color.FromHex("#888888"), HorizontalOptions = LayoutOptions.End},
+																	Bind(new Label() { TextColor = Color.FromHex("#888888"), HorizontalOptions = LayoutOptions.End}, "Language"),
 																}
 															},
 															new BoxView { HeightRequest = 0.5, Margin=new Thickness(10,10,0,10) },
@@ -330,7 +330,7 @@ namespace Ixlevel.Forms.Pages
 																Orientation=StackOrientation.Horizontal,
 																Children = {
 																	new Label() { Text="LanguageCode", TextColor = Color.White, HorizontalOptions = LayoutOptions.StartAndExpand},
-																	new Label() { TextColor = Color.FromHex("#888888"), HorizontalOptions = LayoutOptions.End},
+																	Bind(new Label() { TextColor = Color.FromHex("#888888"), HorizontalOptions = LayoutOptions.End}, "LanguageCode"),
 																}
 															},
 															new BoxView { HeightRequest = 0.5, Margin=new Thickness(10,10,0,10) },
@@ -342,7 +342,7 @@ namespace Ixlevel.Forms.Pages
 																Orientation=StackOrientation.Horizontal,
 																Children = {
 																	new Label() { Text="CountryCode", TextColor = Color.White, HorizontalOptions = LayoutOptions.StartAndExpand},
-																	new Label() { TextColor = Color.FromHex("#888888"), HorizontalOptions = LayoutOptions.End},
+																	Bind(new Label() { TextColor = Color.FromHex("#888888"), HorizontalOptions = LayoutOptions.End}, "CountryCode"),
 																}
 															},
 															new BoxView { HeightRequest = 0.5, Margin=new Thickness(10,10,0,10) },	
@@ -354,7 +354,7 @@ namespace Ixlevel.Forms.Pages
 																Orientation=StackOrientation.Horizontal,
 																Children = {
 																	new Label() { Text="Culture", TextColor = Color.White, HorizontalOptions = LayoutOptions.StartAndExpand},
-																	new Label() { TextColor = Color.FromHex("#888888"), HorizontalOptions = LayoutOptions.End},
+																	Bind(new Label() { TextColor = Color.FromHex("#888888"), HorizontalOptions = LayoutOptions.End}, "Culture"),
 																}
 															},
 															new BoxView { HeightRequest = 0.5, Margin=new Thickness(10,10,0,10) },	
@@ -366,10 +366,10 @@ namespace Ixlevel.Forms.Pages
 																Orientation=StackOrientation.Horizontal,
 																Children = {
 																	new Label() { Text="Forced language", TextColor = Color.White, HorizontalOptions = LayoutOptions.StartAndExpand},
-																	new Button() { WidthRequest=60,Text="None", Margin=new Thickness(0,0,5,0), Padding=new Thickness(5,0,5,0)},
-																	new Button() { WidthRequest=50,Text="da", Margin=new Thickness(0,0,5,0), CommandParameter="da"},
-																	new Button() { WidthRequest=50,Text="en", Margin=new Thickness(0,0,5,0), CommandParameter="en"},
-																	new Button() { WidthRequest=50,Text="ru", Margin=new Thickness(0,0,5,0), CommandParameter="ru"},
+																	new Button() { WidthRequest=60,Text="None", Command = ctx.CmdForceLanguage, Margin=new Thickness(0,0,5,0), Padding=new Thickness(5,0,5,0)},
+																	new Button() { WidthRequest=50,Text="da", Command = ctx.CmdForceLanguage, Margin=new Thickness(0,0,5,0), CommandParameter="da"},
+																	new Button() { WidthRequest=50,Text="en", Command = ctx.CmdForceLanguage, Margin=new Thickness(0,0,5,0), CommandParameter="en"},
+																	new Button() { WidthRequest=50,Text="ru", Command = ctx.CmdForceLanguage, Margin=new Thickness(0,0,5,0), CommandParameter="ru"},
 																}
 															},
 															new BoxView { HeightRequest = 0.5, Margin=new Thickness(10,10,0,10) },														
@@ -381,7 +381,7 @@ namespace Ixlevel.Forms.Pages
 																Orientation=StackOrientation.Horizontal,
 																Children = {
 																	new Label() { Text="Clear prefs ?", TextColor = Color.White, HorizontalOptions = LayoutOptions.StartAndExpand},
-																	new Button() { WidthRequest=60,Text="Clear", 
+																	new Button() { WidthRequest=60,Text="Clear", Command = ctx.CmdClearPrefs,
 																		Margin=new Thickness(0,0,5,0), 
 																		Padding=new Thickness(5,0,5,0),
 																		},
@@ -397,9 +397,9 @@ namespace Ixlevel.Forms.Pages
 														new StackLayout
 														{
 															Children = {
-															new Label() { TextColor = Color.White },
+															Bind(new Label() { TextColor = Color.White }, "SocialStatus"),
 
-															new Button() { Text="Revoke all" }
+															new Button() { Text="Revoke all", Command = ctx.CmdRevokeAll }
 															}
 														},
 
@@ -422,7 +422,7 @@ namespace Ixlevel.Forms.Pages
 																	Orientation=StackOrientation.Horizontal,
 																	Children = {
 																		new Label() { Text="Current loglines", TextColor = Color.White, HorizontalOptions = LayoutOptions.StartAndExpand},
-																		new Label() { TextColor = Color.FromHex("#888888"), HorizontalOptions = LayoutOptions.End},
+																		Bind(new Label() { TextColor = Color.FromHex("#888888"), HorizontalOptions = LayoutOptions.End}, "DebugLogLines"),
 																	}
 																},
 																}
@@ -436,7 +436,7 @@ namespace Ixlevel.Forms.Pages
 																Orientation=StackOrientation.Horizontal,
 																Children = {
 																	new Label() { Text="Show loglines", TextColor = Color.White, HorizontalOptions = LayoutOptions.StartAndExpand},
-																	new Label() { Text="StaticResource Key=StringIconDisclosure", TextColor = Color.FromHex("#888888"), HorizontalOptions = LayoutOptions.End, },
+																	new Label() { Text=(string)Application.Current.Resources["StringIconDisclosure"], FontFamily="FontAwesome", TextColor = Color.FromHex("#888888"), HorizontalOptions = LayoutOptions.End, },
 																}
 															},
 															}
@@ -445,7 +445,7 @@ namespace Ixlevel.Forms.Pages
 													},
 
 													// version info
-													new Label(){ HorizontalOptions = LayoutOptions.Center, TextColor = Color.FromHex("#888888") } ,
+													Bind(new Label(){ HorizontalOptions = LayoutOptions.Center, TextColor = Color.FromHex("#888888") }, "GameVersion") ,
 													new Label(){ HorizontalOptions = LayoutOptions.Center, Text = "Exampleroad 1 - 0000 Sampletown", TextColor = Color.FromHex("#888888") } ,
 													new Label(){ HorizontalOptions = LayoutOptions.Center, Text = "CVR : 00000000", TextColor = Color.FromHex("#888888") } ,
 													new BoxView() { HeightRequest = 0.5, Margin=new Thickness(20) },
@@ -463,6 +463,16 @@ namespace Ixlevel.Forms.Pages
 		/// payload.
 		/// </summary>
 		public event Action<string> OnCloseClicked;
+
+		/// <summary>
+		/// Binds the label's text to the view model property at path and returns the label, so
+		/// the tree built above can bind its value labels in place.
+		/// </summary>
+		static Label Bind(Label label, string path)
+		{
+			label.SetBinding(Label.TextProperty, path);
+			return label;
+		}
 
 		void Close_Clicked(object sender, EventArgs args)
 		{
