@@ -1,4 +1,5 @@
 using System;
+using System.Linq;
 using System.Threading.Tasks;
 using JalbeZo.Helpers;
 using Xamarin.Essentials;
@@ -43,7 +44,7 @@ namespace Ixlevel.Forms.SocialLogins
 			}
 
 			tcsAccount?.TrySetResult(null);
-			return false;
+			return true;
 		}
 
 		public Task<SocialAccount> GetLoggedInAccount()
@@ -59,7 +60,16 @@ namespace Ixlevel.Forms.SocialLogins
 			this.currentNonce = Util.Current.GenerateNonce();
 
 			var loginUrl = ApiUri + "?state=" + currentState + "&nonce=" + currentNonce;
-			await Browser.OpenAsync(loginUrl, BrowserLaunchMode.SystemPreferred);
+			try
+			{
+				// Closing the browser cancels the sign-in, so the task does not wait for a callback.
+				var result = await WebAuthenticator.AuthenticateAsync(new Uri(loginUrl), new Uri(CallbackUriScheme + "://"));
+				Callback(CallbackUriScheme + "://#" + string.Join("&", result.Properties.Select(p => p.Key + "=" + Uri.EscapeDataString(p.Value))));
+			}
+			catch (TaskCanceledException)
+			{
+				return null;
+			}
 			return await tcsAccount.Task;
 		}
 	}
