@@ -404,7 +404,13 @@ namespace Ixlevel.Forms.Helpers
 				if(_client.Client != null)
 				{
 					Log.Current.WriteLine("Disconnecting the socket - lets signal both parties to end the socket!");
-					_client.Client.Shutdown(SocketShutdown.Both);
+					try
+					{
+						_client.Client.Shutdown(SocketShutdown.Both);
+					}
+					catch(SocketException)
+					{
+					}
 				}
 				_client.Close();
 				_client.Dispose();

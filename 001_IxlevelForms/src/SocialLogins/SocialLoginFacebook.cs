@@ -41,7 +41,7 @@ namespace Ixlevel.Forms.SocialLogins
             LastCheckedCredentials = DateTime.Now;
             try
             {
-                HttpClient client = new HttpClient();
+                using HttpClient client = new HttpClient();
                 string FacebookUserId = await SecureStorage.GetAsync("FacebookUserId") ?? "";
                 string FacebookRefreshToken = await SecureStorage.GetAsync("FacebookAccessToken") ?? "";
                 // A missing id or token reports Revoked without a request.

@@ -112,7 +112,7 @@ namespace Ixlevel.Forms.Styles
             Add("AvatarFull", UtilIxlevel.Current.AvatarFullPPI);
             Add("AvatarChat", UtilIxlevel.Current.AvatarChatPPI);
 
-            Add("AvatarSmallRounding", (double)(UI.Current.IsSmallDevice ? 15 : 10));
+            Add("AvatarSmallRounding", (double)(UI.Current.IsSmallDevice ? 10 : 15));
             Add("AvatarRounding", (double)(UI.Current.IsSmallDevice ? 10 : 15));
             Add("AvatarLargeRounding", (double)(UI.Current.IsSmallDevice ? 15 : 20));
             Add("AvatarFullRounding", (double)(UI.Current.IsSmallDevice ? 20 : 25));
