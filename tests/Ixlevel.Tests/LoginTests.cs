@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Text;
 using Xunit;
 
 namespace Ixlevel.Tests
@@ -91,6 +92,7 @@ namespace Ixlevel.Tests
         public void RestartLogsInByItselfButNotAfterLogout()
         {
             string dataDir = DeviceProcess.LogInNewUser(server.Port, "dora").DataDir;
+            Assert.DoesNotContain("secret", File.ReadAllText(Path.Combine(dataDir, "preferences.json")));
             using (var device = new DeviceProcess("127.0.0.1:" + server.Port, dataDir))
             {
                 Assert.StartsWith("== page: MainPage", device.WaitFor("== page: MainPage"));
@@ -108,6 +110,19 @@ namespace Ixlevel.Tests
         }
 
         [Fact]
+        public void APasswordKeptInPreferencesByAnEarlierVersionStillLogsInAndMovesOut()
+        {
+            DeviceProcess.LogInNewUser(server.Port, "elin").Dispose();
+            string dataDir = Path.Combine(Path.GetTempPath(), "ixlevel-test-" + Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(dataDir);
+            File.WriteAllText(Path.Combine(dataDir, "preferences.json"), "{ \"Username\": \"elin\", \"Password\": \"secret\", \"Autologin\": \"True\", \"AutologinProvider\": \"Ixlevel\", " +
+                "\"ShouldShow_Once_Welcome\": \"True\", \"ShouldShow_ByVersion_AppUpdatePage_1.0\": \"True\", \"ShouldShow_Once_LoginConverted\": \"True\" }");
+            using (var device = new DeviceProcess("127.0.0.1:" + server.Port, dataDir))
+                Assert.StartsWith("== page: MainPage", device.WaitFor("== page: MainPage"));
+            Assert.DoesNotContain("secret", File.ReadAllText(Path.Combine(dataDir, "preferences.json")));
+        }
+
+        [Fact]
         public void CancelledSocialSignInsReturnAndACompletedAppleSignInLogsIn()
         {
             using (var device = NewPhone())
@@ -117,14 +132,23 @@ namespace Ixlevel.Tests
                     Assert.Contains(alert, device.Send("tap " + button));
                     device.Send("tap Okay");
                 }
+                // The answer to an earlier sign-in (its id_token carries another nonce) fails this one.
+                device.Send("signin quizmoapp://#user_id=a7&name=Ann&id_token=" + Base64Url("{\"alg\":\"none\"}") + "." + Base64Url("{\"nonce\":\"earlier\"}") + ".");
+                device.Send("tap Sign in with Apple");
                 Assert.Contains("== modal: ProfileCreatePage", device.Send("tap Create new profile"));
                 device.Send("tap Close window");
-                device.Send("signin quizmoapp://#user_id=a7&name=Ann&email=ann%40test.dk");
+                device.Send("signin quizmoapp://#user_id=a7&name=Ann&email=ann%40test.dk&access_token=at7&refresh_token=rt7");
                 device.Send("tap Sign in with Apple");
                 Assert.StartsWith("== page: MainPage", device.WaitFor("== page: MainPage"));
                 Assert.Contains("\"Provider\":\"Apple\",\"Username\":\"\",\"Password\":\"\",\"ProviderUserId\":\"a7\",\"Name\":\"Ann\"", device.Log);
+                string preferences = File.ReadAllText(Path.Combine(device.DataDir, "preferences.json"));
+                Assert.DoesNotContain("at7", preferences);
+                Assert.DoesNotContain("rt7", preferences);
+                Assert.Contains("\"AppleRefreshToken\": \"rt7\"", File.ReadAllText(Path.Combine(device.DataDir, "securestorage.json")));
             }
         }
+
+        static string Base64Url(string text) => Convert.ToBase64String(Encoding.UTF8.GetBytes(text)).TrimEnd('=').Replace('+', '-').Replace('/', '_');
 
         [Fact]
         public void ContactSupportOpensFromTheTitleAndCloses()
