@@ -145,6 +145,21 @@ namespace Ixlevel.Tests
             }
         }
 
+        [Fact]
+        public void APickedFileThatIsNoPhotoShowsTheUploadError()
+        {
+            string file = Path.Combine(Path.GetTempPath(), "ixlevel-chat-" + Guid.NewGuid().ToString("N") + ".jpg");
+            File.WriteAllText(file, "not a photo");
+            using (var bob = DeviceProcess.LogInNewUser(server.Port, "bob"))
+            using (var alice = DeviceProcess.LogInNewUser(server.Port, "alice", "IXLEVEL_PICK_PHOTO=" + file, "IXLEVEL_UPLOAD_URL=" + server.HttpUrl))
+            {
+                OpenChats(alice, bob);
+                alice.Send("tap \\uF030");
+                alice.Send("tap Choose an existing photo");
+                Assert.Contains("== popup: PopupAlert\nlabel: Upload failed\nlabel: The photo could not be uploaded.", alice.WaitFor("PopupSpinner", false));
+            }
+        }
+
         /// <summary>
         /// A plain 24-bit BMP of the given size.
         /// </summary>

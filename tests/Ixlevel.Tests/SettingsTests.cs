@@ -109,6 +109,20 @@ namespace Ixlevel.Tests
         }
 
         [Fact]
+        public void APickedFileThatIsNoPhotoShowsTheUploadError()
+        {
+            string file = Path.Combine(Path.GetTempPath(), "ixlevel-test-" + Guid.NewGuid().ToString("N") + ".jpg");
+            File.WriteAllText(file, "not a photo");
+            using (var device = Settings("painter", "IXLEVEL_UPLOAD_URL=http://127.0.0.1:" + server.HttpPort + "/", "IXLEVEL_PICK_PHOTO=" + file))
+            {
+                device.Send("tap Edit profile");
+                device.Send("tap Upload or remove photo");
+                device.Send("tap Choose an existing photo");
+                Assert.Contains("== popup: PopupAlert\nlabel: Upload failed\nlabel: The photo could not be uploaded.", device.WaitFor("PopupSpinner", false));
+            }
+        }
+
+        [Fact]
         public void SupportTicketIsCheckedSentAndStored()
         {
             using (var device = Settings("helpme"))

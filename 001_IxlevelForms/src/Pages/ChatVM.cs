@@ -202,39 +202,39 @@ namespace Ixlevel.Forms.Pages
 
                 await UIShowSpinner(Translation.Current.GetTranslation("SpinnerType.Uploading"), 30);
 
-                // Source file on device
-                var photoOnDevice = Path.Combine(FileSystem.CacheDirectory, fr.FileName);
-
-                // Copies the picked or captured photo into the cache directory so that
-                // FFImageLoading can load it from a file path.
-                using (var stream = await fr.OpenReadAsync())
-                using (var newStream = File.OpenWrite(photoOnDevice))
-                    await stream.CopyToAsync(newStream);
-
-                Log.Current.WriteLine("> image size BEFORE compression : " + new FileInfo(photoOnDevice).Length);
-
-                // Downsamples the image to a width of 1024 and re-encodes it as JPEG at quality 80
-                // before upload. The result is written beside the copy with a "resized_" prefix.
-                var newImg = FFImageLoading.ImageService.Instance.LoadFile(photoOnDevice).DownSample(width: 1024);
-                
-                
-                var newStreamImageResized = await newImg.AsJPGStreamAsync(quality: 80);
-
-                var newFileResized = Path.Combine(FileSystem.CacheDirectory, "resized_" + fr.FileName);
-                
-                using (var newStream = File.OpenWrite(newFileResized))
-                    await newStreamImageResized.CopyToAsync(newStream);
-
-                photoOnDevice = newFileResized;
-
-                Log.Current.WriteLine("photoOnDevice : " + photoOnDevice);
-
-                Log.Current.WriteLine("> image size AFTER compression : " + new FileInfo(photoOnDevice).Length);
-
                 string uploadResult = "";
 
                 try
                 {
+                    // Source file on device
+                    var photoOnDevice = Path.Combine(FileSystem.CacheDirectory, fr.FileName);
+
+                    // Copies the picked or captured photo into the cache directory so that
+                    // FFImageLoading can load it from a file path.
+                    using (var stream = await fr.OpenReadAsync())
+                    using (var newStream = File.OpenWrite(photoOnDevice))
+                        await stream.CopyToAsync(newStream);
+
+                    Log.Current.WriteLine("> image size BEFORE compression : " + new FileInfo(photoOnDevice).Length);
+
+                    // Downsamples the image to a width of 1024 and re-encodes it as JPEG at quality 80
+                    // before upload. The result is written beside the copy with a "resized_" prefix.
+                    var newImg = FFImageLoading.ImageService.Instance.LoadFile(photoOnDevice).DownSample(width: 1024);
+                
+                
+                    var newStreamImageResized = await newImg.AsJPGStreamAsync(quality: 80);
+
+                    var newFileResized = Path.Combine(FileSystem.CacheDirectory, "resized_" + fr.FileName);
+                
+                    using (var newStream = File.OpenWrite(newFileResized))
+                        await newStreamImageResized.CopyToAsync(newStream);
+
+                    photoOnDevice = newFileResized;
+
+                    Log.Current.WriteLine("photoOnDevice : " + photoOnDevice);
+
+                    Log.Current.WriteLine("> image size AFTER compression : " + new FileInfo(photoOnDevice).Length);
+
                     Log.Current.WriteLine("Getting ready to upload image ...");
                     WebClient client = new WebClient();
 
@@ -266,8 +266,10 @@ namespace Ixlevel.Forms.Pages
                     Log.Current.WriteLine("Upload exception - setting HideSpinnerUI()");
                     Log.Current.Exception(ex);
 
-                    // On an exception the spinner is hidden and nothing is added to the chat.
+                    // On an exception the spinner is hidden, the upload error is shown and nothing
+                    // is added to the chat.
                     UIHideSpinner();
+                    await UIPopupAlert("UploadError", "UploadErrorMessage", "Okay");
                 }
 
             }

@@ -143,51 +143,51 @@ namespace Ixlevel.Forms.Pages
 
             UIShowSpinner(Translation.Current.GetTranslation("SpinnerType.Uploading"), 30);
 
-            string photoOnDevice = fr.FullPath;
-
-            Log.Current.WriteLine("photoOnDevice : " + photoOnDevice);
-
-            if (fr.FullPath.Equals(fr.FileName))
-            {
-                Log.Current.WriteLine("This is a CAPTURED image - lets save it locally before upload ...");
-
-                string newFile = System.IO.Path.Combine(FileSystem.CacheDirectory, fr.FileName);
-                using (var stream = await fr.OpenReadAsync())
-                using (var newStream = System.IO.File.OpenWrite(newFile))
-                {
-                    await stream.CopyToAsync(newStream);
-                }
-                photoOnDevice = newFile;
-                Log.Current.WriteLine("Saved filename (new) : " + photoOnDevice);
-            }
-            else
-            {
-                Log.Current.WriteLine("This is a PICKED image!");
-            }
-
-            System.IO.FileInfo fi = new System.IO.FileInfo(photoOnDevice);
-            Log.Current.WriteLine("> image size BEFORE compression : " + fi.Length.ToString());
-
-            /// Resize file to fit app quality requirements
-            System.IO.Stream resizedStream = await ImageService.Instance.LoadFile(photoOnDevice)
-                                   .DownSample(width: 1024)
-                                   .AsJPGStreamAsync(quality: 80);
-
-            string newFileResized = System.IO.Path.Combine(FileSystem.CacheDirectory, "resized_" + fr.FileName);
-            using (var newStream = System.IO.File.OpenWrite(newFileResized))
-            {
-                await resizedStream.CopyToAsync(newStream);
-            }
-            photoOnDevice = newFileResized;
-
-            Log.Current.WriteLine("photoOnDevice : " + photoOnDevice);
-            fi = new System.IO.FileInfo(photoOnDevice);
-            Log.Current.WriteLine("> image size AFTER compression : " + fi.Length.ToString());
-
-
             string response = "";
             try
             {
+                string photoOnDevice = fr.FullPath;
+
+                Log.Current.WriteLine("photoOnDevice : " + photoOnDevice);
+
+                if (fr.FullPath.Equals(fr.FileName))
+                {
+                    Log.Current.WriteLine("This is a CAPTURED image - lets save it locally before upload ...");
+
+                    string newFile = System.IO.Path.Combine(FileSystem.CacheDirectory, fr.FileName);
+                    using (var stream = await fr.OpenReadAsync())
+                    using (var newStream = System.IO.File.OpenWrite(newFile))
+                    {
+                        await stream.CopyToAsync(newStream);
+                    }
+                    photoOnDevice = newFile;
+                    Log.Current.WriteLine("Saved filename (new) : " + photoOnDevice);
+                }
+                else
+                {
+                    Log.Current.WriteLine("This is a PICKED image!");
+                }
+
+                System.IO.FileInfo fi = new System.IO.FileInfo(photoOnDevice);
+                Log.Current.WriteLine("> image size BEFORE compression : " + fi.Length.ToString());
+
+                /// Resize file to fit app quality requirements
+                System.IO.Stream resizedStream = await ImageService.Instance.LoadFile(photoOnDevice)
+                                       .DownSample(width: 1024)
+                                       .AsJPGStreamAsync(quality: 80);
+
+                string newFileResized = System.IO.Path.Combine(FileSystem.CacheDirectory, "resized_" + fr.FileName);
+                using (var newStream = System.IO.File.OpenWrite(newFileResized))
+                {
+                    await resizedStream.CopyToAsync(newStream);
+                }
+                photoOnDevice = newFileResized;
+
+                Log.Current.WriteLine("photoOnDevice : " + photoOnDevice);
+                fi = new System.IO.FileInfo(photoOnDevice);
+                Log.Current.WriteLine("> image size AFTER compression : " + fi.Length.ToString());
+
+
                 Log.Current.WriteLine("Getting ready to upload image ...");
 
                 WebClient webClient = new WebClient();
@@ -218,6 +218,8 @@ namespace Ixlevel.Forms.Pages
                 Log.Current.WriteLine("Upload exception - setting HideSpinnerUI()");
                 Log.Current.Exception(ex);
                 UIHideSpinner();
+                await UIPopupAlert("UploadError", "UploadErrorMessage",
+                                     "Okay");
             }
         }
 
