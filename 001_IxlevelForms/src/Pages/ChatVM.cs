@@ -212,7 +212,7 @@ namespace Ixlevel.Forms.Pages
                     // Copies the picked or captured photo into the cache directory so that
                     // FFImageLoading can load it from a file path.
                     using (var stream = await fr.OpenReadAsync())
-                    using (var newStream = File.OpenWrite(photoOnDevice))
+                    using (var newStream = File.Create(photoOnDevice))
                         await stream.CopyToAsync(newStream);
 
                     Log.Current.WriteLine("> image size BEFORE compression : " + new FileInfo(photoOnDevice).Length);
@@ -222,11 +222,11 @@ namespace Ixlevel.Forms.Pages
                     var newImg = FFImageLoading.ImageService.Instance.LoadFile(photoOnDevice).DownSample(width: 1024);
                 
                 
-                    var newStreamImageResized = await newImg.AsJPGStreamAsync(quality: 80);
+                    using var newStreamImageResized = await newImg.AsJPGStreamAsync(quality: 80);
 
                     var newFileResized = Path.Combine(FileSystem.CacheDirectory, "resized_" + fr.FileName);
                 
-                    using (var newStream = File.OpenWrite(newFileResized))
+                    using (var newStream = File.Create(newFileResized))
                         await newStreamImageResized.CopyToAsync(newStream);
 
                     photoOnDevice = newFileResized;
@@ -236,7 +236,7 @@ namespace Ixlevel.Forms.Pages
                     Log.Current.WriteLine("> image size AFTER compression : " + new FileInfo(photoOnDevice).Length);
 
                     Log.Current.WriteLine("Getting ready to upload image ...");
-                    WebClient client = new WebClient();
+                    using WebClient client = new WebClient();
 
                     var results =
                         await client.UploadFileTaskAsync(Socket.Current.UploadChatUrl + "?GameId=" + Game.GameId.ToString(), photoOnDevice);

@@ -156,7 +156,7 @@ namespace Ixlevel.Forms.Pages
 
                     string newFile = System.IO.Path.Combine(FileSystem.CacheDirectory, fr.FileName);
                     using (var stream = await fr.OpenReadAsync())
-                    using (var newStream = System.IO.File.OpenWrite(newFile))
+                    using (var newStream = System.IO.File.Create(newFile))
                     {
                         await stream.CopyToAsync(newStream);
                     }
@@ -172,12 +172,12 @@ namespace Ixlevel.Forms.Pages
                 Log.Current.WriteLine("> image size BEFORE compression : " + fi.Length.ToString());
 
                 /// Resize file to fit app quality requirements
-                System.IO.Stream resizedStream = await ImageService.Instance.LoadFile(photoOnDevice)
+                using System.IO.Stream resizedStream = await ImageService.Instance.LoadFile(photoOnDevice)
                                        .DownSample(width: 1024)
                                        .AsJPGStreamAsync(quality: 80);
 
                 string newFileResized = System.IO.Path.Combine(FileSystem.CacheDirectory, "resized_" + fr.FileName);
-                using (var newStream = System.IO.File.OpenWrite(newFileResized))
+                using (var newStream = System.IO.File.Create(newFileResized))
                 {
                     await resizedStream.CopyToAsync(newStream);
                 }
@@ -190,7 +190,7 @@ namespace Ixlevel.Forms.Pages
 
                 Log.Current.WriteLine("Getting ready to upload image ...");
 
-                WebClient webClient = new WebClient();
+                using WebClient webClient = new WebClient();
                 /// cannot use https as long as it uses selfsigned certificates!
                 Byte[] r = await webClient.UploadFileTaskAsync(new Uri(Socket.Current.UploadPhotoUrl), photoOnDevice);
                 response = System.Text.Encoding.UTF8.GetString(r);
