@@ -84,8 +84,8 @@ namespace Ixlevel.Forms.Pages
 					IsRefreshing = true;
 
 					var cp = new bssCommandPackage(Settings.Current.ProtocolVersion, "FriendsGetList", new bssUserRequest(Session.Current.User.UserId));
-					// The request is sent off the UI thread; IsRefreshing is never reset here, so
-					// the refresh indicator stays on until something else clears it.
+					// The request is sent off the UI thread; IsRefreshing is reset when the list
+					// arrives in FriendsGetListResponse.
 					await Task.Run(async () =>
 					{
 						try
@@ -223,6 +223,7 @@ namespace Ixlevel.Forms.Pages
 				// semicolon-separated list.
 				PropUpdate("Friends;HasFriends");
 				UIHideSpinner();
+				IsRefreshing = false;
 
 				UpdateFriendGroupsAndListView();
 			}

@@ -91,7 +91,7 @@ namespace Ixlevel.Forms.Pages
 			{
 				Log.Current.WriteLine("CmdPullToRefresh();");
 				IsRefreshing = true;
-				var command = new bssCommandPackage(Settings.Current.ProtocolVersion, "FriendsGetList", new bssUserRequest(Session.Current.User.UserId));
+				var command = new bssCommandPackage(Settings.Current.ProtocolVersion, new[] { "LeaderboardFriends", "LeaderboardWeek", "LeaderboardGlobal" }[SelectedList], new bssUserRequest(Session.Current.User.UserId));
 				await Task.Run(async () =>
 				{
 					try
@@ -292,9 +292,10 @@ namespace Ixlevel.Forms.Pages
 				}
 
 				leaderboards[list] = leaderboard;
-				// The spinner is hidden only on success. If parsing fails, the exception is logged
-				// and the spinner stays until its timeout.
+				// The spinner and the refresh indicator are cleared only on success. If parsing
+				// fails, the exception is logged and the spinner stays until its timeout.
 				UIHideSpinner();
+				IsRefreshing = false;
                 Propdate("Entries");
 			}
 			catch (Exception ex)
