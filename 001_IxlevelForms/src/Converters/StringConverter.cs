@@ -22,7 +22,7 @@ namespace Ixlevel.Forms.Converters
                     return "";
                 }
                 string p = "";
-                if (p!=null) {
+                if (parameter!=null) {
                     p  = (string)parameter;
                 }
                 
