@@ -3,6 +3,7 @@ using FFImageLoading.Forms;
 using Ixlevel.Forms.Classes.Cache;
 using Ixlevel.Forms.Extensions;
 using Ixlevel.Forms.Helpers;
+using JalbeZo.Helpers;
 using Xamarin.Forms;
 using Xamarin.Forms.Shapes;
 
@@ -273,11 +274,16 @@ namespace Ixlevel.Forms.Pages
                     {
                         frmBadge.IsVisible = false;
                     }
-
-                    base.OnBindingContextChanged();
                 }
             }
-            catch (Exception) { }
+            catch (Exception ex)
+            {
+                Log.Current.Exception(ex);
+            }
+            finally
+            {
+                base.OnBindingContextChanged();
+            }
         }
 
         void Command_CanExecuteChanged(object sender, EventArgs e)

@@ -4,6 +4,7 @@ using IxlevelShared;
 using Ixlevel.Forms.Helpers;
 using FFImageLoading.Forms;
 using Ixlevel.Forms.Classes.Cache;
+using JalbeZo.Helpers;
 
 namespace Ixlevel.Forms.Pages
 {
@@ -196,21 +197,23 @@ namespace Ixlevel.Forms.Pages
                 if (s == null)
                     return;
 
-                imgAvatar.Source = ImageSource.FromUri(new Uri(UtilIxlevel.Current.GetPhotoUrl(s.Photo, "Profile")));
-
                 imgMedal.IsVisible = s.IsUserPlus;
                 lblRank.Text = s.PositionUI;
                 lblOpponent.Text = s.Username;
                 lblPlayed.Text = s.PlayedUI;
                 lblScore.Text = s.StaminaUI;
 
-                // This base call is reached only when the binding succeeds; any exception in the
-                // binding is swallowed and leaves the row partly filled.
-                base.OnBindingContextChanged();
+                // The avatar comes last, so a photo address that is no valid URI leaves the row's
+                // texts filled in.
+                imgAvatar.Source = ImageSource.FromUri(new Uri(UtilIxlevel.Current.GetPhotoUrl(s.Photo, "Profile")));
             }
-            catch (Exception)
+            catch (Exception ex)
             {
-
+                Log.Current.Exception(ex);
+            }
+            finally
+            {
+                base.OnBindingContextChanged();
             }
         }
     }
