@@ -99,6 +99,7 @@ namespace Ixlevel.Tests
                 device.Send("tap Okay, continue");
                 Assert.StartsWith("== page: MainPage", device.WaitFor("== page: MainPage"));
             }
+            Assert.DoesNotContain("secret", File.ReadAllText(Path.Combine(dataDir, "preferences.json")));
         }
 
         [Fact]

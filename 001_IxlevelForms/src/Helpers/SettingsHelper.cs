@@ -201,18 +201,17 @@ namespace Ixlevel.Forms.Helpers
         {
             get
             {
-                // A password an earlier version kept in plain Preferences moves to SecureStorage.
-                if (Preferences.ContainsKey("Password"))
-                {
-                    Password = Preferences.Get("Password", "");
-                    Preferences.Remove("Password");
-                }
-                return SecureStorage.GetAsync("Password").Result ?? "";
+                // A password an earlier version kept in plain Preferences is read from there
+                // until it is stored anew.
+                return SecureStorage.GetAsync("Password").Result ?? Preferences.Get("Password", "");
             }
             set
             {
-                // Kept in SecureStorage, not in plain Preferences.
+                // Kept in SecureStorage. A plain copy from an earlier version is removed once the
+                // old-settings conversion (OnboardingHelper, "LoginConverted") has read it.
                 SecureStorage.SetAsync("Password", value ?? "").Wait();
+                if (Onboarding.Current.ShouldShowOnce("LoginConverted", true))
+                    Preferences.Remove("Password");
             }
         }
 
