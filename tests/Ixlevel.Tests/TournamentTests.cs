@@ -119,6 +119,41 @@ namespace Ixlevel.Tests
             }
         }
 
+        /// <summary>
+        /// Fills a tournament (1: Weekly quiz, 2: Weekend cup) with other players.
+        /// </summary>
+        void Fill(int tournementId, int players)
+        {
+            for (int i = 0; i < players; i++)
+                LeaderboardTests.Call(server.Port, "TournementJoin", new bssTournementRequest(LeaderboardTests.NewUser(server.Port, "player" + tournementId + "x" + i), tournementId));
+        }
+
+        [Fact]
+        public void AFullUpcomingTournamentOffersNoReserve()
+        {
+            Fill(2, 50);
+            using (var phone = Tournaments("anna"))
+                Assert.Matches(@"Weekend cup \|.*\| 50 / 50 \|.*\| 100-600, 6 questions\n", phone.Screen);
+        }
+
+        [Fact]
+        public void AReserveAfterARefusedPlayStaysOnTheList()
+        {
+            Fill(1, 100);
+            using (var phone = Tournaments("anna"))
+            {
+                phone.Send("tap Play");
+                phone.Send("tap Yes");
+                phone.WaitFor("The tournament is full");
+                phone.Send("tap Okay");
+                phone.Send("tap Reserve");
+                phone.Send("tap Yes");
+                string reserved = phone.WaitFor("reserved");
+                Assert.StartsWith("== page: TourPage", reserved);
+                Assert.Matches(@"Weekend cup \|.*\| 1 / 50 \|.*\| Cancel\n[\s\S]*Your place in the tournament is reserved.", reserved);
+            }
+        }
+
         [Fact]
         public void AnotherPlayersJoiningAndAnswersMoveTheToplist()
         {

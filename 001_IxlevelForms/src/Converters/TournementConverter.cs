@@ -144,11 +144,10 @@ namespace Ixlevel.Forms.Converters
                     bool isPlayer = tournement.PlayerIds.Contains(Session.Current.User.UserId);
                     if (tournement.StartDate > DateTime.Now)
                     {
-                        // With a PlayersMax of 0, the count is compared with itself, so this
-                        // always passes. Otherwise it passes while the count is at most
-                        // PlayersMax. A reservation also needs a future start and a user who is
-                        // not yet listed.
-                        if ((tournement.PlayersCount <= (tournement.PlayersMax.Equals(0) ? tournement.PlayersCount : tournement.PlayersMax)) && !isPlayer)
+                        // A PlayersMax of 0 sets no limit. Otherwise it passes while the count is
+                        // below PlayersMax, so a full tournament offers no reservation. A
+                        // reservation also needs a future start and a user who is not yet listed.
+                        if ((tournement.PlayersMax.Equals(0) || tournement.PlayersCount < tournement.PlayersMax) && !isPlayer)
                         {
                             return true;
                         }

@@ -382,11 +382,14 @@ namespace Ixlevel.Forms.Pages
                     }
                     else
                     {
+                        this.LaunchTournementAfterJoinSuccess = false;
                         await this.UIPopupAlert("ErrorOccurred", "!" + res.Reason, "Okay");
                     }
                 }
                 else
                 {
+                    // A refused play-now join must not open the play page on a later reserve.
+                    this.LaunchTournementAfterJoinSuccess = false;
                     await this.UIPopupAlert("ErrorOccurred", "!" + res.Reason, "Okay");
                 }
             });
@@ -464,8 +467,7 @@ namespace Ixlevel.Forms.Pages
             var t = Session.Current.Tournements.Find(cu => cu.TournementId == res.TournementId);
             if (t != null)
             {
-                var player = t.TournementPlayers.Single(part => part.UserId == res.TournementPlayer.UserId);
-                t.TournementPlayers.Remove(player);
+                t.TournementPlayers.RemoveAll(part => part.UserId == res.TournementPlayer.UserId);
                 UpdateTournementGroupsAndListView();
             }
         }
