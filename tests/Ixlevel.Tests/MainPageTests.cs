@@ -183,5 +183,31 @@ namespace Ixlevel.Tests
                 Assert.DoesNotContain("Special offer", device.WaitFor("== page: MainPage"));
             }
         }
+
+        [Fact]
+        public void AFailedOfferPurchaseTakesNoLaterTokenReply()
+        {
+            string dataDir;
+            using (var device = DeviceProcess.LogInNewUser(server.Port, "olga"))
+                dataDir = device.DataDir;
+            var users = (List<bssUser>)typeof(GameServer.Server).GetField("users", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(server);
+            users[0].Created = DateTime.Now.AddDays(-3);
+
+            using (var device = new DeviceProcess("127.0.0.1:" + server.Port, dataDir))
+            {
+                device.WaitFor("Special offer");
+                device.Send("tap Buy");
+                device.WaitFor("The purchase did not go through.");
+                device.Send("tap Okay");
+                device.Send("tap \\uF091");
+                device.WaitFor("Weekly quiz");
+                device.Send("tap Play");
+                device.Send("tap Yes");
+                device.WaitFor("== page: TourPlayPage");
+                Assert.DoesNotContain("== popup", device.Send("wait 2"));
+                device.Send("back");
+                Assert.Contains("Special offer", device.Send("back"));
+            }
+        }
     }
 }

@@ -113,14 +113,19 @@ namespace Ixlevel.Forms.Controls
 
 		async void Offer01_Clicked(object sender, EventArgs e){
 			// Subscribes before starting the purchase so the server's confirmation packet reaches
-			// this control.
+			// this control, once however often the button is tapped.
+			Socket.Current.OnPackageReceived -= OnPackageReceived;
 			Socket.Current.OnPackageReceived += OnPackageReceived;
 
+			bool sent;
 			if (DeviceInfo.Platform == DevicePlatform.iOS){
-				await ((ShopVM)BindingContext).IAPBuyProduct ("dk.elvolor.iphone.ixlevel.iap.noads", "Offer01");
+				sent = await ((ShopVM)BindingContext).IAPBuyProduct ("dk.elvolor.iphone.ixlevel.iap.noads", "Offer01");
 			} else {
-				await ((ShopVM)BindingContext).IAPBuyProduct ("noads", "Offer01");
+				sent = await ((ShopVM)BindingContext).IAPBuyProduct ("noads", "Offer01");
 			}
+			// A cancelled or failed purchase sends nothing to the server, so no packet will come.
+			if (!sent)
+				Socket.Current.OnPackageReceived -= OnPackageReceived;
 
 		}
 
