@@ -211,15 +211,15 @@ namespace Ixlevel.Forms.Pages
         }
 
         /// <summary>
-        /// Builds a trigger that fires when the nearest enclosing Expander's IsExpanded, as a
-        /// string, equals value ("True" or "False"), and then sets property to setterValue. The
-        /// ancestor lookup only resolves when the target sits inside an Expander.
+        /// Builds a trigger that fires when the Expander's IsExpanded, as a string, equals value
+        /// ("True" or "False"), and then sets property to setterValue. An Expander target reads
+        /// its own IsExpanded; any other target reads that of the nearest enclosing Expander.
         /// </summary>
         private static DataTrigger CreateExpandedTrigger(Type targetType, string value, BindableProperty property, object setterValue)
         {
             var trigger = new DataTrigger(targetType)
             {
-                Binding = new Binding("IsExpanded", source: new RelativeBindingSource(RelativeBindingSourceMode.FindAncestor, typeof(Expander))),
+                Binding = new Binding("IsExpanded", source: targetType == typeof(Expander) ? RelativeBindingSource.Self : new RelativeBindingSource(RelativeBindingSourceMode.FindAncestor, typeof(Expander))),
                 Value = value
             };
             trigger.Setters.Add(new Setter { Property = property, Value = setterValue });
