@@ -189,10 +189,10 @@ namespace Ixlevel.Forms.Templates
         }
 
         /// <summary>
-        /// Returning true consumes the tap, so tapping outside the sheet never closes it and a
+        /// Returning false keeps the sheet open, so tapping outside it never closes it and a
         /// choice must be made.
         /// </summary>
         protected override bool OnBackgroundClicked()
-        { return true; }
+        { return false; }
     }
 }

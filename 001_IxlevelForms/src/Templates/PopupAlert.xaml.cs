@@ -14,6 +14,7 @@ namespace Ixlevel.Forms.Templates
 
         public Action<int> OnAnswered;
         public double PopupWidth { get; set; } = 350d;
+        bool IsAnswered;
 
         /// <summary>
         /// The title, message and button1 must not be null. Each one is either a localization key
@@ -89,17 +90,20 @@ namespace Ixlevel.Forms.Templates
 
         async void ButtonAnswer1_Clicked(object sender, EventArgs e)
         {  
+            // Only the first tap answers; a second one before removal finishes is ignored.
+            if (IsAnswered) return;
+            IsAnswered = true;
             // The index passed is 0 for the single button or the left button, and 1 for the right
             // button. The callback runs before the popup starts closing, so its handler sees the
             // page still on the stack.
             OnAnswered?.Invoke(0);
-            // Both button grids sit in the same page, so a second tap before removal finishes can
-            // invoke OnAnswered again.
             await Rg.Plugins.Popup.Services.PopupNavigation.Instance.RemovePageAsync(this);
         }
 
         async void ButtonAnswer2_Clicked(object sender, EventArgs e)
         {  
+            if (IsAnswered) return;
+            IsAnswered = true;
             OnAnswered?.Invoke(1);
             await Rg.Plugins.Popup.Services.PopupNavigation.Instance.RemovePageAsync(this);
         }

@@ -282,8 +282,7 @@ namespace Ixlevel.Forms.Templates
 				}
 				
 				// The handler is subscribed before sending so the reply cannot arrive unheard. It
-				// unsubscribes on the first package it receives, whatever that package's command
-				// is.
+				// unsubscribes when the token reply arrives and lets other packages pass.
 				Helpers.Socket.Current.OnPackageReceived += HandleOnPackageReceived;
 				await Helpers.Socket.Current.SendPackageAsync(new bssCommandPackage(Settings.Current.ProtocolVersion, "TokenAdd", new bssToken() { UserId=Session.Current.User.UserId, Tokens=-1, Reason="Brugt i turnering" } ));
 			}
@@ -291,8 +290,9 @@ namespace Ixlevel.Forms.Templates
 
 		void HandleOnPackageReceived(bssPackageEventArgs e)
 		{
+			if (e.Command!="TokenAddResponse") return;
 			Helpers.Socket.Current.OnPackageReceived -= HandleOnPackageReceived;
-			if (e.Command=="TokenAddResponse") TokenAddResponse(JsonConvert.DeserializeObject<bssBooleanResponse>(e.Json));
+			TokenAddResponse(JsonConvert.DeserializeObject<bssBooleanResponse>(e.Json));
 		}
 		public void TokenAddResponse(bssBooleanResponse res)
 		{

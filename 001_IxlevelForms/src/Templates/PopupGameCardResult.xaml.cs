@@ -3,6 +3,7 @@ using Ixlevel.Forms.Helpers;
 using Rg.Plugins.Popup.Pages;
 using Rg.Plugins.Popup.Services;
 using System;
+using System.Linq;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 
@@ -54,6 +55,9 @@ namespace Ixlevel.Forms.Templates
 
             Device.StartTimer(new TimeSpan(0,0,0,5), () =>
             {
+                // A tap has closed the popup already and reported its removal.
+                if (!PopupNavigation.Instance.PopupStack.Contains(this))
+                    return false;
                 try
                 {
                     PopupNavigation.Instance.RemovePageAsync(this, true);
