@@ -270,7 +270,7 @@ namespace Ixlevel.Forms.Pages
 
         /// <summary>
         /// This is async void because the override has no Task to return. Every exception is
-        /// swallowed, so a failure leaves the row partly filled.
+        /// logged and not rethrown, so a failure leaves the row partly filled.
         /// </summary>
         protected override async void OnBindingContextChanged()
         {
@@ -320,15 +320,14 @@ namespace Ixlevel.Forms.Pages
                         // previous game's badge.
                         this.frmBadge.IsVisible = false;
                     }
-
-                    // The base handler only runs when the context is a bssGame and nothing above
-                    // threw.
-                    base.OnBindingContextChanged();
                 }
             }
-            catch (Exception)
+            catch (Exception ex)
             {
+                JalbeZo.Helpers.Log.Current.Exception(ex);
             }
+            // The base handler runs for every context, also when filling the row threw.
+            base.OnBindingContextChanged();
         }
 
         void Command_CanExecuteChanged(object sender, EventArgs e)

@@ -43,9 +43,8 @@ namespace HikeEmpire.Tiles
             }
             else if (degrees < 0)
             {
-                // The +1 overshoots by one full turn when degrees is an exact negative multiple of
-                // 360, so -360 returns 360, not 0.
-                double intPart = Math.Floor((double)(-degrees / 360.0)) + 1;
+                // Rounding up adds just enough full turns, so -360 returns 0 and -30 returns 330.
+                double intPart = Math.Ceiling((double)(-degrees / 360.0));
                 degrees += 360.0 * intPart;
             }
 
