@@ -238,7 +238,9 @@ namespace Ixlevel.Forms.Templates
 				await PopupNavigation.Instance.PushAsync(popupAlert);
 				while (answer<0) await Task.Run(() => { System.Threading.Thread.Sleep(100); });
 
-				await PopupNavigation.Instance.RemovePageAsync(popupAlert);
+				// The alert removes itself when answered; removing it again would throw.
+				if (PopupNavigation.Instance.PopupStack.Contains(popupAlert))
+					await PopupNavigation.Instance.RemovePageAsync(popupAlert);
 
 				// "Go to the shop" closes the card unanswered (the timer stops, the question stays
 				// open) and opens the shop.
@@ -259,7 +261,8 @@ namespace Ixlevel.Forms.Templates
 			await PopupNavigation.Instance.PushAsync(popupAlert2);
 			while (answer<0) await Task.Run(() => { System.Threading.Thread.Sleep(100); });
 
-			await PopupNavigation.Instance.RemovePageAsync(popupAlert2);
+			if (PopupNavigation.Instance.PopupStack.Contains(popupAlert2))
+				await PopupNavigation.Instance.RemovePageAsync(popupAlert2);
 
 			// Answer 0 is the first button, "Yes".
 			if (answer==0)
