@@ -24,7 +24,7 @@ namespace Ixlevel.Forms.Droid
 		LaunchMode = LaunchMode.SingleTop, ConfigurationChanges = Android.Content.PM.ConfigChanges.ScreenSize | Android.Content.PM.ConfigChanges.Orientation | Android.Content.PM.ConfigChanges.UiMode | Android.Content.PM.ConfigChanges.ScreenLayout | Android.Content.PM.ConfigChanges.SmallestScreenSize, ScreenOrientation = Android.Content.PM.ScreenOrientation.Portrait)]
 	public class MainActivity : NavigationSam.Droid.FormsAppCompatActivitySam
 	{
-        public AccessibilityManager am;
+        public AccessibilityManager accessibilityManager;
 
 		protected override void OnCreate(Bundle savedInstanceState)
 		{
@@ -40,8 +40,8 @@ namespace Ixlevel.Forms.Droid
             {
                 CrossCurrentActivity.Current.Init(this, savedInstanceState);
 
-                // If this fails, am stays null and start-up continues after logging.
-                am = (AccessibilityManager)CrossCurrentActivity.Current.Activity.GetSystemService(Context.AccessibilityService);
+                // If this fails, accessibilityManager stays null and start-up continues after logging.
+                accessibilityManager = (AccessibilityManager)CrossCurrentActivity.Current.Activity.GetSystemService(Context.AccessibilityService);
             }
             catch (Exception ex)
             {
@@ -84,21 +84,18 @@ namespace Ixlevel.Forms.Droid
 			{
 				try
 				{
-					var task = Firebase.Iid.FirebaseInstanceId.Instance.GetInstanceId();
-
-                    var obj = await task;
+                    var instanceIdResult = await Firebase.Iid.FirebaseInstanceId.Instance.GetInstanceId();
  					// The token is read by calling the Java method getToken through reflection. If
  					// that method is missing, the exception is caught below and no token is
  					// stored.
- 					Java.Lang.Reflect.Method methodInfo = obj.Class.GetMethod("getToken");
- 					Java.Lang.Object objToken = methodInfo.Invoke(obj);
- 					string strToken = objToken.ToString();
+ 					Java.Lang.Reflect.Method methodInfo = instanceIdResult.Class.GetMethod("getToken");
+ 					string token = methodInfo.Invoke(instanceIdResult).ToString();
 					
 					// An empty token is neither stored nor sent to the server.
-					if(!strToken.Equals(""))
+					if(!token.Equals(""))
 					{
-						JalbeZo.Helpers.Log.Current.WriteLine("Storing PushToken in local persisted property : " + strToken, true);
-						Settings.Current.PushToken = strToken;
+						JalbeZo.Helpers.Log.Current.WriteLine("Storing PushToken in local persisted property : " + token, true);
+						Settings.Current.PushToken = token;
 						
 						PushAppTokenToServer();
 					}
@@ -158,9 +155,9 @@ namespace Ixlevel.Forms.Droid
 			JalbeZo.Helpers.Log.Current.WriteLine("Registering Device on server with new token : " + Settings.Current.PushToken, true);
 			
 			string deviceName = Xamarin.Essentials.DeviceInfo.Name;
-			bssRegisterDevice RegisterDeviceTransferObject = new bssRegisterDevice(Settings.Current.DeviceUdid, Settings.Current.PushToken, deviceName, 5);
+			bssRegisterDevice registerDevice = new bssRegisterDevice(Settings.Current.DeviceUdid, Settings.Current.PushToken, deviceName, (int)bssPlatform.AndroidApp);
 			// The send is not awaited, so its result is not observed here.
-			Socket.Current.SendPackageAsync(new bssCommandPackage(Settings.Current.ProtocolVersion, "RegisterDevice", RegisterDeviceTransferObject));
+			Socket.Current.SendPackageAsync(new bssCommandPackage(Settings.Current.ProtocolVersion, "RegisterDevice", registerDevice));
 		}
 
 		protected override void OnNewIntent(Intent intent)

@@ -12,8 +12,8 @@ namespace Ixlevel.Forms.Droid.Dependency
         /// </summary>
         public bool IsVoiceOver()
         {
-            AccessibilityManager am = (CrossCurrentActivity.Current.Activity as MainActivity)?.am;
-            return am != null && am.IsTouchExplorationEnabled;
+            AccessibilityManager accessibilityManager = (CrossCurrentActivity.Current.Activity as MainActivity)?.accessibilityManager;
+            return accessibilityManager != null && accessibilityManager.IsTouchExplorationEnabled;
         }
     }
 }
