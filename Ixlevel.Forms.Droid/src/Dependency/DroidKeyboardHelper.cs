@@ -21,7 +21,7 @@ namespace Ixlevel.Forms.Droid.Dependency
             {
                 var activity = context as Activity;
                 // With no focused view the token is null and hiding the keyboard has no effect.
-                IBinder windowToken = (context as Activity).CurrentFocus?.WindowToken;
+                IBinder windowToken = activity.CurrentFocus?.WindowToken;
                 inputMethodManager.HideSoftInputFromWindow(windowToken, HideSoftInputFlags.None);
                 // Clearing focus keeps a focused field from bringing the keyboard back.
                 activity.Window.DecorView.ClearFocus();
