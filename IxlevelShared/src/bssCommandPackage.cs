@@ -81,14 +81,13 @@ namespace IxlevelShared
         {
             // Compresses only the header and JSON. The "<EOF>" marker stays uncompressed so the
             // receiver can find the end of the frame before it decompresses.
-            byte[] temp = (Command + "[" + ProtocolVersion.ToString() + "]" + "|" + GetJson()).ToCompressedByteArray();
+            byte[] compressed = (Command + "[" + ProtocolVersion.ToString() + "]" + "|" + GetJson()).ToCompressedByteArray();
 
             // Allocates the compressed length plus 5 bytes for the ASCII "<EOF>".
-            byte[] bytes = new byte[temp.Length + System.Text.Encoding.ASCII.GetBytes("<EOF>").Length]; ;
-            temp.CopyTo(bytes, 0);
-            System.Text.Encoding.ASCII.GetBytes("<EOF>").CopyTo(bytes, temp.Length);
-            temp = bytes;
-            return temp;
+            byte[] bytes = new byte[compressed.Length + System.Text.Encoding.ASCII.GetBytes("<EOF>").Length];
+            compressed.CopyTo(bytes, 0);
+            System.Text.Encoding.ASCII.GetBytes("<EOF>").CopyTo(bytes, compressed.Length);
+            return bytes;
         }
 
         /// <summary>
@@ -116,8 +115,7 @@ namespace IxlevelShared
                     DateTimeZoneHandling = DateTimeZoneHandling.Unspecified,
                     NullValueHandling = NullValueHandling.Ignore
                 };
-                string test = JsonConvert.SerializeObject(this.Obj, jss);
-                return test;
+                return JsonConvert.SerializeObject(this.Obj, jss);
             }
             return "";
         }
