@@ -143,10 +143,10 @@ namespace IxlevelShared
         /// </summary>
         public bssDeviceInfo()
         {
-            PopuplateValues();
+            PopulateValues();
         }
 
-        void PopuplateValues()
+        void PopulateValues()
         {
             // Any platform other than iOS or Android maps to Unknown.
             Platform = Xamarin.Essentials.DeviceInfo.Platform.Equals(Xamarin.Essentials.DevicePlatform.iOS) ?
