@@ -48,11 +48,9 @@ namespace IxlevelShared
                 if (value == null || value.Equals("")) { this._username = value; return; }
                 try
                 {
-                    String username = value;
                     char[] utf16 = Encoding.Unicode.GetChars(
-                                Encoding.Unicode.GetBytes(username));
+                                Encoding.Unicode.GetBytes(value));
 
-                    String name = new String(utf16);
                     // A first UTF-16 unit above 256 gets a leading space, for example "Ab" stays
                     // "Ab". An exception leaves the old value in place.
                     if (utf16[0] > 256)// asian language or arabic char
@@ -75,8 +73,7 @@ namespace IxlevelShared
                     this._photo = value;
                     return;
                 }
-                String _value = value;
-                this._photo = _value;
+                this._photo = value;
             }
         }
 
