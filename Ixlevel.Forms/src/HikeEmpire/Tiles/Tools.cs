@@ -27,7 +27,7 @@ namespace HikeEmpire.Tiles
 
         public static double ToDegrees(this float radians)
         {
-            return (double)(radians / Math.PI * 180.0f);
+            return radians / Math.PI * 180.0f;
         }
 
 
@@ -38,13 +38,13 @@ namespace HikeEmpire.Tiles
         {
             if (degrees >= 360.0)
             {
-                double intPart = Math.Floor((double)(degrees / 360.0));
+                double intPart = Math.Floor(degrees / 360.0);
                 degrees -= 360.0 * intPart;
             }
             else if (degrees < 0)
             {
                 // Rounding up adds just enough full turns, so -360 returns 0 and -30 returns 330.
-                double intPart = Math.Ceiling((double)(-degrees / 360.0));
+                double intPart = Math.Ceiling(-degrees / 360.0);
                 degrees += 360.0 * intPart;
             }
 
