@@ -135,7 +135,7 @@ namespace Ixlevel.Forms.Helpers
 							}
 						} else {
 							//send PING package every X seconds to keep connection alive!
-							if ((((TimeSpan)(DateTime.Now - lastPing)).TotalSeconds > this.pingDelay)) {
+							if (((DateTime.Now - lastPing).TotalSeconds > this.pingDelay)) {
 								lastPing = DateTime.Now;
 								if (Session.Current.User != null && Session.Current.User.UserId > 0) {
 									await Socket.Current.SendPackageAsync (new bssCommandPackage (Settings.Current.ProtocolVersion, "Ping", new bssPing () {
@@ -170,7 +170,7 @@ namespace Ixlevel.Forms.Helpers
 				IsNoGameServerPopupVisible = false;
 				try
 				{
-					await PopupNavigation.Instance.RemovePageAsync((PopupPage) popupNoGameServer);				
+					await PopupNavigation.Instance.RemovePageAsync(popupNoGameServer);				
 				}
 				catch(Exception)
 				{
@@ -207,7 +207,7 @@ namespace Ixlevel.Forms.Helpers
 			IsNoGameServerPopupVisible = false;
 			try
 			{
-				await PopupNavigation.Instance.RemovePageAsync((PopupPage) popupNoGameServer);				
+				await PopupNavigation.Instance.RemovePageAsync(popupNoGameServer);				
 			}
 			catch(Exception)
 			{
