@@ -106,8 +106,8 @@ namespace Ixlevel.Forms.Helpers
 					await ConnectAsync ();
 					DateTime lastPing = DateTime.Now;
 					Log.Current.WriteLine ("Beginning socket control loop!");
-					Boolean GiveUp = false;
-					while (GiveUp == false && this.IsBackgrounded == false) {
+					Boolean giveUp = false;
+					while (giveUp == false && this.IsBackgrounded == false) {
 						if (!IsNoInternetPopupVisible)
 						{
 							Thread.Sleep (this.giveUpLoopSleep);
@@ -148,7 +148,7 @@ namespace Ixlevel.Forms.Helpers
 						}
 					}
 					Log.Current.WriteLine ("ConnectServer loop ended!");
-					Log.Current.WriteLine ("GiveUp: " + GiveUp.ToString ());
+					Log.Current.WriteLine ("GiveUp: " + giveUp.ToString ());
 					Log.Current.WriteLine ("IsBackgrounded: " + this.IsBackgrounded.ToString ());
 				} catch (Exception exc) 
 				{
@@ -303,8 +303,8 @@ namespace Ixlevel.Forms.Helpers
 					bufferTotal = totalData;
 					if (UnicodeEncoding.ASCII.GetString(bufferTotal).Contains(this.charsEnd)) 
 					{
-						var HasException = false;
-						while (UnicodeEncoding.ASCII.GetString (bufferTotal).Contains (this.charsEnd) && HasException == false) 
+						var hasException = false;
+						while (UnicodeEncoding.ASCII.GetString (bufferTotal).Contains (this.charsEnd) && hasException == false) 
 						{
 							int pos = UnicodeEncoding.ASCII.GetString (bufferTotal).IndexOf (this.charsEnd);
 							Byte[] content = new Byte[pos];
@@ -340,7 +340,7 @@ namespace Ixlevel.Forms.Helpers
 							catch (Exception exp) 
 							{
 								Log.Current.WriteLine ("Socket exception #4 : " + exp.Message);
-								HasException = true; // to exit loop, as we might end up with corrupted data else ..
+								hasException = true; // to exit loop, as we might end up with corrupted data else ..
 								bufferTotal = new byte[0]; // to avoid other issues
 								Log.Current.WriteLine ("Setting hasException = true to exit package command loop - setting bufferTotal = new byte[0] to avoid more issues (command packages WILL be lost due to corrupted data!)");
 							}
