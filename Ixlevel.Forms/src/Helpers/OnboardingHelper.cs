@@ -113,7 +113,7 @@ namespace Ixlevel.Forms.Helpers
         {
             if (SessionUID.Equals(""))
             {
-                SessionUID = "Session-" + System.DateTime.Now.Ticks.ToString();;
+                SessionUID = "Session-" + System.DateTime.Now.Ticks.ToString();
             }
 
             var realKey = ShouldShowPrefix + "_BySession_" + key + "_" + SessionUID;
