@@ -250,13 +250,13 @@ namespace Ixlevel.Forms.Helpers
         public bool ShowWelcome(Page parent)
         {
             var pages = new List<Page>();
-            var iP = DependencyService.Get<IPermissions>();
+            var permissions = DependencyService.Get<IPermissions>();
             try
             {
                 if (ShouldShowOnce("Welcome"))
                 {
-                    var oldFBId = iP.GetSettingsFacebookId();
-                    var oldUsername = iP.GetSettingsUsername();
+                    var oldFBId = permissions.GetSettingsFacebookId();
+                    var oldUsername = permissions.GetSettingsUsername();
 
                     // The welcome page is shown only to users with no earlier login under the old
                     // settings. A null old username would throw here and end up in the catch
@@ -280,11 +280,11 @@ namespace Ixlevel.Forms.Helpers
                 // no-ads are copied whether or not a login existed.
                 if (ShouldShowOnce("LoginConverted"))
                 {
-                    var oldFBId = iP.GetSettingsFacebookId();
-                    var oldUsername = iP.GetSettingsUsername();
-                    var oldPassword = iP.GetSettingsPassword();
-                    var oldUseSound = iP.GetSettingsUseSound();
-                    var oldIsNoads = iP.GetSettingsIsNoads();
+                    var oldFBId = permissions.GetSettingsFacebookId();
+                    var oldUsername = permissions.GetSettingsUsername();
+                    var oldPassword = permissions.GetSettingsPassword();
+                    var oldUseSound = permissions.GetSettingsUseSound();
+                    var oldIsNoads = permissions.GetSettingsIsNoads();
 
                     // Applying settings ...
                     Settings.Current.UseSound = oldUseSound;
@@ -360,11 +360,11 @@ namespace Ixlevel.Forms.Helpers
         public async Task<bool> PopupPushNotifications(ContentPage parent, bool forcePopup=false)
         {
             var pages = new List<Page>();
-            var iP = DependencyService.Get<IPermissions>();
+            var permissions = DependencyService.Get<IPermissions>();
             
             // The permission queries run outside the try, so their failures reach the caller.
-            var statusPush = await iP.GetPermissionPush();
-            var statusCamera = await iP.GetPermissionCamera();
+            var statusPush = await permissions.GetPermissionPush();
+            var statusCamera = await permissions.GetPermissionCamera();
             
             Log.Current.WriteLine("> statusPush : " + statusPush.ToString());
             Log.Current.WriteLine("> statusCamera : " + statusCamera.ToString());
