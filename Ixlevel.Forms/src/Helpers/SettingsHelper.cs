@@ -219,15 +219,15 @@ namespace Ixlevel.Forms.Helpers
         {
             get
             {
-                long o = Convert.ToInt64(0);
+                long facebookId = Convert.ToInt64(0);
                 try
                 {
                     // A read failure returns 0, the value callers treat as "no Facebook login".
-                    o = Preferences.Get("FacebookId", Int64.Parse("0"));
+                    facebookId = Preferences.Get("FacebookId", Int64.Parse("0"));
                 } catch(Exception) {
                     
                 }
-                return o;
+                return facebookId;
             }
             set
             {
