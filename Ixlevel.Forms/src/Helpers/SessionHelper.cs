@@ -12,13 +12,13 @@ namespace Ixlevel.Forms.Helpers
         public Session()
         {
         }
-        static readonly Lazy<SessionHelper> BasicHelperImplementation = new Lazy<SessionHelper>(() => CreateImplementation(), System.Threading.LazyThreadSafetyMode.PublicationOnly);
+        static readonly Lazy<SessionHelper> SessionHelperImplementation = new Lazy<SessionHelper>(() => CreateImplementation(), System.Threading.LazyThreadSafetyMode.PublicationOnly);
 
         public static SessionHelper Current
         {
             get
             {
-                var ret = BasicHelperImplementation.Value;
+                var ret = SessionHelperImplementation.Value;
                 if (ret == null)
                 {
                     throw new Exception("Not implemented!");
