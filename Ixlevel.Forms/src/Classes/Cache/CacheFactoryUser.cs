@@ -22,14 +22,14 @@ namespace Ixlevel.Forms.Classes.Cache
             if (imageSource == null)
                 return null;
             // Any binding context other than bssGame gets an empty key, whatever the image source.
-            var user = bindingContext as bssGame;
-            if (user == null)
+            var game = bindingContext as bssGame;
+            if (game == null)
                 return "";
             var uriImageSource = imageSource as UriImageSource;
             // Only UserId1 and the URI query form the key, so host and path are ignored; UserId1 7
             // with query "?v=2" gives "UserId:7|?v=2".
             if (uriImageSource != null)
-                return "UserId:" + user.UserId1.ToString() + "|" + uriImageSource.Uri.Query;
+                return "UserId:" + game.UserId1.ToString() + "|" + uriImageSource.Uri.Query;
             if (imageSource is FileImageSource)
                 return "";
             if (imageSource is StreamImageSource)
