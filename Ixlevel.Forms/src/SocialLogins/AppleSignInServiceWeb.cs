@@ -44,16 +44,16 @@ namespace Ixlevel.Forms.SocialLogins
 
             using HttpClient client = new HttpClient();
             // A missing or empty refresh token reports Revoked without any request.
-            string AppleRefreshToken = await SecureStorage.GetAsync("AppleRefreshToken") ?? "";
-            if (AppleRefreshToken.Equals(""))
+            string refreshToken = await SecureStorage.GetAsync("AppleRefreshToken") ?? "";
+            if (refreshToken.Equals(""))
             {
                 return CredentialState.Revoked;
             }
-            Uri AppleValidationUrl = new Uri("https://auth.login-portal.example/AppleValidate?refresh_token=" + AppleRefreshToken);
-            using HttpResponseMessage va = await client.GetAsync(AppleValidationUrl);
+            Uri validationUrl = new Uri("https://auth.login-portal.example/AppleValidate?refresh_token=" + refreshToken);
+            using HttpResponseMessage response = await client.GetAsync(validationUrl);
 
             // Any non-success status reports Unknown, not Revoked.
-            if (va.IsSuccessStatusCode)
+            if (response.IsSuccessStatusCode)
             {
                 return CredentialState.Authorized;
             }
