@@ -42,18 +42,18 @@ namespace Ixlevel.Forms.SocialLogins
             try
             {
                 using HttpClient client = new HttpClient();
-                string FacebookUserId = await SecureStorage.GetAsync("FacebookUserId") ?? "";
-                string FacebookRefreshToken = await SecureStorage.GetAsync("FacebookAccessToken") ?? "";
+                string userId = await SecureStorage.GetAsync("FacebookUserId") ?? "";
+                string accessToken = await SecureStorage.GetAsync("FacebookAccessToken") ?? "";
                 // A missing id or token reports Revoked without a request.
-                if (FacebookUserId.Equals("") || FacebookRefreshToken.Equals(""))
+                if (userId.Equals("") || accessToken.Equals(""))
                 {
                     return CredentialState.Revoked;
                 }
-                Uri AppleValidationUrl = new Uri("https://graph.facebook.com/" + FacebookUserId + "?access_token=" + FacebookRefreshToken);
+                Uri validationUrl = new Uri("https://graph.facebook.com/" + userId + "?access_token=" + accessToken);
                 // Authorized only when the Graph response contains the stored id as its "id"
                 // field, and Revoked otherwise. A non-success status throws and reports Unknown
                 // through the catch.
-                if ((await client.GetStringAsync(AppleValidationUrl)).Contains("\"id\":\"" + FacebookUserId + "\""))
+                if ((await client.GetStringAsync(validationUrl)).Contains("\"id\":\"" + userId + "\""))
                 {
                     return CredentialState.Authorized;
                 }
