@@ -23,9 +23,9 @@ namespace Ixlevel.Forms.SocialLogins
         /// </summary>
         public async Task<CredentialState> GetCredentialStateAsync(bool forceCheck)
         {
-            string GoogleUserId = await SecureStorage.GetAsync("GoogleUserId") ?? "";
-            string GoogleAccessToken = await SecureStorage.GetAsync("GoogleAccessToken") ?? "";
-            if (GoogleUserId.Equals("") || GoogleAccessToken.Equals(""))
+            string userId = await SecureStorage.GetAsync("GoogleUserId") ?? "";
+            string accessToken = await SecureStorage.GetAsync("GoogleAccessToken") ?? "";
+            if (userId.Equals("") || accessToken.Equals(""))
             {
                 return CredentialState.Revoked;
             }
