@@ -60,22 +60,22 @@ namespace JalbeZo.Helpers
                 // with no prefix; all other languages get the translated prefix.
                 if (Ixlevel.Forms.Extensions.Extension.Translate("TodayAt").Contains("Сегодня"))
                 {
-                    return date.ToShortTimeString().ToString();
+                    return date.ToShortTimeString();
                 }
                 else
                 {
-                    return Ixlevel.Forms.Extensions.Extension.Translate("TodayAt") + " " + date.ToShortTimeString().ToString();
+                    return Ixlevel.Forms.Extensions.Extension.Translate("TodayAt") + " " + date.ToShortTimeString();
                 }
                                
             }
             else if (dtYesterday.Year == date.Year && dtYesterday.Month == date.Month && dtYesterday.Day == date.Day)
             {
-                return Ixlevel.Forms.Extensions.Extension.Translate("YesterdayAt") + " " + date.ToShortTimeString().ToString();
+                return Ixlevel.Forms.Extensions.Extension.Translate("YesterdayAt") + " " + date.ToShortTimeString();
             }
             else
             {
                 // Future dates also land here and show as a plain short date.
-                return date.ToShortDateString().ToString();
+                return date.ToShortDateString();
             }
         }
         
