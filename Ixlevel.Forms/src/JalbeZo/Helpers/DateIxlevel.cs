@@ -48,12 +48,12 @@ namespace JalbeZo.Helpers
                 return "";
             }
 
-            DateTime dtToday         = DateTime.Now;
-            DateTime dtYesterday = DateTime.Now.AddDays(-1);
+            DateTime today         = DateTime.Now;
+            DateTime yesterday = DateTime.Now.AddDays(-1);
 
             // Compares calendar fields rather than elapsed hours, so 23:59 yesterday and 00:01
             // today fall on different days.
-            if (dtToday.Year == date.Year && dtToday.Month == date.Month && dtToday.Day == date.Day)
+            if (today.Year == date.Year && today.Month == date.Month && today.Day == date.Day)
             {
 
                 // When the "TodayAt" translation contains "Сегодня", only the time is returned
@@ -68,7 +68,7 @@ namespace JalbeZo.Helpers
                 }
                                
             }
-            else if (dtYesterday.Year == date.Year && dtYesterday.Month == date.Month && dtYesterday.Day == date.Day)
+            else if (yesterday.Year == date.Year && yesterday.Month == date.Month && yesterday.Day == date.Day)
             {
                 return Ixlevel.Forms.Extensions.Extension.Translate("YesterdayAt") + " " + date.ToShortTimeString();
             }
