@@ -41,15 +41,15 @@ namespace IxlevelShared
                         return false;
                     else
                     {
-                        string[] arCategoriesString = Ixlevel.Forms.Helpers.Settings.Current.GameNewCategoryIds.Split(',');
-                        List<int> arCategoriesInt = new List<int>();
-                        foreach (string s in arCategoriesString)
+                        string[] categoryIdTexts = Ixlevel.Forms.Helpers.Settings.Current.GameNewCategoryIds.Split(',');
+                        List<int> categoryIds = new List<int>();
+                        foreach (string s in categoryIdTexts)
                         {
                             if (!s.Equals(""))
-                                arCategoriesInt.Add(Int32.Parse(s));
+                                categoryIds.Add(Int32.Parse(s));
                         }
 
-                        if (arCategoriesInt.Contains(this.CategoryId))
+                        if (categoryIds.Contains(this.CategoryId))
                             return true;
                         else
                             return false;
@@ -78,15 +78,15 @@ namespace IxlevelShared
                         return false;
                     else
                     {
-                        string[] arCategoriesString = Ixlevel.Forms.Helpers.Settings.Current.GameNewCategoryIds.Split(',');
-                        List<int> arCategoriesInt = new List<int>();
-                        foreach (string s in arCategoriesString)
+                        string[] categoryIdTexts = Ixlevel.Forms.Helpers.Settings.Current.GameNewCategoryIds.Split(',');
+                        List<int> categoryIds = new List<int>();
+                        foreach (string s in categoryIdTexts)
                         {
                             if (!s.Equals(""))
-                                arCategoriesInt.Add(Int32.Parse(s));
+                                categoryIds.Add(Int32.Parse(s));
                         }
 
-                        if (!arCategoriesInt.Contains(this.CategoryId))
+                        if (!categoryIds.Contains(this.CategoryId))
                             return true;
                         else
                             return false;
