@@ -52,8 +52,7 @@ namespace Ixlevel.Forms.Converters
                 bssAchievement achievement = (bssAchievement)value;
                 // Example: Number 3 with Title "Wins" gives the translated medal label, then " : 3
                 // Wins". A Number of 0 or less drops the count.
-                string ret = "AccMedal".Translate() + " : " + (achievement.Number > 0 ? achievement.Number + " " + achievement.Title : achievement.Title);
-                return ret;
+                return "AccMedal".Translate() + " : " + (achievement.Number > 0 ? achievement.Number + " " + achievement.Title : achievement.Title);
             }
             // "Firstname;N" passes N to GetFirstName. When N is missing or not a number, 100 is
             // used.

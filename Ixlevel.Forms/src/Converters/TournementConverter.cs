@@ -64,7 +64,6 @@ namespace Ixlevel.Forms.Converters
 
                 if (p.Equals("Period"))
                 {
-                    string ret = "";
                     string dateStart = GetNiceDate(tournement.StartDate);
                     string dateEnd = "";
                     // The end shows only its time when it falls on the same calendar day as the
@@ -86,8 +85,7 @@ namespace Ixlevel.Forms.Converters
                     else {
                         dateEnd = GetNiceDate(tournement.EndDate);
                     }
-                    ret = dateStart + " -> " + dateEnd;
-                    return ret;
+                    return dateStart + " -> " + dateEnd;
                 }
                 if (p.Equals("PlayersCount"))
                 {
@@ -102,12 +100,9 @@ namespace Ixlevel.Forms.Converters
                 if (p.Equals("TournementDetails") || p.Equals("GameDetails"))
                 {
 
-                    string ret = "";
                     // Example: points 1 to 10 with 15 questions gives "1-10, 15 " plus the
                     // translated "Questions".
-                    ret += tournement.StartPoint.ToString() + "-" + tournement.EndPoint.ToString() + ", " + tournement.QuestionCount.ToString() + " " + "Questions".Translate();
-
-                    return ret;
+                    return tournement.StartPoint.ToString() + "-" + tournement.EndPoint.ToString() + ", " + tournement.QuestionCount.ToString() + " " + "Questions".Translate();
 
                 }
                 if (p.Equals("TotalTokens"))
