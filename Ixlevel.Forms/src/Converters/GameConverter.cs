@@ -79,8 +79,8 @@ namespace Ixlevel.Forms.Converters
                 }
                 if (p.Equals("GameType"))
                 {
-                    var GameType = Ixlevel.Forms.Helpers.Session.Current.Session.GameTypes.Find(gt => gt.GameTypeId == game.GameTypeId);
-                    return ("GameType" + GameType.Name).Translate();
+                    var gameType = Ixlevel.Forms.Helpers.Session.Current.Session.GameTypes.Find(gt => gt.GameTypeId == game.GameTypeId);
+                    return ("GameType" + gameType.Name).Translate();
                 }
                 if (p.Equals("GameArrow"))
                 {

@@ -22,8 +22,8 @@ namespace Ixlevel.Forms.Converters
             // The parameter must not be null once a value is bound.
             if (parameter.Equals("Languages"))
             {
-                bssLanguageSimple l = (bssLanguageSimple)value;
-                if (l.LanguageId == Helpers.Settings.Current.GameNewLanguageId)
+                bssLanguageSimple language = (bssLanguageSimple)value;
+                if (language.LanguageId == Helpers.Settings.Current.GameNewLanguageId)
                 {
                     return Color.DarkGreen;
                 }

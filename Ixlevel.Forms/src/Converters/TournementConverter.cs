@@ -195,20 +195,20 @@ namespace Ixlevel.Forms.Converters
         /// </summary>
         public string GetNiceDate(DateTime d)
         {
-            DateTime n = DateTime.Now;
+            DateTime now = DateTime.Now;
             DateTime yesterday = DateTime.Now.AddDays(-1);
             DateTime tomorrow = DateTime.Now.AddDays(+1);
-            if (n.Year == d.Year && n.Month == d.Month && n.Day == d.Day)
+            if (now.Year == d.Year && now.Month == d.Month && now.Day == d.Day)
             {
-                string TodayAt = "TodayAt".Translate();
+                string todayAt = "TodayAt".Translate();
                 // When the TodayAt translation contains this word, the time is shown alone without
                 // the prefix.
-                if (TodayAt.Contains("Сегодня"))
+                if (todayAt.Contains("Сегодня"))
                 {
                     return d.ToShortTimeString().ToString();
                 }
                 else {
-                    return TodayAt.Trim() + " " + d.ToShortTimeString().ToString();
+                    return todayAt.Trim() + " " + d.ToShortTimeString().ToString();
                 }
             }
             if (yesterday.Year == d.Year && yesterday.Month == d.Month && yesterday.Day == d.Day)
