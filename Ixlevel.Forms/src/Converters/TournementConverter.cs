@@ -72,7 +72,7 @@ namespace Ixlevel.Forms.Converters
                     if(tournement.StartDate.Year == tournement.EndDate.Year) {
                         if(tournement.StartDate.Month == tournement.EndDate.Month) {
                             if(tournement.StartDate.Day == tournement.EndDate.Day) {
-                                dateEnd = tournement.EndDate.ToShortTimeString().ToString();
+                                dateEnd = tournement.EndDate.ToShortTimeString();
                             }
                             else {
                                 dateEnd = GetNiceDate(tournement.EndDate);
@@ -205,23 +205,23 @@ namespace Ixlevel.Forms.Converters
                 // the prefix.
                 if (todayAt.Contains("Сегодня"))
                 {
-                    return d.ToShortTimeString().ToString();
+                    return d.ToShortTimeString();
                 }
                 else {
-                    return todayAt.Trim() + " " + d.ToShortTimeString().ToString();
+                    return todayAt.Trim() + " " + d.ToShortTimeString();
                 }
             }
             if (yesterday.Year == d.Year && yesterday.Month == d.Month && yesterday.Day == d.Day)
             {
-                return "YesterdayAt".Translate().Trim() + " " + d.ToShortTimeString().ToString();
+                return "YesterdayAt".Translate().Trim() + " " + d.ToShortTimeString();
             }
             if (tomorrow.Year == d.Year && tomorrow.Month == d.Month && tomorrow.Day == d.Day)
             {
-                return "TomorrowAt".Translate().Trim() + " " + d.ToShortTimeString().ToString();
+                return "TomorrowAt".Translate().Trim() + " " + d.ToShortTimeString();
             }
             // The TimeAt word and its trailing space are added only when its translation is not
             // empty.
-            return d.ToShortDateString() + " " + ("TimeAt".Translate().Equals("") ? "" : "TimeAt".Translate() + " ") + d.ToShortTimeString().ToString();
+            return d.ToShortDateString() + " " + ("TimeAt".Translate().Equals("") ? "" : "TimeAt".Translate() + " ") + d.ToShortTimeString();
         }
         public object ConvertBack(object value, Type targetType, object parameter, CultureInfo culture)
         {
