@@ -207,7 +207,7 @@ namespace Ixlevel.Forms.Styles
             Add("GameGroupHeaderHeight", (double)(UI.Current.IsSmallDevice ? 30 : UI.Current.IsIpad ? 50 : 35));
             // This is the avatar plus a 10-unit pad above and below. The same sum sizes the first
             // game column, so the avatar cell stays square.
-            Add("GameCellHeight", (double)(UtilIxlevel.Current.AvatarPPI + 2 * tpad));
+            Add("GameCellHeight", UtilIxlevel.Current.AvatarPPI + 2 * tpad);
             // This value is stored as an int, unlike GameCellHeight, which is a double.
             Add("LeaderboardCellHeight", (int)(UtilIxlevel.Current.AvatarPPI + 2 * tpad));
 
