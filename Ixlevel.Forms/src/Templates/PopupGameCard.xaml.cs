@@ -81,15 +81,15 @@ namespace Ixlevel.Forms.Templates
 			}
 
 			// Inserts the buttons
-			Image PencilAnswer1 = (Image)ButtonsGrid.FindByName("PencilAnswer1");
-			Image PencilAnswer2 = (Image)ButtonsGrid.FindByName("PencilAnswer2");
-			Image PencilAnswer3 = (Image)ButtonsGrid.FindByName("PencilAnswer3");
-			Image PencilAnswer4 = (Image)ButtonsGrid.FindByName("PencilAnswer4");
+			Image pencilAnswer1 = (Image)ButtonsGrid.FindByName("PencilAnswer1");
+			Image pencilAnswer2 = (Image)ButtonsGrid.FindByName("PencilAnswer2");
+			Image pencilAnswer3 = (Image)ButtonsGrid.FindByName("PencilAnswer3");
+			Image pencilAnswer4 = (Image)ButtonsGrid.FindByName("PencilAnswer4");
 
-			ButtonsGrid.Children.Remove(PencilAnswer1);
-			ButtonsGrid.Children.Remove(PencilAnswer2);
-			ButtonsGrid.Children.Remove(PencilAnswer3);
-			ButtonsGrid.Children.Remove(PencilAnswer4);
+			ButtonsGrid.Children.Remove(pencilAnswer1);
+			ButtonsGrid.Children.Remove(pencilAnswer2);
+			ButtonsGrid.Children.Remove(pencilAnswer3);
+			ButtonsGrid.Children.Remove(pencilAnswer4);
 
 			Label buttonAnswer1 = (Label)ButtonsGrid.FindByName("ButtonAnswer1");
 			Label buttonAnswer2 = (Label)ButtonsGrid.FindByName("ButtonAnswer2");
@@ -102,10 +102,10 @@ namespace Ixlevel.Forms.Templates
 			ButtonsGrid.Children.Remove(buttonAnswer4);
 
 			// Any value other than 0, 1 or 2 falls through to answer 4.
-			ButtonsGrid.Children.Add(atPosition1==2 ? PencilAnswer3 : atPosition1==1 ? PencilAnswer2 : atPosition1==0 ? PencilAnswer1 : PencilAnswer4, 0, 0);
-			ButtonsGrid.Children.Add(atPosition2==2 ? PencilAnswer3 : atPosition2==1 ? PencilAnswer2 : atPosition2==0 ? PencilAnswer1 : PencilAnswer4, 1, 0);
-			ButtonsGrid.Children.Add(atPosition3==2 ? PencilAnswer3 : atPosition3==1 ? PencilAnswer2 : atPosition3==0 ? PencilAnswer1 : PencilAnswer4, 0, 1);
-			ButtonsGrid.Children.Add(atPosition4==2 ? PencilAnswer3 : atPosition4==1 ? PencilAnswer2 : atPosition4==0 ? PencilAnswer1 : PencilAnswer4, 1, 1);
+			ButtonsGrid.Children.Add(atPosition1==2 ? pencilAnswer3 : atPosition1==1 ? pencilAnswer2 : atPosition1==0 ? pencilAnswer1 : pencilAnswer4, 0, 0);
+			ButtonsGrid.Children.Add(atPosition2==2 ? pencilAnswer3 : atPosition2==1 ? pencilAnswer2 : atPosition2==0 ? pencilAnswer1 : pencilAnswer4, 1, 0);
+			ButtonsGrid.Children.Add(atPosition3==2 ? pencilAnswer3 : atPosition3==1 ? pencilAnswer2 : atPosition3==0 ? pencilAnswer1 : pencilAnswer4, 0, 1);
+			ButtonsGrid.Children.Add(atPosition4==2 ? pencilAnswer3 : atPosition4==1 ? pencilAnswer2 : atPosition4==0 ? pencilAnswer1 : pencilAnswer4, 1, 1);
 
 			// Labels are added after the pencil images so they sit on top of them. Only the views
 			// move, never their texts or tap handlers, so a tap still reports the answer's own
@@ -127,10 +127,10 @@ namespace Ixlevel.Forms.Templates
 			QuestionTimeoutUI.Text = timeSpan.Minutes.ToString().PadLeft(2, '0')+":"+timeSpan.Seconds.ToString().PadLeft(2, '0');
 
 			// Starts the timer
-			int QuestionTimeoutOriginal=QuestionTimeout;
+			int questionTimeoutOriginal=QuestionTimeout;
 			// The time left still equals the original here, so the starting score is the full
 			// Point value.
-			CountdownScore=(int)(Question.Point*((double)(QuestionTimeout)/(double)(QuestionTimeoutOriginal)));
+			CountdownScore=(int)(Question.Point*((double)(QuestionTimeout)/(double)(questionTimeoutOriginal)));
 
 			Device.StartTimer(new TimeSpan(0, 0, 1), () =>
 			{
@@ -142,7 +142,7 @@ namespace Ixlevel.Forms.Templates
 				{
 					// The score shrinks in step with the time left. With Point 400 and 30 seconds,
 					// 15 seconds left gives 200.
-					CountdownScore=(int)(Question.Point*((double)(QuestionTimeout)/(double)(QuestionTimeoutOriginal)));
+					CountdownScore=(int)(Question.Point*((double)(QuestionTimeout)/(double)(questionTimeoutOriginal)));
 					Log.Current.WriteLine("Timeout : "+QuestionTimeoutUI.Text+" (Score: "+CountdownScore.ToString()+" x "+multiplier.ToString()+")");
 				}
 				else
