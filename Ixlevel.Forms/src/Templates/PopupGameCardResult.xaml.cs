@@ -21,7 +21,7 @@ namespace Ixlevel.Forms.Templates
 
         public Action OnResultRemoved;
 
-        public PopupGameCardResult(bool IsCorrectAnswer, string score)
+        public PopupGameCardResult(bool isCorrectAnswer, string score)
         {
             InitializeComponent();
 
@@ -29,7 +29,7 @@ namespace Ixlevel.Forms.Templates
 
             // Visibility of the medal and score is set in both branches, so neither depends on the
             // XAML defaults.
-            if(IsCorrectAnswer)
+            if(isCorrectAnswer)
             {
                 Medal.IsVisible = true;
                 // The medal sits at the top of the card, so the labels are pushed down 50 units to
