@@ -276,7 +276,7 @@ namespace Ixlevel.Forms.Templates
 				// hidden. Three answers are wrong, so the loop ends after hiding two of them.
 				while (removedAnswers<2)
 				{
-					int rnd = Convert.ToInt32((new Random().Next(4)))+1;
+					int rnd = new Random().Next(4)+1;
 
 					if (Question.Question.CorrectAnswer!=rnd && rnd==1 && ButtonAnswer1.IsVisible) { ButtonAnswer1.IsVisible=false; PencilAnswer1.IsVisible=false; removedAnswers++; }
 					else if (Question.Question.CorrectAnswer!=rnd && rnd==2 && ButtonAnswer2.IsVisible) { ButtonAnswer2.IsVisible=false; PencilAnswer2.IsVisible=false; removedAnswers++; }
