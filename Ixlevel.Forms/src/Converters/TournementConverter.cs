@@ -64,7 +64,6 @@ namespace Ixlevel.Forms.Converters
 
                 if (p.Equals("Period"))
                 {
-                    string ret = "";
                     string dateStart = GetNiceDate(tournement.StartDate);
                     string dateEnd = "";
                     // The end shows only its time when it falls on the same calendar day as the
@@ -73,7 +72,7 @@ namespace Ixlevel.Forms.Converters
                     if(tournement.StartDate.Year == tournement.EndDate.Year) {
                         if(tournement.StartDate.Month == tournement.EndDate.Month) {
                             if(tournement.StartDate.Day == tournement.EndDate.Day) {
-                                dateEnd = tournement.EndDate.ToShortTimeString().ToString();
+                                dateEnd = tournement.EndDate.ToShortTimeString();
                             }
                             else {
                                 dateEnd = GetNiceDate(tournement.EndDate);
@@ -86,8 +85,7 @@ namespace Ixlevel.Forms.Converters
                     else {
                         dateEnd = GetNiceDate(tournement.EndDate);
                     }
-                    ret = dateStart + " -> " + dateEnd;
-                    return ret;
+                    return dateStart + " -> " + dateEnd;
                 }
                 if (p.Equals("PlayersCount"))
                 {
@@ -102,12 +100,9 @@ namespace Ixlevel.Forms.Converters
                 if (p.Equals("TournementDetails") || p.Equals("GameDetails"))
                 {
 
-                    string ret = "";
                     // Example: points 1 to 10 with 15 questions gives "1-10, 15 " plus the
                     // translated "Questions".
-                    ret += tournement.StartPoint.ToString() + "-" + tournement.EndPoint.ToString() + ", " + tournement.QuestionCount.ToString() + " " + "Questions".Translate();
-
-                    return ret;
+                    return tournement.StartPoint.ToString() + "-" + tournement.EndPoint.ToString() + ", " + tournement.QuestionCount.ToString() + " " + "Questions".Translate();
 
                 }
                 if (p.Equals("TotalTokens"))
@@ -200,33 +195,33 @@ namespace Ixlevel.Forms.Converters
         /// </summary>
         public string GetNiceDate(DateTime d)
         {
-            DateTime n = DateTime.Now;
+            DateTime now = DateTime.Now;
             DateTime yesterday = DateTime.Now.AddDays(-1);
             DateTime tomorrow = DateTime.Now.AddDays(+1);
-            if (n.Year == d.Year && n.Month == d.Month && n.Day == d.Day)
+            if (now.Year == d.Year && now.Month == d.Month && now.Day == d.Day)
             {
-                string TodayAt = "TodayAt".Translate();
+                string todayAt = "TodayAt".Translate();
                 // When the TodayAt translation contains this word, the time is shown alone without
                 // the prefix.
-                if (TodayAt.Contains("Сегодня"))
+                if (todayAt.Contains("Сегодня"))
                 {
-                    return d.ToShortTimeString().ToString();
+                    return d.ToShortTimeString();
                 }
                 else {
-                    return TodayAt.Trim() + " " + d.ToShortTimeString().ToString();
+                    return todayAt.Trim() + " " + d.ToShortTimeString();
                 }
             }
             if (yesterday.Year == d.Year && yesterday.Month == d.Month && yesterday.Day == d.Day)
             {
-                return "YesterdayAt".Translate().Trim() + " " + d.ToShortTimeString().ToString();
+                return "YesterdayAt".Translate().Trim() + " " + d.ToShortTimeString();
             }
             if (tomorrow.Year == d.Year && tomorrow.Month == d.Month && tomorrow.Day == d.Day)
             {
-                return "TomorrowAt".Translate().Trim() + " " + d.ToShortTimeString().ToString();
+                return "TomorrowAt".Translate().Trim() + " " + d.ToShortTimeString();
             }
             // The TimeAt word and its trailing space are added only when its translation is not
             // empty.
-            return d.ToShortDateString() + " " + ("TimeAt".Translate().Equals("") ? "" : "TimeAt".Translate() + " ") + d.ToShortTimeString().ToString();
+            return d.ToShortDateString() + " " + ("TimeAt".Translate().Equals("") ? "" : "TimeAt".Translate() + " ") + d.ToShortTimeString();
         }
         public object ConvertBack(object value, Type targetType, object parameter, CultureInfo culture)
         {
