@@ -391,8 +391,8 @@ namespace Ixlevel.Forms.Pages
                 {
                     IsCommandBusy = true;
 
-                    var aboutPage = new DebuggerPage();
-                    await parent.Navigation.PushAsync(aboutPage);
+                    var debuggerPage = new DebuggerPage();
+                    await parent.Navigation.PushAsync(debuggerPage);
 
                     IsCommandBusy = false;
                 }
