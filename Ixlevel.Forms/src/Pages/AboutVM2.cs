@@ -281,7 +281,7 @@ namespace Ixlevel.Forms.Pages
                     // negative Substring start throw ArgumentOutOfRangeException when the token is
                     // shorter than 15 characters, so only tokens of that length or longer can be
                     // shown here.
-                    return Helpers.Settings.Current.PushToken.Remove(15) + "..." + Helpers.Settings.Current.PushToken.Substring(Helpers.Settings.Current.PushToken.Length - 15); ;
+                    return Helpers.Settings.Current.PushToken.Remove(15) + "..." + Helpers.Settings.Current.PushToken.Substring(Helpers.Settings.Current.PushToken.Length - 15);
                 }
                 else
                 {
