@@ -82,9 +82,9 @@ namespace Ixlevel.Forms.Pages
           }
         }
       }
-      catch (Exception _Ex)
+      catch (Exception ex)
       {
-        Log.Current.Exception(_Ex);
+        Log.Current.Exception(ex);
       }
 
     }
