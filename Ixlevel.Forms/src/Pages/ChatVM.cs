@@ -534,16 +534,16 @@ namespace Ixlevel.Forms.Pages
                     Propdate("IsChatIsTypingVisible");
                 }
 
-                bool ShowDate = false;
+                bool showDate = false;
 
                 // Show date/time when more than 20 minutes have passed since the last message
                 if ((DateTime.Now - lastMessageDate).TotalMinutes > 20)
-                    ShowDate = true;
+                    showDate = true;
 
                 lastMessageDate = DateTime.Now;
 
                 // Add line
-                _chatLines.Add(new bssChatLine { isLeft = isLeft, Message = message, Created = DateTime.Now, ShowDate = ShowDate, MessageId = messageId, ImageUrl = imageUrl });
+                _chatLines.Add(new bssChatLine { isLeft = isLeft, Message = message, Created = DateTime.Now, ShowDate = showDate, MessageId = messageId, ImageUrl = imageUrl });
 
                 // Override message with placeholder text in case this is an image
                 if (message.Equals("") && !imageUrl.Equals(""))
