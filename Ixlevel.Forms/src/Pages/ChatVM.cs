@@ -145,14 +145,14 @@ namespace Ixlevel.Forms.Pages
                 if (answer.Equals("Camera"))
                 {
 
-                    var fr = await MediaPicker.CapturePhotoAsync();
-                    await UploadPhoto(fr);
+                    var photo = await MediaPicker.CapturePhotoAsync();
+                    await UploadPhoto(photo);
                 }
                 else if (answer.Equals("Picker"))
                 {
 
-                    var fr = await MediaPicker.PickPhotoAsync();
-                    await UploadPhoto(fr);
+                    var photo = await MediaPicker.PickPhotoAsync();
+                    await UploadPhoto(photo);
                 }
 
             }
@@ -192,11 +192,11 @@ namespace Ixlevel.Forms.Pages
 
 
 
-        async Task UploadPhoto(FileResult fr)
+        async Task UploadPhoto(FileResult photo)
         {
             // A null FileResult is ignored. This happens when the user cancels the camera or the
             // picker.
-            if (fr != null)
+            if (photo != null)
             {
                 Log.Current.WriteLine("Upload setting IsBusy = true");
 
@@ -207,11 +207,11 @@ namespace Ixlevel.Forms.Pages
                 try
                 {
                     // Source file on device
-                    var photoOnDevice = Path.Combine(FileSystem.CacheDirectory, fr.FileName);
+                    var photoOnDevice = Path.Combine(FileSystem.CacheDirectory, photo.FileName);
 
                     // Copies the picked or captured photo into the cache directory so that
                     // FFImageLoading can load it from a file path.
-                    using (var stream = await fr.OpenReadAsync())
+                    using (var stream = await photo.OpenReadAsync())
                     using (var newStream = File.Create(photoOnDevice))
                         await stream.CopyToAsync(newStream);
 
@@ -224,7 +224,7 @@ namespace Ixlevel.Forms.Pages
                 
                     using var newStreamImageResized = await newImg.AsJPGStreamAsync(quality: 80);
 
-                    var newFileResized = Path.Combine(FileSystem.CacheDirectory, "resized_" + fr.FileName);
+                    var newFileResized = Path.Combine(FileSystem.CacheDirectory, "resized_" + photo.FileName);
                 
                     using (var newStream = File.Create(newFileResized))
                         await newStreamImageResized.CopyToAsync(newStream);
