@@ -157,9 +157,9 @@ namespace Ixlevel.Forms.Pages
                 case "SupportCreateResponse":
                     // A refused ticket keeps the form and shows the error alert; only a created one
                     // clears the form and shows the success alert.
-                    bssBooleanResponse b = JsonConvert.DeserializeObject<bssBooleanResponse>(e.Json);
+                    bssBooleanResponse response = JsonConvert.DeserializeObject<bssBooleanResponse>(e.Json);
                     UIHideSpinner();
-                    if (!b.Result)
+                    if (!response.Result)
                     {
                         UIPopupAlert("ErrorOccurred", "PageContactErrorMessage", "Okay");
                         break;
@@ -174,8 +174,8 @@ namespace Ixlevel.Forms.Pages
                     UIPopupAlert("PageContactSuccessTitle", "PageContactSuccessMessage", "Okay");
                     break;
                 case "PingResponse":
-                    bssStringResponse s2 = JsonConvert.DeserializeObject<bssStringResponse>(e.Json);
-                    Log.Current.WriteLine(s2.Value, false);
+                    bssStringResponse pingResponse = JsonConvert.DeserializeObject<bssStringResponse>(e.Json);
+                    Log.Current.WriteLine(pingResponse.Value, false);
                     break;
                 default:
                     Log.Current.WriteLine("> no function called ... (cmd: " + e.Command + ")", true);
