@@ -140,8 +140,7 @@ namespace Ixlevel.Forms.Pages
 
             try
             {
-                var result = fc;
-                var friends = result!=null ? result.Friends : new List<bssFriend>();
+                var friends = fc!=null ? fc.Friends : new List<bssFriend>();
 
                 await UIHideSpinner();
                 // An empty result only shows an alert. The previous matches stay listed.
