@@ -54,9 +54,9 @@ namespace Ixlevel.Forms.Pages
                 {
                     IsCommandBusy = true;
 
-                    string txt = (string)ctx;
+                    string searchText = (string)ctx;
                     // Fewer than three characters shows an alert, and nothing is sent.
-                    if (txt.Length < 3) await UIPopupAlert("PageFriendsSearchTitle", "PageFriendsSearch3Letters");
+                    if (searchText.Length < 3) await UIPopupAlert("PageFriendsSearchTitle", "PageFriendsSearch3Letters");
                     else
                     {
                         UIShowSpinner(Translation.Current.GetTranslation("SpinnerType.Searching"), 30);
@@ -66,7 +66,7 @@ namespace Ixlevel.Forms.Pages
                         // The server gets the language as a bracketed prefix before the lowercased
                         // text. With language id 2 and input "Anna" this sends
                         // "[AppLanguageId:2]anna".
-                        fs.SearchText = "[AppLanguageId:" + Settings.Current.AppLanguageId +"]" + txt.ToLower();
+                        fs.SearchText = "[AppLanguageId:" + Settings.Current.AppLanguageId +"]" + searchText.ToLower();
 
                         // Sending does not return the matches. They arrive later as
                         // "FriendSearchFreeResponse" in OnPackageReceived, which hides the
