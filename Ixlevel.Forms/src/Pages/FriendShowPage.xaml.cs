@@ -15,9 +15,9 @@ namespace Ixlevel.Forms.Pages
     {
         /// <summary>
         /// Throws if friend is null, so every page always has a friend for its view model;
-        /// HasBackButton picks a back button over the right-hand close text.
+        /// hasBackButton picks a back button over the right-hand close text.
         /// </summary>
-        public FriendShowPage( bssFriend friend , bool HasBackButton)
+        public FriendShowPage( bssFriend friend , bool hasBackButton)
         {
             InitializeComponent();
 
@@ -26,9 +26,9 @@ namespace Ixlevel.Forms.Pages
                 throw new Exception("Du skal sætte Friend property for at denne side fungerer!");
             }
 
-            xTitle.HasBackButton = HasBackButton;
+            xTitle.HasBackButton = hasBackButton;
 
-            if (HasBackButton)
+            if (hasBackButton)
             {
                 // Blanking the right button text hides the close button when navigating back
                 // instead.
