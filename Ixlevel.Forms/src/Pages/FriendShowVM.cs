@@ -147,8 +147,8 @@ namespace Ixlevel.Forms.Pages
                 {
                     IsCommandBusy = true;
                     // The command parameter is expected to be a bssAchievement.
-                    var p = new PopupAchievement((bssAchievement) ctx, false);
-                    await PopupNavigation.Instance.PushAsync(p, true);
+                    var popup = new PopupAchievement((bssAchievement) ctx, false);
+                    await PopupNavigation.Instance.PushAsync(popup, true);
 
                     IsCommandBusy = false;
                 }
@@ -162,13 +162,13 @@ namespace Ixlevel.Forms.Pages
                 {
                     IsCommandBusy = true;
 
-                    var p = new GameAddPage(new bssUser(Friend));
+                    var page = new GameAddPage(new bssUser(Friend));
                     // The game sheet is closed by popping the modal from this page when its close
                     // event fires.
-                    p.OnCloseClicked += async (mode) => {
+                    page.OnCloseClicked += async (mode) => {
                         await parent.Navigation.PopModalAsync();
                     };
-                    await parent.PushModalSheetAsync(p);
+                    await parent.PushModalSheetAsync(page);
 
                     IsCommandBusy = false;
                 }
