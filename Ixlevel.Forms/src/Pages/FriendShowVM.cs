@@ -372,15 +372,15 @@ namespace Ixlevel.Forms.Pages
                     if (!Session.Current.User.IsVIP)
                     {
                         var arr = res.Reason.Split(';');                        
-                        var s = Ixlevel.Forms.Extensions.Extension.Translate("BlockedMaxMessageFree").Replace("<blocked-count>", arr[1]).Replace("<blocked-max>", res.Reason.Split(';')[2]).Replace("<blocked-plus>", res.Reason.Split(';')[4]).Replace("<br>", Environment.NewLine);
+                        var message = Ixlevel.Forms.Extensions.Extension.Translate("BlockedMaxMessageFree").Replace("<blocked-count>", arr[1]).Replace("<blocked-max>", res.Reason.Split(';')[2]).Replace("<blocked-plus>", res.Reason.Split(';')[4]).Replace("<br>", Environment.NewLine);
                         // The leading "!" passes the already translated text to UIPopupAlert,
                         // while the other calls pass translation keys.
-                        await UIPopupAlert("BlockedProfiles", "!" + s, "Okay");
+                        await UIPopupAlert("BlockedProfiles", "!" + message, "Okay");
                     }
                     else
                     {
-                        var s = Ixlevel.Forms.Extensions.Extension.Translate("BlockedMaxMessage").Replace("<blocked-count>", res.Reason.Split(';')[1]).Replace("<blocked-max>", res.Reason.Split(';')[2]).Replace("<br>", Environment.NewLine);
-                        await UIPopupAlert("BlockedProfiles", "!" + s, "Okay");
+                        var message = Ixlevel.Forms.Extensions.Extension.Translate("BlockedMaxMessage").Replace("<blocked-count>", res.Reason.Split(';')[1]).Replace("<blocked-max>", res.Reason.Split(';')[2]).Replace("<br>", Environment.NewLine);
+                        await UIPopupAlert("BlockedProfiles", "!" + message, "Okay");
                     }
                 }
                 else
