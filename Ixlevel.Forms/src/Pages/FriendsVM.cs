@@ -156,8 +156,8 @@ namespace Ixlevel.Forms.Pages
 					{
 						// navigate to user profile; the list is reloaded on return, as the profile may add or remove the friend
 						ShouldReload = true;
-						var p = new FriendShowPage(friend);
-						await parent.Navigation.PushAsync(p);
+						var page = new FriendShowPage(friend);
+						await parent.Navigation.PushAsync(page);
 					}
 				}
 				IsCommandBusy = false;
