@@ -278,7 +278,7 @@ namespace Ixlevel.Forms.Pages
 						CollectionName = groupLetter
 					});
 				}
-				((List<bssFriend>)_friendGroups.Find((fg) => { return fg.CollectionName.Equals(groupLetter); })).Add(row);
+				_friendGroups.Find((fg) => { return fg.CollectionName.Equals(groupLetter); }).Add(row);
 			}
 			// Groups are created in sorted-username order, but ToUpper can merge letters of
 			// different case, so the groups are sorted again by their own names.
