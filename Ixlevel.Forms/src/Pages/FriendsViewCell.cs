@@ -96,7 +96,7 @@ namespace Ixlevel.Forms.Pages
             root.Children.Add(imgMedal = new Image
             {
                 BackgroundColor = Xamarin.Forms.Color.Transparent,
-                WidthRequest = (float)(UI.Current.IsSmallDevice ? 20 : UI.Current.IsLargeDevice ? 25 : 20),
+                WidthRequest = UI.Current.IsSmallDevice ? 20 : UI.Current.IsLargeDevice ? 25 : 20,
                 Margin = (UI.Current.IsSmallDevice) ? new Thickness(15, 0, 0, 0) : UI.Current.IsLargeDevice ? new Thickness(20, 0, 0, 0) : new Thickness(15, 0, 0, 0),
                 HorizontalOptions = LayoutOptions.Start,
                 VerticalOptions = LayoutOptions.Start,
@@ -176,7 +176,7 @@ namespace Ixlevel.Forms.Pages
             {
                 Padding = new Thickness(0),
                 Margin = UI.Current.IsSmallDevice ? new Thickness(0, 0, -15, 0) : UI.Current.IsLargeDevice ? new Thickness(0, 0, -20, 0) : new Thickness(0, 0, -20, 0),
-                CornerRadius = (float)(UI.Current.IsSmallDevice ? 7 : UI.Current.IsLargeDevice ? 15 : 12),
+                CornerRadius = UI.Current.IsSmallDevice ? 7 : UI.Current.IsLargeDevice ? 15 : 12,
                 HorizontalOptions = LayoutOptions.End,
                 VerticalOptions = LayoutOptions.Center,
                 Content = lblArrow = new Label
