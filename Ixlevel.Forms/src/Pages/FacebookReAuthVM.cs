@@ -169,8 +169,8 @@ namespace Ixlevel.Forms.Pages
                     break;
                 case "PingResponse":
                     #region PingResponse
-                    var r = JsonConvert.DeserializeObject<bssStringResponse>(e.Json);
-                    Log.Current.WriteLine(r.Value, false);
+                    var response = JsonConvert.DeserializeObject<bssStringResponse>(e.Json);
+                    Log.Current.WriteLine(response.Value, false);
                     #endregion
                     break;
                 default:
