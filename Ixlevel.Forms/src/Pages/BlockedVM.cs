@@ -218,8 +218,8 @@ namespace Ixlevel.Forms.Pages
 		/// <param name="json"></param>
 		private async void UserBlockedRemoveResponse(string json)
 		{
-			var proto = JsonConvert.DeserializeObject<bssBooleanResponse>(json);
-			if (!proto.Result)
+			var response = JsonConvert.DeserializeObject<bssBooleanResponse>(json);
+			if (!response.Result)
 				await base.UIPopupAlert("ErrorOccurred", "PageBlockedRemoveError", "Okay");
 			else
 			{
@@ -237,8 +237,8 @@ namespace Ixlevel.Forms.Pages
 		/// <param name="json"></param>
 		private async void FriendRemoveResponse(string json)
 		{
-			var proto = JsonConvert.DeserializeObject<bssBooleanResponse>(json);
-			if (!proto.Result)
+			var response = JsonConvert.DeserializeObject<bssBooleanResponse>(json);
+			if (!response.Result)
 				await base.UIPopupAlert("ErrorOccurred", "PageBlockedRemoveFriendError", "Okay");
 			else
 			{
