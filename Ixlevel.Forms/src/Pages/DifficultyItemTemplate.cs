@@ -12,10 +12,10 @@ namespace Ixlevel.Forms.Pages
             // The factory runs once per item, so every item gets its own buttons and frame; the
             // item's BindingContext is a difficulty entry exposing IsSelected, DifficultyId,
             // DifficultyName and DifficultyNameAcc.
-            var stck = new StackLayout() { Margin = 0, Padding = 0 };
+            var stack = new StackLayout() { Margin = 0, Padding = 0 };
             // Item views are not in the page's binding scope, so width and command are bound
             // through flDifficulty's BindingContext to reach page-level values.
-            stck.SetBinding(VisualElement.WidthRequestProperty, new Binding("BindingContext.CellWidth3", source: root.flDifficulty));
+            stack.SetBinding(VisualElement.WidthRequestProperty, new Binding("BindingContext.CellWidth3", source: root.flDifficulty));
 
             // Two buttons per item instead of restyling one: exactly one is visible, chosen by
             // IsSelected, so colours and the check icon need no converters.
@@ -74,8 +74,8 @@ namespace Ixlevel.Forms.Pages
                 }
             };
 
-            stck.Children.Add(frDifficulty);
-            return stck;
+            stack.Children.Add(frDifficulty);
+            return stack;
         }
         #endregion
     }
