@@ -147,8 +147,8 @@ namespace Ixlevel.Forms.Pages
                 {
                     IsCommandBusy = true;
                     // The command parameter is expected to be a bssAchievement.
-                    var p = new PopupAchievement((bssAchievement) ctx, false);
-                    await PopupNavigation.Instance.PushAsync(p, true);
+                    var popup = new PopupAchievement((bssAchievement) ctx, false);
+                    await PopupNavigation.Instance.PushAsync(popup, true);
 
                     IsCommandBusy = false;
                 }
@@ -162,13 +162,13 @@ namespace Ixlevel.Forms.Pages
                 {
                     IsCommandBusy = true;
 
-                    var p = new GameAddPage(new bssUser(Friend));
+                    var page = new GameAddPage(new bssUser(Friend));
                     // The game sheet is closed by popping the modal from this page when its close
                     // event fires.
-                    p.OnCloseClicked += async (mode) => {
+                    page.OnCloseClicked += async (mode) => {
                         await parent.Navigation.PopModalAsync();
                     };
-                    await parent.PushModalSheetAsync(p);
+                    await parent.PushModalSheetAsync(page);
 
                     IsCommandBusy = false;
                 }
@@ -372,15 +372,15 @@ namespace Ixlevel.Forms.Pages
                     if (!Session.Current.User.IsVIP)
                     {
                         var arr = res.Reason.Split(';');                        
-                        var s = Ixlevel.Forms.Extensions.Extension.Translate("BlockedMaxMessageFree").Replace("<blocked-count>", arr[1]).Replace("<blocked-max>", res.Reason.Split(';')[2]).Replace("<blocked-plus>", res.Reason.Split(';')[4]).Replace("<br>", Environment.NewLine);
+                        var message = Ixlevel.Forms.Extensions.Extension.Translate("BlockedMaxMessageFree").Replace("<blocked-count>", arr[1]).Replace("<blocked-max>", res.Reason.Split(';')[2]).Replace("<blocked-plus>", res.Reason.Split(';')[4]).Replace("<br>", Environment.NewLine);
                         // The leading "!" passes the already translated text to UIPopupAlert,
                         // while the other calls pass translation keys.
-                        await UIPopupAlert("BlockedProfiles", "!" + s, "Okay");
+                        await UIPopupAlert("BlockedProfiles", "!" + message, "Okay");
                     }
                     else
                     {
-                        var s = Ixlevel.Forms.Extensions.Extension.Translate("BlockedMaxMessage").Replace("<blocked-count>", res.Reason.Split(';')[1]).Replace("<blocked-max>", res.Reason.Split(';')[2]).Replace("<br>", Environment.NewLine);
-                        await UIPopupAlert("BlockedProfiles", "!" + s, "Okay");
+                        var message = Ixlevel.Forms.Extensions.Extension.Translate("BlockedMaxMessage").Replace("<blocked-count>", res.Reason.Split(';')[1]).Replace("<blocked-max>", res.Reason.Split(';')[2]).Replace("<br>", Environment.NewLine);
+                        await UIPopupAlert("BlockedProfiles", "!" + message, "Okay");
                     }
                 }
                 else
