@@ -232,7 +232,7 @@ namespace Ixlevel.Forms.Pages
 
             CmdCreateQuizFriend = new Command(async ctx =>
             {
-                FriendsPage profile;
+                FriendsPage friendsPage;
 
                 void FriendPicked(bssFriend f)
                 {
@@ -289,11 +289,11 @@ namespace Ixlevel.Forms.Pages
 
                 IsCommandBusy = true;
 
-                profile = new FriendsPage(true);
+                friendsPage = new FriendsPage(true);
                 // The handler runs only when a friend is picked. A null friend only pops the
                 // picker.
-                profile.OnFriendPicked += FriendPicked;
-                await parent.Navigation.PushAsync(profile);
+                friendsPage.OnFriendPicked += FriendPicked;
+                await parent.Navigation.PushAsync(friendsPage);
 
                 IsCommandBusy = false;
             });
