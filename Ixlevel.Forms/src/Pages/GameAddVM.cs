@@ -812,7 +812,7 @@ namespace Ixlevel.Forms.Pages
                     opponents = opponents.OrderByDescending(g => g.Games).ToList();
                     if (opponents.Count > maxOpponents)
                     {
-                        opponents.RemoveRange(10, (opponents.Count - maxOpponents));
+                        opponents.RemoveRange(maxOpponents, (opponents.Count - maxOpponents));
                     }
 
                 }
