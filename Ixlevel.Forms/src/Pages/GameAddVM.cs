@@ -425,8 +425,8 @@ namespace Ixlevel.Forms.Pages
                     break;
 
                 case "PingResponse":
-                    bssStringResponse charactersString = JsonConvert.DeserializeObject<bssStringResponse>(e.Json);
-                    Log.Current.WriteLine(charactersString.Value, false);
+                    bssStringResponse pingResponse = JsonConvert.DeserializeObject<bssStringResponse>(e.Json);
+                    Log.Current.WriteLine(pingResponse.Value, false);
                     break;
 
                 default:
