@@ -140,10 +140,9 @@ namespace Ixlevel.Forms.Pages
 
             Log.Current.WriteLine("UpdatePageIndicator(" + index + " (Side: " + (index + 1) + "))");
 
-            // The names are reversed from their use. The 0.25 value dims the pages that are not
-            // showing, and 1 marks the active one.
-            var selected = 0.25f;
-            var notSelected = 1;
+            // The 0.25 value dims the pages that are not showing, and 1 marks the active one.
+            var inactiveOpacity = 0.25f;
+            var activeOpacity = 1;
 
             // Update the label behind each button to match the content showing
             string Cat(int i) => i < _game.Categories.Count ? _game.Categories[i].CategoryName : "";
@@ -153,26 +152,26 @@ namespace Ixlevel.Forms.Pages
             AutomationProperties.SetName(Indicator4, Extension.Translate("IndicatorPage") + " 4" + (index.Equals(3) ? ", " + Extension.Translate("IndicatorActive") : "") + " (" + Cat(3) + " + " + Cat(4) + ")");
 
             // Set the opacity of the associated label button to 1 and all the rest to .25f
-            Indicator1.Opacity = selected;
-            Indicator2.Opacity = selected;
-            Indicator3.Opacity = selected;
-            Indicator4.Opacity = selected;
+            Indicator1.Opacity = inactiveOpacity;
+            Indicator2.Opacity = inactiveOpacity;
+            Indicator3.Opacity = inactiveOpacity;
+            Indicator4.Opacity = inactiveOpacity;
 
             if (index.Equals(0))
             {
-                Indicator1.Opacity = notSelected;
+                Indicator1.Opacity = activeOpacity;
             }
             else if (index.Equals(1))
             {
-                Indicator2.Opacity = notSelected;
+                Indicator2.Opacity = activeOpacity;
             }
             else if (index.Equals(2))
             {
-                Indicator3.Opacity = notSelected;
+                Indicator3.Opacity = activeOpacity;
             }
             else if (index.Equals(3))
             {
-                Indicator4.Opacity = notSelected;
+                Indicator4.Opacity = activeOpacity;
             }
 
         }
