@@ -110,8 +110,8 @@ namespace Ixlevel.Forms.Pages
 
                 Log.Current.WriteLine("UpdatePageIndicator(" + actualIndex + " (Side: " + (actualIndex + 1) + "))");
 
-                var i = 0.25f;
-                var a = 1f;
+                var inactiveOpacity = 0.25f;
+                var activeOpacity = 1f;
 
 
                 // Each indicator covers two neighbouring categories, so page n names categories
@@ -125,27 +125,27 @@ namespace Ixlevel.Forms.Pages
 
                 // Dim all four first and then brighten only the active one. An index outside 0 to
                 // 3 leaves every indicator dimmed.
-                Indicator1.Opacity = i;
-                Indicator2.Opacity = i;
-                Indicator3.Opacity = i;
-                Indicator4.Opacity = i;
+                Indicator1.Opacity = inactiveOpacity;
+                Indicator2.Opacity = inactiveOpacity;
+                Indicator3.Opacity = inactiveOpacity;
+                Indicator4.Opacity = inactiveOpacity;
 
 
                 if (actualIndex.Equals(0))
                 {
-                    Indicator1.Opacity = a;
+                    Indicator1.Opacity = activeOpacity;
                 }
                 else if (actualIndex.Equals(1))
                 {
-                    Indicator2.Opacity = a;
+                    Indicator2.Opacity = activeOpacity;
                 }
                 else if (actualIndex.Equals(2))
                 {
-                    Indicator3.Opacity = a;
+                    Indicator3.Opacity = activeOpacity;
                 }
                 else if (actualIndex.Equals(3))
                 {
-                    Indicator4.Opacity = a;
+                    Indicator4.Opacity = activeOpacity;
                 }
             }
 
