@@ -109,7 +109,7 @@ namespace Ixlevel.Forms.Pages
             this.imgMedal = new Image();
             this.imgMedal.BackgroundColor = Xamarin.Forms.Color.Transparent;
             this.imgMedal.Margin = new Thickness(0, 0, 0, 0);
-            this.imgMedal.WidthRequest = (float)(Helpers.UI.Current.IsSmallDevice ? 20 : (Helpers.UI.Current.IsLargeDevice ? 25 : 20));
+            this.imgMedal.WidthRequest = (Helpers.UI.Current.IsSmallDevice ? 20 : (Helpers.UI.Current.IsLargeDevice ? 25 : 20));
             this.imgMedal.Margin = (Helpers.UI.Current.IsSmallDevice ? new Thickness(15, 0, 0, 0) : (Helpers.UI.Current.IsLargeDevice ? new Thickness(20, 0, 0, 0) : new Thickness(15, 0, 0, 0)));
             this.imgMedal.HorizontalOptions = LayoutOptions.Start;
             this.imgMedal.VerticalOptions = LayoutOptions.Start;
@@ -195,7 +195,7 @@ namespace Ixlevel.Forms.Pages
             {
                 Padding = new Thickness(0, 0, 0, 0),
                 Margin = (Helpers.UI.Current.IsSmallDevice ? new Thickness(0, 0, -15, 0) : (Helpers.UI.Current.IsLargeDevice ? new Thickness(0, 0, -20, 0) : new Thickness(0, 0, -20, 0))),
-                CornerRadius = (float)(Helpers.UI.Current.IsSmallDevice ? 7 : (Helpers.UI.Current.IsLargeDevice ? 15 : 12)),
+                CornerRadius = (Helpers.UI.Current.IsSmallDevice ? 7 : (Helpers.UI.Current.IsLargeDevice ? 15 : 12)),
                 HorizontalOptions = LayoutOptions.End,
                 VerticalOptions = LayoutOptions.Center,
             };
