@@ -128,10 +128,10 @@ namespace Ixlevel.Forms.Pages
 
             this.gridBadge = new Grid();
 
-            Path pt2 = new Path();
-            pt2.Fill = Xamarin.Forms.Brush.Red;
-            pt2.Stroke = Xamarin.Forms.Brush.White;
-            pt2.StrokeThickness = 1;
+            Path badgePath = new Path();
+            badgePath.Fill = Xamarin.Forms.Brush.Red;
+            badgePath.Stroke = Xamarin.Forms.Brush.White;
+            badgePath.StrokeThickness = 1;
 
             GeometryGroup ellipse = new GeometryGroup();
 
@@ -146,9 +146,9 @@ namespace Ixlevel.Forms.Pages
                 RadiusX = r2,
                 RadiusY = r2,
             });
-            pt2.Data = ellipse;
+            badgePath.Data = ellipse;
 
-            this.gridBadge.Children.Add(pt2);
+            this.gridBadge.Children.Add(badgePath);
 
             lblBadge = new Label
             {
