@@ -75,15 +75,15 @@ namespace Ixlevel.Forms.Pages
             switch (e.Command)
             {
                 case "GetHelpDocumentResponse":
-                    bssStringResponse s = JsonConvert.DeserializeObject<bssStringResponse>(e.Json);
+                    bssStringResponse helpDocument = JsonConvert.DeserializeObject<bssStringResponse>(e.Json);
                     // The HelpText setter raises the change notice itself, so the bound view
                     // updates without a separate call.
-                    HelpText = s.Value;
+                    HelpText = helpDocument.Value;
                     UIHideSpinner();
                     break;
                 case "PingResponse":
-                    bssStringResponse s2 = JsonConvert.DeserializeObject<bssStringResponse>(e.Json);
-                    Log.Current.WriteLine(s2.Value, false);
+                    bssStringResponse pingResponse = JsonConvert.DeserializeObject<bssStringResponse>(e.Json);
+                    Log.Current.WriteLine(pingResponse.Value, false);
                     break;
                 default:
                     Log.Current.WriteLine("> no function called ... (cmd: " + e.Command + ")", true);
