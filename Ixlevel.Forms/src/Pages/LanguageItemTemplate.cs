@@ -38,7 +38,7 @@ namespace Ixlevel.Forms.Pages
 
             // The highlighted variant: selected colours plus a tick glyph placed to the right
             // of the text with 10 units of spacing.
-            Button lcell = new Button()
+            Button selectedButton = new Button()
             {
                 Padding = 0,
                 BackgroundColor = (Color)Application.Current.Resources["ColorButtonBackgroundSelected"],
@@ -56,19 +56,19 @@ namespace Ixlevel.Forms.Pages
             };
             // IsSelected shows exactly one of the two buttons. This one when true, the plain
             // button (via InverseBoolConverter) when false.
-            lcell.SetBinding(VisualElement.IsVisibleProperty, "IsSelected");
+            selectedButton.SetBinding(VisualElement.IsVisibleProperty, "IsSelected");
             // Only the selected button sets an accessible name. The plain button is announced
             // by its text.
-            lcell.SetBinding(AutomationProperties.NameProperty, "LanguageNameAcc");
+            selectedButton.SetBinding(AutomationProperties.NameProperty, "LanguageNameAcc");
             // Same page-level lookup for the command. Both buttons pass LanguageId, so either
             // button selects the same language.
-            lcell.SetBinding(Button.CommandProperty, new Binding("BindingContext.CmdSelectLanguage", source: root.flLanguages));
-            lcell.SetBinding(Button.CommandParameterProperty, "LanguageId");
-            lcell.SetBinding(Button.TextProperty, "LanguageName");
+            selectedButton.SetBinding(Button.CommandProperty, new Binding("BindingContext.CmdSelectLanguage", source: root.flLanguages));
+            selectedButton.SetBinding(Button.CommandParameterProperty, "LanguageId");
+            selectedButton.SetBinding(Button.TextProperty, "LanguageName");
 
-            innerLayout.Children.Add(lcell);
+            innerLayout.Children.Add(selectedButton);
 
-            Button language = new Button()
+            Button plainButton = new Button()
             {
                 Padding = 0,
                 BackgroundColor = (Color)Application.Current.Resources["ColorButtonBackground"],
@@ -76,12 +76,12 @@ namespace Ixlevel.Forms.Pages
                 HorizontalOptions = LayoutOptions.FillAndExpand,
                 TextColor = (Color)Application.Current.Resources["ColorButtonText"]
             };
-            language.SetBinding(VisualElement.IsVisibleProperty, new Binding("IsSelected", converter: (IValueConverter)Application.Current.Resources["InverseBoolConverter"]));
-            language.SetBinding(Button.CommandProperty, new Binding("BindingContext.CmdSelectLanguage", source: root.flLanguages));
-            language.SetBinding(Button.CommandParameterProperty, "LanguageId");
-            language.SetBinding(Button.TextProperty, "LanguageName");
+            plainButton.SetBinding(VisualElement.IsVisibleProperty, new Binding("IsSelected", converter: (IValueConverter)Application.Current.Resources["InverseBoolConverter"]));
+            plainButton.SetBinding(Button.CommandProperty, new Binding("BindingContext.CmdSelectLanguage", source: root.flLanguages));
+            plainButton.SetBinding(Button.CommandParameterProperty, "LanguageId");
+            plainButton.SetBinding(Button.TextProperty, "LanguageName");
 
-            innerLayout.Children.Add(language);
+            innerLayout.Children.Add(plainButton);
 
             frame.Content = innerLayout;
 
