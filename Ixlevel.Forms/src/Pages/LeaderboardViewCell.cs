@@ -28,7 +28,7 @@ namespace Ixlevel.Forms.Pages
             var padding = 10.0;
             var screenWidth = Settings.Current.DeviceWidth;
             var ppi = UtilIxlevel.Current.AvatarPPI;
-            var PPIDImedal = ppi / 7.0;
+            var rowUnit = ppi / 7.0;
             // Row height is the avatar plus the top and bottom padding rows, which matches the
             // grid's two padding rows around the avatar.
             Height = ppi + (padding * 2.0);
@@ -70,15 +70,15 @@ namespace Ixlevel.Forms.Pages
                 },
                 new RowDefinition
                 {
-                    Height = 3.0 * PPIDImedal
+                    Height = 3.0 * rowUnit
                 },
                 new RowDefinition
                 {
-                    Height = 2.0 * PPIDImedal
+                    Height = 2.0 * rowUnit
                 },
                 new RowDefinition
                 {
-                    Height = 2.0 * PPIDImedal
+                    Height = 2.0 * rowUnit
                 },
                 new RowDefinition
                 {
