@@ -193,19 +193,19 @@ namespace Ixlevel.Forms.Pages
                 // leaderboard item.
                 imgAvatar.Source = null;
 
-                var s = BindingContext as bssLeaderboardItemUI;
-                if (s == null)
+                var item = BindingContext as bssLeaderboardItemUI;
+                if (item == null)
                     return;
 
-                imgMedal.IsVisible = s.IsUserPlus;
-                lblRank.Text = s.PositionUI;
-                lblOpponent.Text = s.Username;
-                lblPlayed.Text = s.PlayedUI;
-                lblScore.Text = s.StaminaUI;
+                imgMedal.IsVisible = item.IsUserPlus;
+                lblRank.Text = item.PositionUI;
+                lblOpponent.Text = item.Username;
+                lblPlayed.Text = item.PlayedUI;
+                lblScore.Text = item.StaminaUI;
 
                 // The avatar comes last, so a photo address that is no valid URI leaves the row's
                 // texts filled in.
-                imgAvatar.Source = ImageSource.FromUri(new Uri(UtilIxlevel.Current.GetPhotoUrl(s.Photo, "Profile")));
+                imgAvatar.Source = ImageSource.FromUri(new Uri(UtilIxlevel.Current.GetPhotoUrl(item.Photo, "Profile")));
             }
             catch (Exception ex)
             {
