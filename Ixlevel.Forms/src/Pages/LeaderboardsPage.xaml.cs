@@ -47,7 +47,7 @@ namespace Ixlevel.Forms.Pages
                 // Cells are recycled (RecycleElement), so Appearing fires again for each reused
                 // cell; the flip and the visibility flag follow the item bound at that moment.
                 var cell = (LeaderboardViewCell)sender;
-                var item = (bssLeaderboardItemUI)((ViewCell)sender).BindingContext;
+                var item = (bssLeaderboardItemUI)cell.BindingContext;
                 item.IsVisibleList = true;
                 if (item.UserId == Session.Current.User.UserId)
                 {
