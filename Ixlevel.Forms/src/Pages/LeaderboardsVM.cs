@@ -73,7 +73,7 @@ namespace Ixlevel.Forms.Pages
 			} 
 		}
 
-		public double CellHeight { get { return (double)(UtilIxlevel.Current.AvatarPPI + 20); } }
+		public double CellHeight { get { return UtilIxlevel.Current.AvatarPPI + 20; } }
 
 		public LeaderboardsVM(LeaderboardsPage parentPage)
 		{
