@@ -192,8 +192,8 @@ namespace Ixlevel.Forms.Pages
 
                 using WebClient webClient = new WebClient();
                 /// cannot use https as long as it uses selfsigned certificates!
-                Byte[] r = await webClient.UploadFileTaskAsync(new Uri(Socket.Current.UploadPhotoUrl), photoOnDevice);
-                response = System.Text.Encoding.UTF8.GetString(r);
+                Byte[] responseBytes = await webClient.UploadFileTaskAsync(new Uri(Socket.Current.UploadPhotoUrl), photoOnDevice);
+                response = System.Text.Encoding.UTF8.GetString(responseBytes);
                 Log.Current.WriteLine("Image upload response : " + response);
 
                 Log.Current.WriteLine("Upload done - setting HideSpinnerUI()");
