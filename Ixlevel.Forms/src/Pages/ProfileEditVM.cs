@@ -48,11 +48,11 @@ namespace Ixlevel.Forms.Pages
                     IsCommandBusy = true;
                     if (HasLoginInfo == false)
                     {
-                        bssSocialLoginUpdate bss = new bssSocialLoginUpdate(Session.Current.User.UserId,
+                        bssSocialLoginUpdate loginUpdate = new bssSocialLoginUpdate(Session.Current.User.UserId,
                                                                                 Name, Location, Description);
                         await Socket.Current.SendPackageAsync(new bssCommandPackage(Settings.Current.ProtocolVersion,
                                                                                     "SocialLoginUpdate",
-                                                                                    bss));
+                                                                                    loginUpdate));
                     }
                     else
                     {
@@ -71,13 +71,13 @@ namespace Ixlevel.Forms.Pages
                             else
                             {
                                 await UIShowSpinner(Translation.Current.GetTranslation("SpinnerType.Saving"), 30);
-                                bssSocialLoginUpdate bss = new bssSocialLoginUpdate(Session.Current.User.UserId,
+                                bssSocialLoginUpdate loginUpdate = new bssSocialLoginUpdate(Session.Current.User.UserId,
                                                                                        Username, Password,
                                                                                        Email.ToLower(), Name,
                                                                                        Location, Description);
                                 await Socket.Current.SendPackageAsync(new bssCommandPackage(Settings.Current.ProtocolVersion,
                                                                                             "SocialLoginUpdate",
-                                                                                            bss));
+                                                                                            loginUpdate));
                             }
                         }
                     }
@@ -113,8 +113,8 @@ namespace Ixlevel.Forms.Pages
                                                 {
                                                     await UIShowSpinner(Translation.Current.GetTranslation("SpinnerType.Default"), 30);
                                                     PhotoFilename = "";
-                                                    bssUserUpdatePhoto bss = new bssUserUpdatePhoto(Session.Current.User.UserId, "", Settings.Current.DeviceUdid);
-                                                    await Socket.Current.SendPackageAsync(new bssCommandPackage(Settings.Current.ProtocolVersion, "UserUpdatePhoto", bss));
+                                                    bssUserUpdatePhoto photoUpdate = new bssUserUpdatePhoto(Session.Current.User.UserId, "", Settings.Current.DeviceUdid);
+                                                    await Socket.Current.SendPackageAsync(new bssCommandPackage(Settings.Current.ProtocolVersion, "UserUpdatePhoto", photoUpdate));
                                                 }
                                             }
                                             else if (answer.Equals("Camera"))
@@ -209,8 +209,8 @@ namespace Ixlevel.Forms.Pages
                     PhotoFilename = response;
                     Propdate("Photo");
 
-                    bssUserUpdatePhoto bss = new bssUserUpdatePhoto(Session.Current.User.UserId, response, Settings.Current.DeviceUdid);
-                    await Socket.Current.SendPackageAsync(new bssCommandPackage(Settings.Current.ProtocolVersion, "UserUpdatePhoto", bss));
+                    bssUserUpdatePhoto photoUpdate = new bssUserUpdatePhoto(Session.Current.User.UserId, response, Settings.Current.DeviceUdid);
+                    await Socket.Current.SendPackageAsync(new bssCommandPackage(Settings.Current.ProtocolVersion, "UserUpdatePhoto", photoUpdate));
                 }
             }
             catch (Exception ex)
