@@ -242,8 +242,8 @@ namespace Ixlevel.Forms.Pages
                     SocialLoginUpdateResponse(e.Json);
                     break;
                 case "PingResponse":
-                    bssStringResponse bps = JsonConvert.DeserializeObject<bssStringResponse>(e.Json);
-                    Log.Current.WriteLine(bps.Value, false);
+                    bssStringResponse pingResponse = JsonConvert.DeserializeObject<bssStringResponse>(e.Json);
+                    Log.Current.WriteLine(pingResponse.Value, false);
                     break;
                 default:
                     Log.Current.WriteLine("> no function called ... (cmd: " + e.Command + ")");
@@ -253,9 +253,9 @@ namespace Ixlevel.Forms.Pages
 
         public async void SocialLoginUpdateResponse(string json)
         {
-            bssSocialLoginUpdateResponse bss = JsonConvert.DeserializeObject<bssSocialLoginUpdateResponse>(json);
+            bssSocialLoginUpdateResponse response = JsonConvert.DeserializeObject<bssSocialLoginUpdateResponse>(json);
 
-            if (bss.IsSuccess == true)
+            if (response.IsSuccess == true)
             {
                 Session.Current.User.Name = Name;
                 Session.Current.User.Location = Location;
@@ -275,9 +275,9 @@ namespace Ixlevel.Forms.Pages
             }
             else
             {
-                if (bss.HasPopup)
+                if (response.HasPopup)
                 {
-                    await UIPopupAlert(bss.Popup);
+                    await UIPopupAlert(response.Popup);
                 }
                 else
                 {
@@ -289,31 +289,31 @@ namespace Ixlevel.Forms.Pages
 
         public async void UserUpdateResponse(string json)
         {
-            bssBooleanResponse bpr = JsonConvert.DeserializeObject<bssBooleanResponse>(json);
+            bssBooleanResponse response = JsonConvert.DeserializeObject<bssBooleanResponse>(json);
 
-            if (bpr.Result == false)
+            if (response.Result == false)
             {
-                if (bpr.Value == 0)
+                if (response.Value == 0)
                 {
                     await UIPopupAlert("PageProfileEditLoginError", "PageProfileEditLoginErrorMessage",
                                         "Okay");
                 }
-                else if (bpr.Value == -1)
+                else if (response.Value == -1)
                 {
                     await UIPopupAlert("LoginWrong", "LoginWrongMessage",
                                         "Okay");
                 }
-                else if (bpr.Value == -2)
+                else if (response.Value == -2)
                 {
                     await UIPopupAlert("PageCreateUsernameNotAvailable", "PageCreateUsernameNotAvailableMessage",
                                         "Okay");
                 }
-                else if (bpr.Value == -3)
+                else if (response.Value == -3)
                 {
                     await UIPopupAlert("PageCreateEmailUsed", "PageCreateEmailUsedMessage",
                                         "Okay");
                 }
-                else if (bpr.Value == -4)
+                else if (response.Value == -4)
                 {
                     await UIPopupAlert("UserNotFound", "UserNotFoundMessage",
                                         "Okay");
@@ -323,8 +323,8 @@ namespace Ixlevel.Forms.Pages
 
         public async void UserUpdatePhotoResponse(string json)
         {
-            bssBooleanResponse bpr = JsonConvert.DeserializeObject<bssBooleanResponse>(json);
-            if (bpr.Result == true)
+            bssBooleanResponse response = JsonConvert.DeserializeObject<bssBooleanResponse>(json);
+            if (response.Result == true)
             {
                 Session.Current.User.Photo = PhotoFilename;
                 /// Update all games locally
