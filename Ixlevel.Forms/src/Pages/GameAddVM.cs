@@ -232,7 +232,7 @@ namespace Ixlevel.Forms.Pages
 
             CmdCreateQuizFriend = new Command(async ctx =>
             {
-                FriendsPage profile;
+                FriendsPage friendsPage;
 
                 void FriendPicked(bssFriend f)
                 {
@@ -289,11 +289,11 @@ namespace Ixlevel.Forms.Pages
 
                 IsCommandBusy = true;
 
-                profile = new FriendsPage(true);
+                friendsPage = new FriendsPage(true);
                 // The handler runs only when a friend is picked. A null friend only pops the
                 // picker.
-                profile.OnFriendPicked += FriendPicked;
-                await parent.Navigation.PushAsync(profile);
+                friendsPage.OnFriendPicked += FriendPicked;
+                await parent.Navigation.PushAsync(friendsPage);
 
                 IsCommandBusy = false;
             });
@@ -425,8 +425,8 @@ namespace Ixlevel.Forms.Pages
                     break;
 
                 case "PingResponse":
-                    bssStringResponse charactersString = JsonConvert.DeserializeObject<bssStringResponse>(e.Json);
-                    Log.Current.WriteLine(charactersString.Value, false);
+                    bssStringResponse pingResponse = JsonConvert.DeserializeObject<bssStringResponse>(e.Json);
+                    Log.Current.WriteLine(pingResponse.Value, false);
                     break;
 
                 default:
@@ -812,7 +812,7 @@ namespace Ixlevel.Forms.Pages
                     opponents = opponents.OrderByDescending(g => g.Games).ToList();
                     if (opponents.Count > maxOpponents)
                     {
-                        opponents.RemoveRange(10, (opponents.Count - maxOpponents));
+                        opponents.RemoveRange(maxOpponents, (opponents.Count - maxOpponents));
                     }
 
                 }

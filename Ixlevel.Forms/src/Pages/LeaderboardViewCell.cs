@@ -28,7 +28,7 @@ namespace Ixlevel.Forms.Pages
             var padding = 10.0;
             var screenWidth = Settings.Current.DeviceWidth;
             var ppi = UtilIxlevel.Current.AvatarPPI;
-            var PPIDImedal = ppi / 7.0;
+            var rowUnit = ppi / 7.0;
             // Row height is the avatar plus the top and bottom padding rows, which matches the
             // grid's two padding rows around the avatar.
             Height = ppi + (padding * 2.0);
@@ -70,15 +70,15 @@ namespace Ixlevel.Forms.Pages
                 },
                 new RowDefinition
                 {
-                    Height = 3.0 * PPIDImedal
+                    Height = 3.0 * rowUnit
                 },
                 new RowDefinition
                 {
-                    Height = 2.0 * PPIDImedal
+                    Height = 2.0 * rowUnit
                 },
                 new RowDefinition
                 {
-                    Height = 2.0 * PPIDImedal
+                    Height = 2.0 * rowUnit
                 },
                 new RowDefinition
                 {
@@ -193,19 +193,19 @@ namespace Ixlevel.Forms.Pages
                 // leaderboard item.
                 imgAvatar.Source = null;
 
-                var s = BindingContext as bssLeaderboardItemUI;
-                if (s == null)
+                var item = BindingContext as bssLeaderboardItemUI;
+                if (item == null)
                     return;
 
-                imgMedal.IsVisible = s.IsUserPlus;
-                lblRank.Text = s.PositionUI;
-                lblOpponent.Text = s.Username;
-                lblPlayed.Text = s.PlayedUI;
-                lblScore.Text = s.StaminaUI;
+                imgMedal.IsVisible = item.IsUserPlus;
+                lblRank.Text = item.PositionUI;
+                lblOpponent.Text = item.Username;
+                lblPlayed.Text = item.PlayedUI;
+                lblScore.Text = item.StaminaUI;
 
                 // The avatar comes last, so a photo address that is no valid URI leaves the row's
                 // texts filled in.
-                imgAvatar.Source = ImageSource.FromUri(new Uri(UtilIxlevel.Current.GetPhotoUrl(s.Photo, "Profile")));
+                imgAvatar.Source = ImageSource.FromUri(new Uri(UtilIxlevel.Current.GetPhotoUrl(item.Photo, "Profile")));
             }
             catch (Exception ex)
             {

@@ -48,11 +48,11 @@ namespace Ixlevel.Forms.Pages
                     IsCommandBusy = true;
                     if (HasLoginInfo == false)
                     {
-                        bssSocialLoginUpdate bss = new bssSocialLoginUpdate(Session.Current.User.UserId,
+                        bssSocialLoginUpdate loginUpdate = new bssSocialLoginUpdate(Session.Current.User.UserId,
                                                                                 Name, Location, Description);
                         await Socket.Current.SendPackageAsync(new bssCommandPackage(Settings.Current.ProtocolVersion,
                                                                                     "SocialLoginUpdate",
-                                                                                    bss));
+                                                                                    loginUpdate));
                     }
                     else
                     {
@@ -71,13 +71,13 @@ namespace Ixlevel.Forms.Pages
                             else
                             {
                                 await UIShowSpinner(Translation.Current.GetTranslation("SpinnerType.Saving"), 30);
-                                bssSocialLoginUpdate bss = new bssSocialLoginUpdate(Session.Current.User.UserId,
+                                bssSocialLoginUpdate loginUpdate = new bssSocialLoginUpdate(Session.Current.User.UserId,
                                                                                        Username, Password,
                                                                                        Email.ToLower(), Name,
                                                                                        Location, Description);
                                 await Socket.Current.SendPackageAsync(new bssCommandPackage(Settings.Current.ProtocolVersion,
                                                                                             "SocialLoginUpdate",
-                                                                                            bss));
+                                                                                            loginUpdate));
                             }
                         }
                     }
@@ -113,8 +113,8 @@ namespace Ixlevel.Forms.Pages
                                                 {
                                                     await UIShowSpinner(Translation.Current.GetTranslation("SpinnerType.Default"), 30);
                                                     PhotoFilename = "";
-                                                    bssUserUpdatePhoto bss = new bssUserUpdatePhoto(Session.Current.User.UserId, "", Settings.Current.DeviceUdid);
-                                                    await Socket.Current.SendPackageAsync(new bssCommandPackage(Settings.Current.ProtocolVersion, "UserUpdatePhoto", bss));
+                                                    bssUserUpdatePhoto photoUpdate = new bssUserUpdatePhoto(Session.Current.User.UserId, "", Settings.Current.DeviceUdid);
+                                                    await Socket.Current.SendPackageAsync(new bssCommandPackage(Settings.Current.ProtocolVersion, "UserUpdatePhoto", photoUpdate));
                                                 }
                                             }
                                             else if (answer.Equals("Camera"))
@@ -192,8 +192,8 @@ namespace Ixlevel.Forms.Pages
 
                 using WebClient webClient = new WebClient();
                 /// cannot use https as long as it uses selfsigned certificates!
-                Byte[] r = await webClient.UploadFileTaskAsync(new Uri(Socket.Current.UploadPhotoUrl), photoOnDevice);
-                response = System.Text.Encoding.UTF8.GetString(r);
+                Byte[] responseBytes = await webClient.UploadFileTaskAsync(new Uri(Socket.Current.UploadPhotoUrl), photoOnDevice);
+                response = System.Text.Encoding.UTF8.GetString(responseBytes);
                 Log.Current.WriteLine("Image upload response : " + response);
 
                 Log.Current.WriteLine("Upload done - setting HideSpinnerUI()");
@@ -209,8 +209,8 @@ namespace Ixlevel.Forms.Pages
                     PhotoFilename = response;
                     Propdate("Photo");
 
-                    bssUserUpdatePhoto bss = new bssUserUpdatePhoto(Session.Current.User.UserId, response, Settings.Current.DeviceUdid);
-                    await Socket.Current.SendPackageAsync(new bssCommandPackage(Settings.Current.ProtocolVersion, "UserUpdatePhoto", bss));
+                    bssUserUpdatePhoto photoUpdate = new bssUserUpdatePhoto(Session.Current.User.UserId, response, Settings.Current.DeviceUdid);
+                    await Socket.Current.SendPackageAsync(new bssCommandPackage(Settings.Current.ProtocolVersion, "UserUpdatePhoto", photoUpdate));
                 }
             }
             catch (Exception ex)
@@ -242,8 +242,8 @@ namespace Ixlevel.Forms.Pages
                     SocialLoginUpdateResponse(e.Json);
                     break;
                 case "PingResponse":
-                    bssStringResponse bps = JsonConvert.DeserializeObject<bssStringResponse>(e.Json);
-                    Log.Current.WriteLine(bps.Value, false);
+                    bssStringResponse pingResponse = JsonConvert.DeserializeObject<bssStringResponse>(e.Json);
+                    Log.Current.WriteLine(pingResponse.Value, false);
                     break;
                 default:
                     Log.Current.WriteLine("> no function called ... (cmd: " + e.Command + ")");
@@ -253,9 +253,9 @@ namespace Ixlevel.Forms.Pages
 
         public async void SocialLoginUpdateResponse(string json)
         {
-            bssSocialLoginUpdateResponse bss = JsonConvert.DeserializeObject<bssSocialLoginUpdateResponse>(json);
+            bssSocialLoginUpdateResponse response = JsonConvert.DeserializeObject<bssSocialLoginUpdateResponse>(json);
 
-            if (bss.IsSuccess == true)
+            if (response.IsSuccess == true)
             {
                 Session.Current.User.Name = Name;
                 Session.Current.User.Location = Location;
@@ -275,9 +275,9 @@ namespace Ixlevel.Forms.Pages
             }
             else
             {
-                if (bss.HasPopup)
+                if (response.HasPopup)
                 {
-                    await UIPopupAlert(bss.Popup);
+                    await UIPopupAlert(response.Popup);
                 }
                 else
                 {
@@ -289,31 +289,31 @@ namespace Ixlevel.Forms.Pages
 
         public async void UserUpdateResponse(string json)
         {
-            bssBooleanResponse bpr = JsonConvert.DeserializeObject<bssBooleanResponse>(json);
+            bssBooleanResponse response = JsonConvert.DeserializeObject<bssBooleanResponse>(json);
 
-            if (bpr.Result == false)
+            if (response.Result == false)
             {
-                if (bpr.Value == 0)
+                if (response.Value == 0)
                 {
                     await UIPopupAlert("PageProfileEditLoginError", "PageProfileEditLoginErrorMessage",
                                         "Okay");
                 }
-                else if (bpr.Value == -1)
+                else if (response.Value == -1)
                 {
                     await UIPopupAlert("LoginWrong", "LoginWrongMessage",
                                         "Okay");
                 }
-                else if (bpr.Value == -2)
+                else if (response.Value == -2)
                 {
                     await UIPopupAlert("PageCreateUsernameNotAvailable", "PageCreateUsernameNotAvailableMessage",
                                         "Okay");
                 }
-                else if (bpr.Value == -3)
+                else if (response.Value == -3)
                 {
                     await UIPopupAlert("PageCreateEmailUsed", "PageCreateEmailUsedMessage",
                                         "Okay");
                 }
-                else if (bpr.Value == -4)
+                else if (response.Value == -4)
                 {
                     await UIPopupAlert("UserNotFound", "UserNotFoundMessage",
                                         "Okay");
@@ -323,8 +323,8 @@ namespace Ixlevel.Forms.Pages
 
         public async void UserUpdatePhotoResponse(string json)
         {
-            bssBooleanResponse bpr = JsonConvert.DeserializeObject<bssBooleanResponse>(json);
-            if (bpr.Result == true)
+            bssBooleanResponse response = JsonConvert.DeserializeObject<bssBooleanResponse>(json);
+            if (response.Result == true)
             {
                 Session.Current.User.Photo = PhotoFilename;
                 /// Update all games locally
