@@ -90,7 +90,7 @@ namespace Ixlevel.Forms.Pages
                 // The negative top and bottom margins overlap neighbouring rows by one unit each,
                 // so no gap shows between adjacent dark bands.
                 var frame = new Frame() { BackgroundColor = Color.FromHex("#252526"), Margin = new Thickness(0, -1, 0, -1), Padding = new Thickness(0), BorderColor = Color.Transparent };
-                var grid = new StackLayout() { BackgroundColor = Color.Transparent, Orientation = StackOrientation.Horizontal };
+                var stack = new StackLayout() { BackgroundColor = Color.Transparent, Orientation = StackOrientation.Horizontal };
                 var label = new Label
                 {
                     Padding = new Thickness(10, 0, 0, 0),
@@ -102,9 +102,9 @@ namespace Ixlevel.Forms.Pages
                 // Binds to each item's CollectionName.
                 label.SetBinding(Label.TextProperty, "CollectionName");
                 label.VerticalOptions = LayoutOptions.Center;
-                grid.Children.Add(label);
+                stack.Children.Add(label);
               
-                frame.Content = grid;
+                frame.Content = stack;
                
                 viewCell.View = frame;
                 return viewCell;
