@@ -513,25 +513,25 @@ namespace Ixlevel.Forms.Pages
             var expiredTournements = new bssGroupedTournement() { CollectionSort = 4, CollectionName = "TournementsExpired".Translate(), Updated = DateTime.Now };
 
 
-            var ActiveTournements = new List<bssTournement>();
-            var UpcommingTournements = new List<bssTournement>();
-            var ExpiredTournements = new List<bssTournement>();
+            var active = new List<bssTournement>();
+            var upcoming = new List<bssTournement>();
+            var expired = new List<bssTournement>();
             foreach (var tr in Session.Current.Tournements)
             {
                 if (DateTime.Now > tr.StartDate && DateTime.Now < tr.EndDate)
                 {
                     // currently active tournements ...
-                    ActiveTournements.Add(tr);
+                    active.Add(tr);
                 }
                 else if (DateTime.Now > tr.EndDate)
                 {
                     // expired tournements
-                    ExpiredTournements.Add(tr);
+                    expired.Add(tr);
                 }
                 else if (DateTime.Now < tr.StartDate)
                 {
                     // upcomming tournements
-                    UpcommingTournements.Add(tr);
+                    upcoming.Add(tr);
                 }
             }
 
@@ -540,9 +540,9 @@ namespace Ixlevel.Forms.Pages
             // active  ...
 
 
-            if (ActiveTournements.Count > 0)
+            if (active.Count > 0)
             {
-                foreach (var tr in ActiveTournements.OrderBy(tr => tr.StartDate))
+                foreach (var tr in active.OrderBy(tr => tr.StartDate))
                 {
                     activeTournements.Add(tr);
                 }
@@ -551,9 +551,9 @@ namespace Ixlevel.Forms.Pages
             }
 
             // upcomming  ...
-            if (UpcommingTournements.Count > 0)
+            if (upcoming.Count > 0)
             {
-                foreach (var tr in UpcommingTournements.OrderBy(tr => tr.StartDate))
+                foreach (var tr in upcoming.OrderBy(tr => tr.StartDate))
                 {
                     upcommingTournements.Add(tr);
                 }
@@ -562,9 +562,9 @@ namespace Ixlevel.Forms.Pages
             }
 
             // expired ...
-            if (ExpiredTournements.Count > 0)
+            if (expired.Count > 0)
             {
-                foreach (var tr in ExpiredTournements.OrderByDescending(tr => tr.EndDate))
+                foreach (var tr in expired.OrderByDescending(tr => tr.EndDate))
                 {
                     expiredTournements.Add(tr);
                 }
