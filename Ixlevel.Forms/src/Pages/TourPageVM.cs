@@ -503,8 +503,7 @@ namespace Ixlevel.Forms.Pages
 
         private void UpdateTournementGroups()
         {
-            List<bssTournement> t = Session.Current.Tournements.OrderByDescending(tr => tr.StartDate).ToList();
-            Session.Current.Tournements = t;
+            Session.Current.Tournements = Session.Current.Tournements.OrderByDescending(tr => tr.StartDate).ToList();
 
             TournementGroups.Clear();
 
