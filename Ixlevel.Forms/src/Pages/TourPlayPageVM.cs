@@ -65,7 +65,7 @@ namespace Ixlevel.Forms.Pages
             // Find returns null when no tournament in the session has this id, and
             // UpdateTournementData then throws on Tournement.Me, so the id must already be loaded
             // in Session.Current.Tournements.
-            Tournement = Session.Current.Tournements.Find(new Predicate<bssTournement>((bssTournement t) => t.TournementId == tournementId));
+            Tournement = Session.Current.Tournements.Find(t => t.TournementId == tournementId);
 
             UpdateTournementData();
 
@@ -415,7 +415,7 @@ namespace Ixlevel.Forms.Pages
 
             // This method runs on the Task.Run thread after an answer and on the socket thread for
             // player packages, so property changes and scrolling are sent to the main thread.
-            Device.BeginInvokeOnMainThread(new Action(() =>
+            Device.BeginInvokeOnMainThread(() =>
             {
                 Propdate("TournementQuestions");
                 Propdate("Tournement");
@@ -423,7 +423,7 @@ namespace Ixlevel.Forms.Pages
                 Propdate("Toplist");
                                     
                 parent.ScrollToSelf();
-            }));
+            });
             }
             catch (Exception)
             {
