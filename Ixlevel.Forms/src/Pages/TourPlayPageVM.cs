@@ -142,8 +142,8 @@ namespace Ixlevel.Forms.Pages
                     break;
 
                 case ("PingResponse"):
-                    bssStringResponse strRes = JsonConvert.DeserializeObject<bssStringResponse>(e.Json);
-                    Log.Current.WriteLine(strRes.Value, false);
+                    bssStringResponse reply = JsonConvert.DeserializeObject<bssStringResponse>(e.Json);
+                    Log.Current.WriteLine(reply.Value, false);
                     break;
 
                 default:
@@ -276,24 +276,24 @@ namespace Ixlevel.Forms.Pages
 
                 UpdateTournementData();
 
-                bssTournementUpdate tos =
+                bssTournementUpdate update =
                 new bssTournementUpdate();
 
                 // The server gets both the single answer and the new running totals and position,
                 // so it can sync other players without summing answers itself.
-                tos.TournementId = Tournement.TournementId;
-                tos.UserId = Session.Current.User.UserId;
-                tos.TournementAnswer = ans;
+                update.TournementId = Tournement.TournementId;
+                update.UserId = Session.Current.User.UserId;
+                update.TournementAnswer = ans;
 
-                tos.ScoreTotal = Tournement.Me.ScoreTotal;
-                tos.MillisecondsTotal = Tournement.Me.MillisecondsTotal;
-                tos.TournementPosition = Tournement.Me.TournementPosition;
+                update.ScoreTotal = Tournement.Me.ScoreTotal;
+                update.MillisecondsTotal = Tournement.Me.MillisecondsTotal;
+                update.TournementPosition = Tournement.Me.TournementPosition;
 
                 await Socket.Current.SendPackageAsync(
                     new bssCommandPackage(
                     Settings.Current.ProtocolVersion,
                     "TournementUpdate",
-                    tos));
+                    update));
             });
         }
 
