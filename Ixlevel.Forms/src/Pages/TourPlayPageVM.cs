@@ -172,9 +172,7 @@ namespace Ixlevel.Forms.Pages
 
                 gameQuestion.Question = qnClient;
 
-                var catHeadline = tq.CategoryName;
-
-                var headline = catHeadline + " " + "To".Translate().ToLower() + " " + tq.Point.ToString();
+                var headline = tq.CategoryName + " " + "To".Translate().ToLower() + " " + tq.Point.ToString();
 
                 var popupQuestion = new PopupGameCard(headline, gameQuestion, 2, 30, 1);
 
