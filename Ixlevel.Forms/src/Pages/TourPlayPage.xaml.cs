@@ -459,7 +459,7 @@ namespace Ixlevel.Forms.Pages
                 },
                 Content = content
             };
-            frame.SetBinding(VisualElement.IsVisibleProperty, "IsPast" == visibilityPath ? new Binding("IsPast") : new Binding(visibilityPath));
+            frame.SetBinding(VisualElement.IsVisibleProperty, new Binding(visibilityPath));
 
             return frame;
         }
