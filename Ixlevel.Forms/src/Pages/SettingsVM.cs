@@ -197,8 +197,8 @@ namespace Ixlevel.Forms.Pages
 
 				case "PingResponse":
 					// Ping replies carry a plain string value that is only logged.
-					var str = Newtonsoft.Json.JsonConvert.DeserializeObject<bssStringResponse>(e.Json);
-					Log.Current.WriteLine(str.Value);
+					var reply = Newtonsoft.Json.JsonConvert.DeserializeObject<bssStringResponse>(e.Json);
+					Log.Current.WriteLine(reply.Value);
 					return;
 
 				default:

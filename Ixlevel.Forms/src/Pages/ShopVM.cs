@@ -376,8 +376,8 @@ namespace Ixlevel.Forms.Pages
 					break;
 
 				case "PingResponse":
-					bssStringResponse rs = Newtonsoft.Json.JsonConvert.DeserializeObject<bssStringResponse>(e.Json);					
-					Log.Current.WriteLine(rs.Value);
+					bssStringResponse reply = Newtonsoft.Json.JsonConvert.DeserializeObject<bssStringResponse>(e.Json);					
+					Log.Current.WriteLine(reply.Value);
 					break;
 					
 				default:
