@@ -97,8 +97,8 @@ namespace Ixlevel.Forms.Pages
 
             CmdNewPageTiming = new Command(async ctx =>
             {
-                var p = new GamePlayPage2(Helpers.Session.Current.Games[0]);
-                await parent.Navigation.PushAsync(p);
+                var page = new GamePlayPage2(Helpers.Session.Current.Games[0]);
+                await parent.Navigation.PushAsync(page);
             });
 
             CmdShowAlert = new Command(async ctx =>
@@ -150,7 +150,7 @@ namespace Ixlevel.Forms.Pages
                 // The result popup is pushed on top of the still-open card. It reads the preset
                 // AnsweredCorrect rather than the answer chosen, so it always shows the
                 // correct-answer result.
-                card.OnAnswerClicked += async (cardResult, answer, foo) =>
+                card.OnAnswerClicked += async (cardQuestion, answer, countdownScore) =>
                 {
                     await Rg.Plugins.Popup.Services.PopupNavigation.Instance.PushAsync(new Ixlevel.Forms.Templates.PopupGameCardResult(question.AnsweredCorrect, "SCORE"), true);
                 };
