@@ -106,14 +106,14 @@ namespace Ixlevel.Forms.Pages
 					IsCommandBusy = true;
 					try
 					{
-						string Provider = (string)ctx;
+						string provider = (string)ctx;
 
-						if (Provider.Equals(""))
+						if (provider.Equals(""))
 						{
 							throw new Exception("You must set af provider string!");
 						}
 
-						if (Provider.Equals("Ixlevel"))
+						if (provider.Equals("Ixlevel"))
 						{
 							if (Username.Equals("") || Password.Equals(""))
 							{
@@ -130,7 +130,7 @@ namespace Ixlevel.Forms.Pages
 							}
 						}
 
-						if (Provider.Equals("Apple"))
+						if (provider.Equals("Apple"))
 						{
 							if (!Social.Current.AppleIsLoggedIn)
 							{
@@ -155,7 +155,7 @@ namespace Ixlevel.Forms.Pages
 							}
 						}
 
-						if (Provider.Equals("Facebook"))
+						if (provider.Equals("Facebook"))
 						{
 							if (!Social.Current.FacebookIsLoggedIn)
 							{
@@ -180,7 +180,7 @@ namespace Ixlevel.Forms.Pages
 							}
 						}
 
-						if (Provider.Equals("Google"))
+						if (provider.Equals("Google"))
 						{
 							if (!Social.Current.GoogleIsLoggedIn)
 							{
