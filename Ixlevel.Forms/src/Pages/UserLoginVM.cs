@@ -72,12 +72,12 @@ namespace Ixlevel.Forms.Pages
 				if (!IsCommandBusy)
 				{
 					IsCommandBusy = true;
-					var v = new ContactPage(true);
-					v.OnCloseClicked += async () =>
+					var page = new ContactPage(true);
+					page.OnCloseClicked += async () =>
 					{
 						await parent.Navigation.PopModalAsync();
 					};
-					await parent.PushModalSheetAsync(v);
+					await parent.PushModalSheetAsync(page);
 					IsCommandBusy = false;
 				}
 			});
@@ -88,12 +88,12 @@ namespace Ixlevel.Forms.Pages
 				{
 					IsCommandBusy = true;
 
-					var v = new ProfileCreatePage();
-					v.OnCloseClicked += async () =>
+					var page = new ProfileCreatePage();
+					page.OnCloseClicked += async () =>
 					{
 						await parent.Navigation.PopModalAsync();
 					};
-					await parent.PushModalSheetAsync(v);
+					await parent.PushModalSheetAsync(page);
 
 					IsCommandBusy = false;
 				}
