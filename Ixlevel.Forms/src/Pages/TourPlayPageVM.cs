@@ -65,7 +65,7 @@ namespace Ixlevel.Forms.Pages
             // Find returns null when no tournament in the session has this id, and
             // UpdateTournementData then throws on Tournement.Me, so the id must already be loaded
             // in Session.Current.Tournements.
-            Tournement = Session.Current.Tournements.Find(new Predicate<bssTournement>((bssTournement t) => t.TournementId == tournementId));
+            Tournement = Session.Current.Tournements.Find(t => t.TournementId == tournementId);
 
             UpdateTournementData();
 
@@ -142,8 +142,8 @@ namespace Ixlevel.Forms.Pages
                     break;
 
                 case ("PingResponse"):
-                    bssStringResponse strRes = JsonConvert.DeserializeObject<bssStringResponse>(e.Json);
-                    Log.Current.WriteLine(strRes.Value, false);
+                    bssStringResponse reply = JsonConvert.DeserializeObject<bssStringResponse>(e.Json);
+                    Log.Current.WriteLine(reply.Value, false);
                     break;
 
                 default:
@@ -172,9 +172,7 @@ namespace Ixlevel.Forms.Pages
 
                 gameQuestion.Question = qnClient;
 
-                var catHeadline = tq.CategoryName;
-
-                var headline = catHeadline + " " + "To".Translate().ToLower() + " " + tq.Point.ToString();
+                var headline = tq.CategoryName + " " + "To".Translate().ToLower() + " " + tq.Point.ToString();
 
                 var popupQuestion = new PopupGameCard(headline, gameQuestion, 2, 30, 1);
 
@@ -276,24 +274,24 @@ namespace Ixlevel.Forms.Pages
 
                 UpdateTournementData();
 
-                bssTournementUpdate tos =
+                bssTournementUpdate update =
                 new bssTournementUpdate();
 
                 // The server gets both the single answer and the new running totals and position,
                 // so it can sync other players without summing answers itself.
-                tos.TournementId = Tournement.TournementId;
-                tos.UserId = Session.Current.User.UserId;
-                tos.TournementAnswer = ans;
+                update.TournementId = Tournement.TournementId;
+                update.UserId = Session.Current.User.UserId;
+                update.TournementAnswer = ans;
 
-                tos.ScoreTotal = Tournement.Me.ScoreTotal;
-                tos.MillisecondsTotal = Tournement.Me.MillisecondsTotal;
-                tos.TournementPosition = Tournement.Me.TournementPosition;
+                update.ScoreTotal = Tournement.Me.ScoreTotal;
+                update.MillisecondsTotal = Tournement.Me.MillisecondsTotal;
+                update.TournementPosition = Tournement.Me.TournementPosition;
 
                 await Socket.Current.SendPackageAsync(
                     new bssCommandPackage(
                     Settings.Current.ProtocolVersion,
                     "TournementUpdate",
-                    tos));
+                    update));
             });
         }
 
@@ -415,7 +413,7 @@ namespace Ixlevel.Forms.Pages
 
             // This method runs on the Task.Run thread after an answer and on the socket thread for
             // player packages, so property changes and scrolling are sent to the main thread.
-            Device.BeginInvokeOnMainThread(new Action(() =>
+            Device.BeginInvokeOnMainThread(() =>
             {
                 Propdate("TournementQuestions");
                 Propdate("Tournement");
@@ -423,7 +421,7 @@ namespace Ixlevel.Forms.Pages
                 Propdate("Toplist");
                                     
                 parent.ScrollToSelf();
-            }));
+            });
             }
             catch (Exception)
             {

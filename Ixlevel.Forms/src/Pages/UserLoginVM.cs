@@ -72,12 +72,12 @@ namespace Ixlevel.Forms.Pages
 				if (!IsCommandBusy)
 				{
 					IsCommandBusy = true;
-					var v = new ContactPage(true);
-					v.OnCloseClicked += async () =>
+					var page = new ContactPage(true);
+					page.OnCloseClicked += async () =>
 					{
 						await parent.Navigation.PopModalAsync();
 					};
-					await parent.PushModalSheetAsync(v);
+					await parent.PushModalSheetAsync(page);
 					IsCommandBusy = false;
 				}
 			});
@@ -88,12 +88,12 @@ namespace Ixlevel.Forms.Pages
 				{
 					IsCommandBusy = true;
 
-					var v = new ProfileCreatePage();
-					v.OnCloseClicked += async () =>
+					var page = new ProfileCreatePage();
+					page.OnCloseClicked += async () =>
 					{
 						await parent.Navigation.PopModalAsync();
 					};
-					await parent.PushModalSheetAsync(v);
+					await parent.PushModalSheetAsync(page);
 
 					IsCommandBusy = false;
 				}
@@ -106,14 +106,14 @@ namespace Ixlevel.Forms.Pages
 					IsCommandBusy = true;
 					try
 					{
-						string Provider = (string)ctx;
+						string provider = (string)ctx;
 
-						if (Provider.Equals(""))
+						if (provider.Equals(""))
 						{
 							throw new Exception("You must set af provider string!");
 						}
 
-						if (Provider.Equals("Ixlevel"))
+						if (provider.Equals("Ixlevel"))
 						{
 							if (Username.Equals("") || Password.Equals(""))
 							{
@@ -130,7 +130,7 @@ namespace Ixlevel.Forms.Pages
 							}
 						}
 
-						if (Provider.Equals("Apple"))
+						if (provider.Equals("Apple"))
 						{
 							if (!Social.Current.AppleIsLoggedIn)
 							{
@@ -155,7 +155,7 @@ namespace Ixlevel.Forms.Pages
 							}
 						}
 
-						if (Provider.Equals("Facebook"))
+						if (provider.Equals("Facebook"))
 						{
 							if (!Social.Current.FacebookIsLoggedIn)
 							{
@@ -180,7 +180,7 @@ namespace Ixlevel.Forms.Pages
 							}
 						}
 
-						if (Provider.Equals("Google"))
+						if (provider.Equals("Google"))
 						{
 							if (!Social.Current.GoogleIsLoggedIn)
 							{
