@@ -9,7 +9,7 @@ namespace Ixlevel.Forms
     {
         bool Initialize();
 
-        bool LoadInterstitial(string UnidId);
+        bool LoadInterstitial(string UnitId);
 
         bool ShowInterstitial(Page page);
 
