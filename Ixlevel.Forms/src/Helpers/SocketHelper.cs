@@ -7,7 +7,6 @@ using System.Threading;
 using System.Threading.Tasks;
 using IxlevelShared;
 using JalbeZo.Helpers;
-using Rg.Plugins.Popup.Pages;
 using Ixlevel.Forms.Popups;
 using Rg.Plugins.Popup.Services;
 
