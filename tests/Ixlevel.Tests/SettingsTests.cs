@@ -151,6 +151,8 @@ namespace Ixlevel.Tests
             using (var device = Settings("reader"))
             {
                 Assert.Contains("web: https://help.example/app/help/default.aspx?language=English", device.Send("tap Help"));
+                for (int i = 0; i < 40 && !device.Log.Contains("Package IN  << GetHelpDocumentResponse"); i++)
+                    device.Send("wait 0.5");
                 Assert.Contains("Package IN  << GetHelpDocumentResponse", device.Log);
                 foreach (string command in new[] { "back", "tap About", "tap Ixlevel", "tap Ixlevel", "tap Ixlevel", "tap Ixlevel", "tap Ixlevel", "tap da", "back" })
                     device.Send(command);
